@@ -1,0 +1,867 @@
+/*
+ * Draws the settings window's navigation and config editor in Unity IMGUI, plus corner-roundness
+ * and color-picker-shape controls. Tab navigation goes through a SlidingTabsState object that
+ * carries picks, open/close requests and last-frame rects between frames and between the main
+ * window and the floating drop-list window. State flips requested by clicks are only applied on
+ * the Layout event, so Layout and Repaint see the same set of controls. Config edits all go
+ * through SetConfigValue, and number fields keep their typed text in configBuffers until the
+ * stored value changes by other means. Rounded fills share a per-radius style cache that
+ * DestroyRoundedFills releases.
+ */
+using BepInEx;
+using BepInEx.Configuration;
+using ExitGames.Client.Photon;
+using HarmonyLib;
+using Photon.Pun;
+using Photon.Realtime;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace BadScoutWatcher
+{
+    public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
+    {
+        // Shared sliding-tab row: a draggable one-line strip that scrolls HORIZONTALLY (never wraps)
+        // with "<" / ">" walk buttons, plus a mode toggle between the strip and a drop list.
+        // State keeps the names/widths/rects of the last layout pass so the drop list and click-outside
+        // logic work on the previous frame. Returns the index the user picked this frame, or -1.
+        private static int DrawSlidingTabs(string[] names, int active, BadScoutWatcherPlugin.SlidingTabsState state)
+        {
+            // -1 means no pick this frame; the strip buttons below or a pick left by the drop-list
+            // window can replace it.
+            int picked = -1;
+            Event current = Event.current;
+            // Picked is written by DrawTabDropdownContent in the separate drop-list window, so it
+            // is read here and cleared so the same pick is returned only once.
+            if (state.Picked >= 0)
+            {
+                picked = state.Picked;
+                state.Picked = -1;
+            }
+
+            // flag is true for drop-list mode and false for the sliding strip; a missing mode
+            // entry means strip mode.
+            ConfigEntry<bool> configEntry = state.ModeEntry();
+            bool flag = configEntry != null && configEntry.Value;
+            // Pending flags set by button clicks are applied only at the start of a Layout pass;
+            // changing ListOpen or the mode mid-frame would give Repaint different controls than
+            // Layout measured.
+            if (current.type == EventType.Layout)
+            {
+                if (state.ClosePending)
+                {
+                    state.ClosePending = false;
+                    state.ListOpen = false;
+                }
+                // A mode switch wins over a pending list toggle and always leaves the list closed,
+                // so a new drop list never appears without a click on the bar.
+                if (state.ModePending)
+                {
+                    state.ModePending = false;
+                    state.TogglePending = false;
+                    if (configEntry != null)
+                        configEntry.Value = !flag;
+                    flag = !flag;
+                    state.ListOpen = false;
+                }
+                else if (state.TogglePending)
+                {
+                    state.TogglePending = false;
+                    state.ListOpen = !state.ListOpen;
+                }
+            }
+
+            // The wheel only scrolls the strip while the pointer is over the row rect saved at the
+            // last Repaint, and Use() stops the event from also scrolling the page below.
+            if (!flag && current.type == EventType.ScrollWheel && state.Row.Contains(current.mousePosition))
+            {
+                // Vertical and horizontal wheel deltas are added, so a plain vertical wheel also
+                // moves the strip sideways.
+                state.Scroll.x += (current.delta.y + current.delta.x) * Sz(MaxClimbStep);
+                current.Use();
+            }
+
+            float num = Sz(26f);
+            float[] array = new float[names.Length];
+            for (int i = 0; i < names.Length; i++)
+                array[i] = (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(names[i])).x + Sz(OverlayRowHeight);
+            // num2 is only used as an index for the bar label; with an empty names array it stays
+            // 0 and the label is left blank.
+            int num2 = Mathf.Clamp(active, 0, Mathf.Max(0, names.Length - 1));
+            state.Names = names;
+            state.Active = active;
+            state.Widths = array;
+            state.RowHeight = num;
+            GUIStyle guistyle = chipStyle ?? GUI.skin.button;
+            // The mode button names the mode it switches to, not the current one.
+            string text = flag ? Tr("Slide") : Tr("List");
+            float num3 = guistyle.CalcSize(new GUIContent(text)).x + Sz(OverlayRowHeight);
+            if (flag)
+            {
+                // Row is zeroed in list mode so a stale strip rect cannot catch wheel events.
+                state.Row = Rect.zero;
+                Rect rect = GUILayoutUtility.GetRect(1f, num + 6f, new GUILayoutOption[]
+                {
+                    GUILayout.ExpandWidth(true)
+                });
+                float num4 = 4f;
+                // The bar button takes the row width left over after the mode button and a gap,
+                // but never less than OverlayDefaultX.
+                Rect rect2 = new Rect(rect.x + 2f, rect.y + 3f, Mathf.Max(OverlayDefaultX, rect.width - num3 - num4 - 4f), num);
+                Rect rect3 = new Rect(rect2.xMax + num4, rect2.y, num3, num);
+                string text2 = (state.ListOpen ? "▲ " : "▼ ") + ((names.Length != 0) ? names[num2] : "");
+                if (GUI.Button(rect2, text2, chipActiveStyle ?? GUI.skin.button))
+                    state.TogglePending = true;
+                if (GUI.Button(rect3, text, guistyle))
+                    state.ModePending = true;
+                // Layout rects are only valid during Repaint, so Bar is saved there;
+                // DrawTabDropdown uses it on the next frame to place the list and test clicks.
+                if (current.type == EventType.Repaint)
+                    state.Bar = rect;
+            }
+            else
+            {
+                GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+                // The arrow buttons move the strip by a fixed Sz(180f) step.
+                if (GUILayout.Button("<", flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+                {
+                    GUILayout.Width(Sz(26f)),
+                    GUILayout.Height(num)
+                }))
+                    state.Scroll.x -= Sz(180f);
+                // The scroll view uses GUIStyle.none for both scrollbar styles, so no bar is drawn
+                // and the strip moves only through the arrows, the wheel or the drop list.
+                state.Scroll = GUILayout.BeginScrollView(state.Scroll, true, false, GUIStyle.none, GUIStyle.none, new GUILayoutOption[]
+                {
+                    GUILayout.Height(num + 2f)
+                });
+                GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+                for (int j = 0; j < names.Length; j++)
+                {
+                    // The active index is compared with the raw active, not the clamped num2, so
+                    // an out-of-range active highlights no tab.
+                    GUIStyle guistyle2 = (j == active) ? chipActiveStyle : chipStyle;
+                    if (guistyle2 == null)
+                    {
+                        guistyle2 = GUI.skin.button;
+                    }
+                    GUIStyle style = guistyle2;
+                    if (GUILayout.Button(names[j], style, new GUILayoutOption[]
+                    {
+                        GUILayout.Width(array[j]),
+                        GUILayout.Height(num)
+                    }))
+                        picked = j;
+                }
+                GUILayout.EndHorizontal();
+                GUILayout.EndScrollView();
+                if (current.type == EventType.Repaint)
+                    state.Row = GUILayoutUtility.GetLastRect();
+                if (GUILayout.Button(">", flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+                {
+                    GUILayout.Width(Sz(26f)),
+                    GUILayout.Height(num)
+                }))
+                    state.Scroll.x += Sz(180f);
+                if (GUILayout.Button(text, guistyle, new GUILayoutOption[]
+                {
+                    GUILayout.Width(num3),
+                    GUILayout.Height(num)
+                }))
+                    state.ModePending = true;
+                GUILayout.EndHorizontal();
+                if (current.type == EventType.Repaint)
+                    state.Bar = GUILayoutUtility.GetLastRect();
+            }
+            return picked;
+        }
+
+        // Draws the active sliding-tab set's name list as a floating overlay under its bar while
+        // the list is open. Picking an entry or clicking the bar again closes it, Escape closes it,
+        // or clicking anywhere outside closes it.
+        private void DrawTabDropdown()
+        {
+            // Only page 1 (settings) and page 2 (config) own tab states; on any other page nothing
+            // is drawn.
+            BadScoutWatcherPlugin.SlidingTabsState slidingTabsState = (currentPage == 1) ? settingsTabs : ((currentPage == 2) ? configTabs : null);
+            ConfigEntry<bool> configEntry = (slidingTabsState != null) ? slidingTabsState.ModeEntry() : null;
+            bool flag = slidingTabsState != null && configEntry != null && configEntry.Value;
+            if (!(flag && slidingTabsState.ListOpen))
+                return;
+            // A zero-width bar means no Repaint has recorded its rect yet, so there is no anchor
+            // for the list.
+            if (slidingTabsState.Names.Length == 0 || slidingTabsState.Bar.width < 1f)
+                return;
+            // Height fits every row plus Sz(16f) padding, capped at Sz(260f); with 5 names and
+            // RowHeight 26 that is 5 * 29 = 145 plus Sz(16f).
+            float num = Mathf.Min((float)slidingTabsState.Names.Length * (slidingTabsState.RowHeight + 3f) + Sz(16f), Sz(260f));
+            // Bar was recorded in window-local coordinates, so the main window's position is added
+            // to place the list just under the bar on screen.
+            Rect rect = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.yMax + 2f, slidingTabsState.Bar.width, num);
+            // The list is cut off at the screen bottom with a 4-pixel margin, but never made
+            // shorter than Sz(AfterEndGraceSeconds).
+            rect.height = Mathf.Max(Sz(AfterEndGraceSeconds), Mathf.Min(rect.height, (float)Screen.height - rect.y - 4f));
+            // GUI.Window calls its function with only the window id, so the state is handed over
+            // through tabDropdownState.
+            tabDropdownState = slidingTabsState;
+            if (EscapePressed())
+            {
+                slidingTabsState.ClosePending = true;
+            }
+            else
+            {
+                Vector2 vector;
+                // Closing, like opening, goes through ClosePending and is applied on the next
+                // Layout pass by DrawSlidingTabs.
+                if (MousePressed(out vector) && !rect.Contains(vector))
+                {
+                    Rect rect2 = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.y, slidingTabsState.Bar.width, slidingTabsState.Bar.height);
+                    // A press on the bar is left out because the bar button already sets
+                    // TogglePending; setting ClosePending as well would close the list and then
+                    // toggle it open again on the same Layout pass.
+                    if (!rect2.Contains(vector))
+                        slidingTabsState.ClosePending = true;
+                }
+            }
+            GUI.Window(TabDropdownWindowId, rect, new GUI.WindowFunction(DrawTabDropdownContent), GUIContent.none, windowStyle ?? GUI.skin.window);
+            // Raising the window each frame keeps the list drawn over the main window that it
+            // overlaps.
+            GUI.BringWindowToFront(TabDropdownWindowId);
+        }
+
+        private void DrawTabDropdownContent(int windowId)
+        {
+            BadScoutWatcherPlugin.SlidingTabsState slidingTabsState = tabDropdownState;
+            if (slidingTabsState == null)
+                return;
+            // The vertical scrollbar only appears when more names exist than fit the capped
+            // height.
+            slidingTabsState.ListScroll = GUILayout.BeginScrollView(slidingTabsState.ListScroll, false, false, GUIStyle.none, GUI.skin.verticalScrollbar, new GUILayoutOption[]
+            {
+                GUILayout.ExpandHeight(true)
+            });
+            for (int i = 0; i < slidingTabsState.Names.Length; i++)
+            {
+                GUIStyle guistyle = (i == slidingTabsState.Active) ? chipActiveStyle : chipStyle;
+                if (guistyle == null)
+                {
+                    guistyle = GUI.skin.button;
+                }
+                GUIStyle style = guistyle;
+                if (GUILayout.Button(slidingTabsState.Names[i], style, new GUILayoutOption[]
+                {
+                    GUILayout.ExpandWidth(true),
+                    GUILayout.Height(slidingTabsState.RowHeight)
+                }))
+                {
+                    // The pick is returned by the next DrawSlidingTabs call, and TogglePending
+                    // closes the list on the next Layout pass, since ListOpen is true here.
+                    slidingTabsState.Picked = i;
+                    slidingTabsState.TogglePending = true;
+                    // num estimates where the picked tab starts in the strip by adding the widths
+                    // of the tabs before it plus a 4-pixel gap each; widths 80 and 90 before index
+                    // 2 give 80 + 4 + 90 + 4 = 178.
+                    float num = 0f;
+                    for (int j = 0; j < i && j < slidingTabsState.Widths.Length; j++)
+                        num += slidingTabsState.Widths[j] + 4f;
+                    // The strip is pre-scrolled to that offset minus Sz(MaxClimbStep), floored at
+                    // 0, so the picked tab is in view after a switch back to strip mode.
+                    slidingTabsState.Scroll.x = Mathf.Max(0f, num - Sz(MaxClimbStep));
+                }
+            }
+            GUILayout.EndScrollView();
+        }
+
+        private void DrawConfigPage()
+        {
+            List<KeyValuePair<string, List<ConfigEntryBase>>> list = ConfigSections();
+            if (list.Count == 0)
+            {
+                GUILayout.Label(Tr("No config entries found."), MenuLabel, Array.Empty<GUILayoutOption>());
+                return;
+            }
+            // configSection can point past the end if the list of sections got shorter; it falls
+            // back to the first section.
+            if (configSection >= list.Count)
+                configSection = 0;
+            string text = DrawSearchBar();
+            // While the search has text, the tabs are replaced by the results and an open drop
+            // list is closed so it does not float over them.
+            if (text.Length > 0)
+            {
+                configTabs.ListOpen = false;
+                scrollPos = GUILayout.BeginScrollView(scrollPos, false, false, GUIStyle.none, GUI.skin.verticalScrollbar, new GUILayoutOption[] { GUILayout.ExpandHeight(true) });
+                SearchScrollStart();
+                DrawSearchResults(text);
+                GUILayout.EndScrollView();
+                return;
+            }
+            string[] names = list.Select((KeyValuePair<string, List<ConfigEntryBase>> s) => s.Key).ToArray<string>();
+            int num = DrawSlidingTabs(names, configSection, configTabs);
+            // Changing section clears scroll, any key capture and an armed category reset so none
+            // of them carry over to entries of another section.
+            if (num >= 0 && num != configSection)
+            {
+                configSection = num;
+                scrollPos = Vector2.zero;
+                configListening = null;
+                configResetArmed = false;
+            }
+            GUILayout.Space(4f);
+            scrollPos = GUILayout.BeginScrollView(scrollPos, false, false, GUIStyle.none, GUI.skin.verticalScrollbar, new GUILayoutOption[]
+            {
+                GUILayout.ExpandHeight(true)
+            });
+            SearchScrollStart();
+            DrawHeading(list[configSection].Key);
+            List<ConfigEntryBase> value = list[configSection].Value;
+            // An entry counts as changed when its boxed value is not object.Equals to its boxed
+            // default.
+            int count = value.Count((ConfigEntryBase entry) => !object.Equals(entry.BoxedValue, entry.DefaultValue));
+            // The arm expires on realtimeSinceStartup, which keeps running even when the game's
+            // time scale is zero.
+            if (count == 0 || (configResetArmed && Time.realtimeSinceStartup > configResetArmedUntil))
+                configResetArmed = false;
+            GUI.enabled = (count > 0);
+            // The button label includes the count once armed, so the second click confirms how
+            // many settings will change.
+            string text2 = configResetArmed ? Tr("Click again to reset {0} setting(s)", new object[]
+            {
+                count
+            }) : Tr("Reset category");
+            if (GUILayout.Button(text2, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+            {
+                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+            }))
+            {
+                // A two-click reset: the first click arms it for 2 seconds, and a second click
+                // inside that window resets only entries not at their default.
+                if (configResetArmed)
+                {
+                    foreach (ConfigEntryBase configEntryBase in value)
+                    {
+                        if (!object.Equals(configEntryBase.BoxedValue, configEntryBase.DefaultValue))
+                            SetConfigValue(configEntryBase, configEntryBase.DefaultValue);
+                    }
+                    // All text buffers are dropped so number fields show the reset values rather
+                    // than old typed text.
+                    configBuffers.Clear();
+                    configListening = null;
+                    configResetArmed = false;
+                }
+                else
+                {
+                    configResetArmed = true;
+                    configResetArmedUntil = Time.realtimeSinceStartup + 2f;
+                }
+            }
+            GUI.enabled = true;
+            GUILayout.Space(3f);
+            GUILayout.BeginVertical(bubbleStyle ?? GUI.skin.box, Array.Empty<GUILayoutOption>());
+            for (int i = 0; i < value.Count; i++)
+            {
+                if (i > 0)
+                    GUILayout.Space(4f);
+                DrawConfigEntry(value[i]);
+            }
+            GUILayout.EndVertical();
+            GUILayout.Space(3f);
+            GUILayout.Label(Tr("Every change is saved to the config file right away. Colors are edited in the Color Picker."), modLineStyle ?? MenuLabel, Array.Empty<GUILayoutOption>());
+            GUILayout.EndScrollView();
+        }
+
+        /// <summary>
+        /// Any exception from the BoxedValue setter is logged as a warning instead of stopping the
+        /// GUI pass; the entry keeps whatever value it has.
+        /// </summary>
+        private static void SetConfigValue(ConfigEntryBase entry, object value)
+        {
+            try
+            {
+                entry.BoxedValue = value;
+            }
+            catch (Exception ex)
+            {
+                UnityEngine.Debug.LogWarning("[BadScoutWatcher] Could not change " + entry.Definition.Section + "/" + entry.Definition.Key + ": " + ex.Message);
+            }
+        }
+        /// <summary>
+        /// Each buffer is a pair of the typed text and the stored value shown when the typing
+        /// happened; when the shown value no longer matches, it changed by other means and the
+        /// buffer restarts from it. With buffer "12a"/"12", showing "12" keeps "12a"; showing "15"
+        /// resets it to "15"/"15".
+        /// </summary>
+        private static string ConfigBuffer(ConfigEntryBase entry, string shown)
+        {
+            string[] data;
+            if (!configBuffers.TryGetValue(entry, out data) || data[1] != shown)
+            {
+                data = new string[]
+                {
+                    shown,
+                    shown
+                };
+                configBuffers[entry] = data;
+            }
+            return data[0];
+        }
+        /// <summary>
+        /// The text the user typed is kept even if it did not parse, as long as the stored value
+        /// still shows as shownAfter.
+        /// </summary>
+        private static void ConfigBufferEdited(ConfigEntryBase entry, string text, string shownAfter)
+        {
+            configBuffers[entry] = new string[]
+            {
+                text,
+                shownAfter
+            };
+        }
+
+        private void DrawConfigEntry(ConfigEntryBase entry)
+        {
+            Type settingType = entry.SettingType;
+            string key = entry.Definition.Key;
+            GUILayout.BeginVertical(Array.Empty<GUILayoutOption>());
+            // changed is read before any edit this frame, so the Reset button's enabled state
+            // follows the value at frame start.
+            bool flag = !object.Equals(entry.BoxedValue, entry.DefaultValue);
+            Color color = GUI.color;
+            // Bool entries draw the key as the toggle's own label; all other types get a label
+            // row, then an editor chosen by type. Types not listed get only the label and Reset.
+            if (settingType == typeof(bool))
+            {
+                GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+                bool flag2 = (bool)entry.BoxedValue;
+                bool flag3 = DrawCustomToggle(flag2, key);
+                if (flag3 != flag2)
+                    SetConfigValue(entry, flag3);
+                GUILayout.FlexibleSpace();
+                DrawConfigReset(entry, flag);
+                GUILayout.EndHorizontal();
+            }
+            else
+            {
+                GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+                GUILayout.Label(key, MenuLabel, Array.Empty<GUILayoutOption>());
+                GUILayout.FlexibleSpace();
+                DrawConfigReset(entry, flag);
+                GUILayout.EndHorizontal();
+                if (settingType == typeof(int))
+                    DrawConfigInt(entry);
+                else if (settingType == typeof(float))
+                    DrawConfigFloat(entry);
+                else if (settingType == typeof(string))
+                    DrawConfigString(entry);
+                else if (settingType == typeof(KeyCode))
+                    DrawConfigKey(entry);
+            }
+            // Restores GUI.color so a tint set by an editor does not reach the description or
+            // later entries.
+            GUI.color = color;
+            string text = ((entry.Description != null) ? entry.Description.Description : null) ?? "";
+            if (text.Length > 0)
+                GUILayout.Label(text, modLineStyle ?? MenuLabel, Array.Empty<GUILayoutOption>());
+            GUILayout.EndVertical();
+            // SearchMarkConfig is called after the entry's block has closed.
+            SearchMarkConfig(entry);
+        }
+
+        private static void DrawConfigReset(ConfigEntryBase entry, bool changed)
+        {
+            // Reset is greyed out while the entry is at its default.
+            GUI.enabled = changed;
+            if (GUILayout.Button(Tr("Reset"), flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+            {
+                GUILayout.Width(Sz(56f)),
+                GUILayout.MinHeight(Sz(OverlayDefaultX))
+            }))
+            {
+                SetConfigValue(entry, entry.DefaultValue);
+                // Removing the buffer makes the field rebuild from the default on the next draw.
+                configBuffers.Remove(entry);
+                configListening = null;
+                configResetArmed = false;
+            }
+            GUI.enabled = true;
+        }
+
+        private static void DrawConfigInt(ConfigEntryBase entry)
+        {
+            int num = (int)entry.BoxedValue;
+            // Only an AcceptableValueRange<int> gives a slider and clamping; any other or missing
+            // acceptable-values object leaves only the text field.
+            AcceptableValueRange<int> acceptableValueRange = entry.Description != null ? entry.Description.AcceptableValues as AcceptableValueRange<int> : null;
+            GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+            if (acceptableValueRange != null)
+            {
+                // The slider works in floats and is rounded back to int, and only a change of the
+                // whole number is written.
+                int num2 = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)num, (float)acceptableValueRange.MinValue, (float)acceptableValueRange.MaxValue, new GUILayoutOption[]
+                {
+                    GUILayout.ExpandWidth(true)
+                }));
+                if (num2 != num)
+                {
+                    SetConfigValue(entry, num2);
+                    num = num2;
+                }
+            }
+            string text = num.ToString(CultureInfo.InvariantCulture);
+            // ConfigBuffer always stores a buffer for this entry, so the lookup of
+            // configBuffers[entry] below cannot miss.
+            string text2 = TrackedTextField(ConfigBuffer(entry, text), MenuField, new GUILayoutOption[]
+            {
+                GUILayout.Width(Sz(70f))
+            });
+            GUILayout.EndHorizontal();
+            // Only text the user changed this frame is parsed.
+            if (text2 != configBuffers[entry][0])
+            {
+                string text3 = text;
+                int num3;
+                // A parsed number outside the range is clamped before it is stored: with range
+                // 0..10, typing "25" stores 10, and the buffer keeps "25" against shown "10", so
+                // the field keeps the typed text until the value changes elsewhere.
+                if (int.TryParse(text2.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out num3))
+                {
+                    if (acceptableValueRange != null)
+                        num3 = Mathf.Clamp(num3, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
+                    if (num3 != num)
+                        SetConfigValue(entry, num3);
+                    // Shown text is read back from the entry so it matches what was really stored,
+                    // even when SetConfigValue failed or was skipped.
+                    text3 = ((int)entry.BoxedValue).ToString(CultureInfo.InvariantCulture);
+                }
+                ConfigBufferEdited(entry, text2, text3);
+            }
+        }
+
+        private static void DrawConfigFloat(ConfigEntryBase entry)
+        {
+            float num = (float)entry.BoxedValue;
+            AcceptableValueRange<float> acceptableValueRange = entry.Description != null ? entry.Description.AcceptableValues as AcceptableValueRange<float> : null;
+            GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+            if (acceptableValueRange != null)
+            {
+                float num2 = GUILayout.HorizontalSlider(num, acceptableValueRange.MinValue, acceptableValueRange.MaxValue, new GUILayoutOption[]
+                {
+                    GUILayout.ExpandWidth(true)
+                });
+                // Slider values are rounded to two decimals, for example 0.4567 becomes 0.46, and
+                // the 0.004 threshold ignores moves smaller than one step.
+                num2 = Mathf.Round(num2 * 100f) / 100f;
+                if (Mathf.Abs(num2 - num) > 0.004f)
+                {
+                    SetConfigValue(entry, num2);
+                    num = num2;
+                }
+            }
+            // "0.###" shows at most three decimals and no trailing zeros, so 1.5 is shown as
+            // "1.5".
+            string text = num.ToString("0.###", CultureInfo.InvariantCulture);
+            string text2 = TrackedTextField(ConfigBuffer(entry, text), MenuField, new GUILayoutOption[]
+            {
+                GUILayout.Width(Sz(70f))
+            });
+            GUILayout.EndHorizontal();
+            if (text2 != configBuffers[entry][0])
+            {
+                string text3 = text;
+                float num3;
+                // A comma is turned into a dot so "1,5" parses as 1.5 under the invariant culture;
+                // NaN and infinity are rejected and leave the stored value alone.
+                if (float.TryParse(text2.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out num3) && !float.IsNaN(num3) && !float.IsInfinity(num3))
+                {
+                    if (acceptableValueRange != null)
+                        num3 = Mathf.Clamp(num3, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
+                    if (Mathf.Abs(num3 - num) > 0.0001f)
+                        SetConfigValue(entry, num3);
+                    text3 = ((float)entry.BoxedValue).ToString("0.###", CultureInfo.InvariantCulture);
+                }
+                ConfigBufferEdited(entry, text2, text3);
+            }
+        }
+
+        private void DrawConfigString(ConfigEntryBase entry)
+        {
+            string text = ((string)entry.BoxedValue) ?? "";
+            string[] array = null;
+            // The list is read by reflection from any acceptable-values object with an
+            // AcceptableValues property, and is used only if that property gives a string array.
+            if (entry.Description != null && entry.Description.AcceptableValues != null)
+                array = (entry.Description.AcceptableValues.GetType().GetProperty("AcceptableValues")?.GetValue(entry.Description.AcceptableValues, null) as string[]);
+            if (array != null && array.Length != 0)
+            {
+                // A current value not in the list gives index -1.
+                int num = DrawChipFlow(array, Array.IndexOf<string>(array, text), windowRect.width - 90f, 3);
+                if (num >= 0 && array[num] != text)
+                    SetConfigValue(entry, array[num]);
+                return;
+            }
+            // Free text has no buffer: every change is written straight to the entry as it is
+            // typed.
+            string text2 = TrackedTextField(text, MenuField, new GUILayoutOption[]
+            {
+                GUILayout.ExpandWidth(true)
+            });
+            if (text2 != text)
+                SetConfigValue(entry, text2);
+        }
+
+        private void DrawConfigKey(ConfigEntryBase entry)
+        {
+            // configListening holds the one config entry waiting for a key press; it is compared
+            // by reference.
+            bool flag = configListening == entry;
+            if (flag)
+            {
+                Event current = Event.current;
+                // Backspace clears the binding to None, Escape stops capturing without a change,
+                // and any other key becomes the binding; Use() keeps the press from reaching other
+                // controls.
+                if (current.type == EventType.KeyDown && current.keyCode != KeyCode.None)
+                {
+                    if (current.keyCode == KeyCode.Backspace)
+                        SetConfigValue(entry, KeyCode.None);
+                    else if (current.keyCode != KeyCode.Escape)
+                        SetConfigValue(entry, current.keyCode);
+                    configListening = null;
+                    flag = false;
+                    current.Use();
+                }
+            }
+            string text = flag ? Tr("Press a key... (Esc cancels, Backspace clears)") : entry.BoxedValue.ToString();
+            if (GUILayout.Button(text, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+            {
+                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+            }))
+            {
+                // A second click on a capturing button cancels the capture.
+                configListening = (flag ? null : entry);
+                if (configListening != null)
+                {
+                    // Starting a capture here turns off the plugin's other key-listening flags, so
+                    // only one control takes the next key press.
+                    isListeningForKey = false;
+                    listeningBannerKey = false;
+                    listeningOverlayKey = false;
+                    listeningLauncherKey = false;
+                }
+            }
+        }
+
+        // The rounded-corner options list labelled in the active UI language, while
+        // RoundnessNames keeps the untranslated keys. Rebuilt on draw so a live
+        // language change shows without a restart.
+        private static string[] RoundnessShownNames()
+        {
+            string[] array = new string[RoundnessNames.Length];
+            for (int i = 0; i < array.Length; i++)
+                array[i] = Tr(RoundnessNames[i]);
+            return array;
+        }
+        private static ConfigEntry<int> RoundnessEntry(int choice)
+        {
+            // Choices 0 to 2 map to their own entries; any other value, including a negative one,
+            // gives the launcher entry.
+            switch (choice)
+            {
+                case 0: return ConfigCornerRadius;
+                case 1: return ConfigBannerCornerRadius;
+                case 2: return ConfigOverlayCornerRadius;
+                default: return ConfigLauncherCornerRadius;
+            }
+        }
+
+        // "Corner Roundness" control: a dropdown picks one of the UI border options
+        // (each with its own stored value) and the slider below edits the picked option.
+        private void DrawCornerRoundness()
+        {
+            // A pick from the drop list is applied only on Layout, and a pick outside
+            // RoundnessNames is dropped.
+            if (Event.current.type == EventType.Layout && roundnessList.Picked >= 0)
+            {
+                if (roundnessList.Picked < RoundnessNames.Length)
+                    roundnessChoice = roundnessList.Picked;
+                roundnessList.Picked = -1;
+            }
+            roundnessChoice = Mathf.Clamp(roundnessChoice, 0, RoundnessNames.Length - 1);
+            ConfigEntry<int> configEntry = RoundnessEntry(roundnessChoice);
+            int num = RoundnessMax[roundnessChoice];
+            // The stored value is clamped to the option's RoundnessMax for display only; nothing
+            // is written unless the slider or Reset changes it.
+            int num2 = (configEntry != null) ? Mathf.Clamp(configEntry.Value, 0, num) : 0;
+
+            GUILayout.Label(Tr("Corner Roundness"), MenuLabel, Array.Empty<GUILayoutOption>());
+            SearchMark("Corner Roundness");
+
+            int num3 = (configEntry != null && configEntry.DefaultValue is int) ? ((int)configEntry.DefaultValue) : 0;
+            int num4 = Mathf.Clamp(num3, 0, num);
+            GUIStyle guistyle = flatButtonStyle ?? GUI.skin.button;
+            string text = Tr("Reset all");
+            // Reset all is at least Sz(70f) wide and grows to fit its label plus 16 pixels.
+            float num5 = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + 16f);
+            bool flag = false;
+            // Reset all is enabled only if at least one option with an int default is not at that
+            // default.
+            for (int i = 0; i < RoundnessNames.Length; i++)
+            {
+                ConfigEntry<int> configEntry2 = RoundnessEntry(i);
+                if (configEntry2 != null && configEntry2.DefaultValue is int && configEntry2.Value != (int)configEntry2.DefaultValue)
+                    flag = true;
+            }
+
+            GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+            DrawChoice(roundnessList, RoundnessShownNames(), roundnessChoice, true);
+            GUI.enabled = flag;
+            bool flag2 = GUILayout.Button(text, guistyle, new GUILayoutOption[]
+            {
+                GUILayout.Width(num5),
+                GUILayout.MinHeight(Sz(OverlayRowHeight))
+            });
+            GUI.enabled = true;
+            GUILayout.EndHorizontal();
+            if (flag2)
+            {
+                for (int j = 0; j < RoundnessNames.Length; j++)
+                {
+                    ConfigEntry<int> configEntry3 = RoundnessEntry(j);
+                    if (configEntry3 != null && configEntry3.DefaultValue is int)
+                        configEntry3.Value = (int)configEntry3.DefaultValue;
+                }
+                RebuildUIStyles();
+                // After Reset all, the slider starts from the new default this frame, so the old
+                // value is not written back.
+                num2 = ((configEntry != null && configEntry.DefaultValue is int) ? Mathf.Clamp((int)configEntry.DefaultValue, 0, num) : num2);
+            }
+
+            GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
+            // The slider reads the value before Reset all only when no reset happened; num6
+            // differs from num2 only if the user moved it.
+            int num6 = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)num2, 0f, (float)num, new GUILayoutOption[]
+            {
+                GUILayout.ExpandWidth(true)
+            }));
+            GUIStyle guistyle2 = SliderValueStyle();
+            // The value label is sized to fit "100%" so its width stays the same as the number
+            // changes.
+            float num7 = Mathf.Max(Sz(48f), guistyle2.CalcSize(new GUIContent("100%")).x + 10f);
+            GUILayout.Label(num2.ToString() + " px", guistyle2, new GUILayoutOption[]
+            {
+                GUILayout.Width(num7),
+                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+            });
+            // The per-option Reset is enabled only when the shown value differs from the default
+            // clamped to the same maximum.
+            GUI.enabled = (configEntry != null && num2 != num4);
+            bool flag3 = GUILayout.Button(Tr("Reset"), guistyle, new GUILayoutOption[]
+            {
+                GUILayout.MinWidth(Sz(56f)),
+                GUILayout.ExpandWidth(false),
+                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+            });
+            GUI.enabled = true;
+            GUILayout.EndHorizontal();
+            // Reset is handled through num6, so it goes through the same change check and write as
+            // a slider move.
+            if (flag3 && configEntry != null)
+                num6 = num4;
+            if (configEntry != null && num6 != num2)
+            {
+                configEntry.Value = num6;
+                // Only option 0, ConfigCornerRadius, triggers RebuildUIStyles on a single change.
+                if (roundnessChoice == 0)
+                    RebuildUIStyles();
+            }
+        }
+
+        // Fills a rect with white, rounded by the given radius; one cached nine-slice style per radius.
+        private void DrawRoundedFill(Rect rect, int radius)
+        {
+            // Drawing only happens on Repaint; no layout space is taken, so the caller supplies
+            // the rect.
+            if (Event.current.type != EventType.Repaint)
+                return;
+            // The radius is clamped to half the smaller side: a 40 x 20 rect with radius 15 uses
+            // 10, and a radius of 0 or less draws a plain white square.
+            int num = Mathf.Clamp(radius, 0, Mathf.FloorToInt(Mathf.Min(rect.width, rect.height) / 2f));
+            if (num <= 0)
+            {
+                GUI.DrawTexture(rect, Texture2D.whiteTexture);
+                return;
+            }
+            GUIStyle guistyle;
+            if (!roundedFillStyles.TryGetValue(num, out guistyle))
+            {
+                // Each radius gets its own PlatformIconPixels-square texture and a border equal to
+                // the radius, so the corners keep their size while the middle stretches to the
+                // rect.
+                Texture2D texture = CreateRoundedTexture(PlatformIconPixels, PlatformIconPixels, Color.white, num);
+                guistyle = new GUIStyle
+                {
+                    border = new RectOffset(num, num, num, num)
+                };
+                guistyle.normal.background = texture;
+                roundedFillStyles[num] = guistyle;
+            }
+            // The cached style is white, so the colour comes from the caller's GUI.color.
+            guistyle.Draw(rect, GUIContent.none, false, false, false, false);
+        }
+
+        private void DestroyRoundedFills()
+        {
+            // Only textures made by DrawRoundedFill are in this cache, so destroying them here
+            // does not touch shared skin textures.
+            foreach (GUIStyle guistyle in roundedFillStyles.Values)
+            {
+                if (guistyle.normal.background != null)
+                    Object.Destroy(guistyle.normal.background);
+            }
+            // After clearing, the next DrawRoundedFill call builds new styles as needed.
+            roundedFillStyles.Clear();
+        }
+
+        // --- color picker: square vs triangle gradient ------------------------
+        private static bool TriangleShape
+        {
+            // When the config entry is missing, the picker stays square.
+            get { return ConfigColorPickerTriangle != null && ConfigColorPickerTriangle.Value; }
+        }
+        // Button that swaps the color picker's gradient shape; the toggle itself
+        // is applied in ApplyPickerShape on the layout pass.
+        private static void DrawPickerShapeButton()
+        {
+            GUIStyle guistyle = flatButtonStyle ?? GUI.skin.button;
+            // The label names the shape that a click switches to.
+            string text = TriangleShape ? Tr("Square") : Tr("Triangle");
+            float num = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + OverlayBannerGap);
+            if (GUILayout.Button(text, guistyle, new GUILayoutOption[]
+            {
+                GUILayout.Width(num),
+                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+            }))
+                pickerShapePending = true;
+        }
+        // Layout-pass half of the shape toggle. Resets pickerDrag too, so a drag
+        // in progress does not carry over to the other shape.
+        private void ApplyPickerShape()
+        {
+            if (Event.current.type != EventType.Layout || !pickerShapePending)
+                return;
+            // The flag is cleared first, so one click flips the shape once.
+            pickerShapePending = false;
+            pickerDrag = 0;
+            if (ConfigColorPickerTriangle != null)
+                ConfigColorPickerTriangle.Value = !ConfigColorPickerTriangle.Value;
+        }
+    }
+}
