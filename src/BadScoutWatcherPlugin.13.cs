@@ -395,17 +395,6 @@ namespace BadScoutWatcher
         /// </summary>
         private static bool overlaySavePending;
 
-        // Bound overlay settings. All have defaults, so these work without a config file.
-        internal static ConfigEntry<bool> ConfigOverlayEnabled;
-        internal static ConfigEntry<float> ConfigOverlayX;
-        internal static ConfigEntry<float> ConfigOverlayY;
-        internal static ConfigEntry<bool> ConfigBannerEnabled;
-        internal static ConfigEntry<KeyCode> ConfigBannerKey;
-        internal static ConfigEntry<KeyCode> ConfigOverlayKey;
-        internal static ConfigEntry<Color> ConfigBannerBgColor, ConfigBannerTitleColor, ConfigBannerDetailColor, ConfigBannerAccentColor;
-        internal static ConfigEntry<Color> ConfigOverlayBgColor, ConfigOverlayTextColor, ConfigOverlayAccentColor;
-        internal static ConfigEntry<float> ConfigBannerBgOpacity, ConfigBannerTextOpacity, ConfigOverlayBgOpacity, ConfigOverlayTextOpacity;
-
         /// <summary>
         /// Config.Bind returns the saved value when there is one, otherwise the default. The
         /// opacity ranges are enforced through AcceptableValueRange.

@@ -262,7 +262,7 @@ namespace BadScoutWatcher
 
             try
             {
-                foreach (Player now in PhotonNetwork.PlayerList)
+                foreach (Photon.Realtime.Player now in PhotonNetwork.PlayerList)
                 {
                     // The local player and players with no property table are skipped.
                     if (now == null || now.IsLocal || now.CustomProperties == null)

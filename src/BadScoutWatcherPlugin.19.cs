@@ -313,12 +313,6 @@ namespace BadScoutWatcher
         /// </summary>
         private static readonly HashSet<string> platformIconsFailed = new HashSet<string>();
         private static float overlayTextOpacity = 1f;
-        private static Rect bannerRect = Rect.zero;
-        /// <summary>
-        /// Default overlay area: 250 by 60 at (20, 175) in GUI coordinates.
-        /// </summary>
-        private static Rect overlayRect = new Rect(20f, 175f, 250f, 60f);
-        private static readonly List<PlayerData> overlayRows = new List<PlayerData>();
         private static List<string> pluginNamesCache = new List<string>();
         /// <summary>
         /// Frame stamp for pluginNamesCache; -1 marks it as never filled.
@@ -631,7 +625,7 @@ namespace BadScoutWatcher
                 }
             }
 
-            public Player NetPlayer { get; set; }
+            public Photon.Realtime.Player NetPlayer { get; set; }
         }
     }
 }

@@ -400,7 +400,7 @@ namespace BadScoutWatcher
             if (component == null || !TryGetPeakGrounded(component, out grounded))
                 return;
 
-            Player net = PhotonNetwork.LocalPlayer;
+            Photon.Realtime.Player net = PhotonNetwork.LocalPlayer;
             // Outside a room there is no positive actor number, so the record is keyed under -1
             // and the flag branch below is skipped.
             int actorNumber = net != null && net.ActorNumber > 0 ? net.ActorNumber : -1;
@@ -738,10 +738,10 @@ namespace BadScoutWatcher
         /// </summary>
         private static void RememberRecentPlayers()
         {
-            Player[] players = PhotonNetwork.PlayerList;
+            Photon.Realtime.Player[] players = PhotonNetwork.PlayerList;
             for (int i = 0; i < players.Length; i++)
             {
-                Player net = players[i];
+                Photon.Realtime.Player net = players[i];
                 if (net == null || net.IsLocal || !UsableId(net.UserId)) continue;
                 string cleaned = string.IsNullOrEmpty(net.NickName) ? string.Empty : CleanName(net.NickName);
                 RecentPlayer recent = RecentPlayers.Find(delegate (RecentPlayer r) { return r.Id == net.UserId; });

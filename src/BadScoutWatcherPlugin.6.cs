@@ -192,7 +192,7 @@ namespace BadScoutWatcher
             return s;
         }
 
-        private static void ReportCheatMod(Player player, string key, string label)
+        private static void ReportCheatMod(Photon.Realtime.Player player, string key, string label)
         {
             // When the setting doesn't exist, reporting stays on. Only an explicit false turns it
             // off.
@@ -212,7 +212,7 @@ namespace BadScoutWatcher
             ShowNoticeBanner(pname + " · " + label);
         }
 
-        private static void ReportHostCheatPlugin(Player host, string guid, string modName)
+        private static void ReportHostCheatPlugin(Photon.Realtime.Player host, string guid, string modName)
         {
             if (ConfigReportCheatMods != null && !ConfigReportCheatMods.Value) return;
             // The "plugin:" prefix keeps GUID entries apart from property-key entries in the same
@@ -274,7 +274,7 @@ namespace BadScoutWatcher
             LobbyLogger.Record("MODS", string.Format("{0} (actor {1}) | {2}", pname, actorNum, DescribeMods(actorNum, 400)));
         }
 
-        internal static void OnModRpc(Player sender, Hashtable data)
+        internal static void OnModRpc(Photon.Realtime.Player sender, Hashtable data)
         {
             // Does nothing until the mod maps are built, because attribution depends on
             // VanillaRpcNames and ModRpcOwners.
@@ -368,7 +368,7 @@ namespace BadScoutWatcher
                 // Publishing happens before reading, and PublishMyMods throttles itself, so
                 // calling it on every tick is cheap.
                 PublishMyMods();
-                foreach (Player player in PhotonNetwork.PlayerList)
+                foreach (Photon.Realtime.Player player in PhotonNetwork.PlayerList)
                 {
                     if (player == null || player.CustomProperties == null || player.IsLocal) continue;
                     foreach (DictionaryEntry entry in player.CustomProperties)
@@ -417,7 +417,7 @@ namespace BadScoutWatcher
             // Format "1;<count>;<names>". For example, the list ["A 1.0", "B 2.0"] gives "1;2;A
             // 1.0|B 2.0". The count is the full installed count, even when names were cut off.
             string payload = "1;" + LocalMods.Count + ";" + string.Join("|", parts.ToArray());
-            Player me = PhotonNetwork.LocalPlayer;
+            Photon.Realtime.Player me = PhotonNetwork.LocalPlayer;
             if (me == null) return;
             // The property is set only when the payload differs from the last one sent, or when
             // the room no longer holds it.
@@ -429,12 +429,12 @@ namespace BadScoutWatcher
             me.SetCustomProperties(props, null, null);
         }
 
-        private static void ReadHostPluginList(Player sender, Hashtable data)
+        private static void ReadHostPluginList(Photon.Realtime.Player sender, Hashtable data)
         {
             object[] p = null;
             try
             {
-                Player host = PhotonNetwork.MasterClient;
+                Photon.Realtime.Player host = PhotonNetwork.MasterClient;
                 // Only a list sent by the current master client is accepted.
                 if (host == null || host.ActorNumber != sender.ActorNumber) return;
                 SharedList captainSeat;
@@ -588,7 +588,7 @@ namespace BadScoutWatcher
 
         private static bool IsLocalActor(int actorNum)
         {
-            Player me = PhotonNetwork.LocalPlayer;
+            Photon.Realtime.Player me = PhotonNetwork.LocalPlayer;
             return me != null && me.ActorNumber == actorNum;
         }
 

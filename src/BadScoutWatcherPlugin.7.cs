@@ -828,7 +828,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         RestoreAllAntiFlingCollisions();
     }
 
-    public void OnPlayerEnteredRoom(Player newPlayer)
+    public void OnPlayerEnteredRoom(Photon.Realtime.Player newPlayer)
     {
         if (newPlayer == null)
         {

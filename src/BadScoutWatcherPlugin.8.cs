@@ -14,7 +14,6 @@ using Photon.Realtime;
 
 namespace BadScoutWatcher;
 
-[BepInPlugin("com.custom.peak.badscoutwatcher", "BadScoutWatcher", "2.0.2")]
 public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
 {
     public void OnPlayerLeftRoom(Photon.Realtime.Player otherPlayer)
@@ -746,7 +745,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         Color titleColor = ThemedColor(6, ConfigBannerTitleColor != null ? ConfigBannerTitleColor.Value : Color.white);
         Color detailColor = ThemedColor(7, ConfigBannerDetailColor != null ? ConfigBannerDetailColor.Value : new Color(1f, 0.82f, 0.82f, 1f));
         Rect bannerRect = new Rect(OverlayDefaultX, OverlayDefaultX, logicalWidth, bannerHeight);
-        this.bannerRect = new Rect(bannerRect.x, bannerRect.y, bannerRect.width * bannerScale, bannerRect.height * bannerScale);
+        BadScoutWatcherPlugin.bannerRect = new Rect(bannerRect.x, bannerRect.y, bannerRect.width * bannerScale, bannerRect.height * bannerScale);
         Color originalColor = GUI.color;
         Matrix4x4 originalMatrix = GUI.matrix;
         GUI.matrix = originalMatrix

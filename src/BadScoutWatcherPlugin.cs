@@ -324,12 +324,9 @@ namespace BadScoutWatcher
         private const int OverlayMaxRows = 10;
         private const float OverlayDefaultX = 20f;
         private const float OverlayDefaultY = 175f;
-        private static bool overlayPositionLoaded;
         private static GUIStyle overlayHeaderStyle;
         private static GUIStyle overlayScoreStyle;
         private static GUIStyle overlayNameStyle;
-        private static int overlayHiddenCount;
-        private static bool overlaySavePending;
 
         private static string scrambleExceptionsInput;
         private static string customNameInput;

@@ -45,14 +45,14 @@ namespace BadScoutWatcher
         {
             // If the property or its public setter cannot be found, nothing is patched and the
             // custom name never takes effect.
-            MethodInfo setter = typeof(Player).GetProperty("NickName", BindingFlags.Public | BindingFlags.Instance)?.GetSetMethod();
+            MethodInfo setter = typeof(Photon.Realtime.Player).GetProperty("NickName", BindingFlags.Public | BindingFlags.Instance)?.GetSetMethod();
             if (setter == null) return;
 
             harmony.Patch(setter, prefix: new HarmonyMethod(typeof(CustomName), nameof(Prefix)));
         }
 
         // Every name set on the local player passes through here, so the custom name replaces it before it is stored.
-        public static void Prefix(Player __instance, ref string value)
+        public static void Prefix(Photon.Realtime.Player __instance, ref string value)
         {
             try
             {
@@ -85,7 +85,7 @@ namespace BadScoutWatcher
         {
             try
             {
-                Player us = PhotonNetwork.LocalPlayer;
+                Photon.Realtime.Player us = PhotonNetwork.LocalPlayer;
                 if (us == null) return;
 
                 // If the current name is not the custom one, remember it as the real name.

@@ -47,7 +47,7 @@ namespace BadScoutWatcher
             int patched = 0;
             // A type without a public UserId property is skipped, so the logged count can be 0, 1
             // or 2.
-            foreach (Type type in new Type[] { typeof(Player), typeof(AuthenticationValues) })
+            foreach (Type type in new Type[] { typeof(Photon.Realtime.Player), typeof(AuthenticationValues) })
             {
                 MethodInfo getter = type.GetProperty("UserId", BindingFlags.Public | BindingFlags.Instance)?.GetGetMethod();
                 if (getter == null) continue;
@@ -102,7 +102,7 @@ namespace BadScoutWatcher
                 Type declaring = method.DeclaringType;
                 if (declaring == null) continue;
                 if (declaring == typeof(IdShield)) continue;
-                if (declaring == typeof(Player) || declaring == typeof(AuthenticationValues)) continue;
+                if (declaring == typeof(Photon.Realtime.Player) || declaring == typeof(AuthenticationValues)) continue;
 
                 // The first remaining frame decides on its own: if it is not a plugin, null is
                 // returned even when a plugin sits further down the stack.
