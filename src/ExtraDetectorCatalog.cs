@@ -1,4 +1,4 @@
-namespace BadScoutWatcher
+namespace BadScoutWatcher.Detectors
 {
     /// <summary>
     /// Per-detector defaults, wording, thresholds and weights.

@@ -129,7 +129,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, _weight, how,
                 string.Format("rise1={0:0.00}m rise2={1:0.00}m step={2:0.0}s in_air={3:0.0}s",
                     before, sinkNow, _step, inAir),
-                s.Time, ongoing: false);
+                s.Time);
         }
 
         public void Reset()

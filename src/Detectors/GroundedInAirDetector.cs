@@ -63,7 +63,7 @@ namespace BadScoutWatcher.Detectors
                 string.Format("walked or stood in mid-air: their game says they're on the ground, {0:0} m up",
                     s.FloorBelow),
                 string.Format("floor_below={0:0.0}m held={1:0.0}s", s.FloorBelow, s.Time - _since),
-                s.Time, ongoing: false);
+                s.Time);
         }
 
         public void Reset()

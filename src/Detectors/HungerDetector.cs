@@ -53,7 +53,7 @@ namespace BadScoutWatcher.Detectors
             Hit hit = new Hit(Id, _weight,
                 string.Format("hunger didn't rise for {0:0} min", _window / 60f),
                 string.Format("hunger={0:0.000}", s.Hunger),
-                s.Time, ongoing: false);
+                s.Time);
             _start = s.Time;
             _min = s.Hunger;
             return hit;

@@ -60,7 +60,7 @@ namespace BadScoutWatcher.Detectors
                     return new Hit(Id, _weight,
                         string.Format("landed a {0:0} m fall unhurt", _fall),
                         string.Format("fall={0:0.0}m injury={1:0.00}", _fall, s.Injury),
-                        s.Time, ongoing: false);
+                        s.Time);
                 }
             }
 

@@ -25,7 +25,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, _weight,
                 string.Format("moved through solid terrain ({0:0.0} m)", s.SolidThickness),
                 string.Format("solid={0:0.00}m", s.SolidThickness),
-                s.Time, ongoing: false);
+                s.Time);
         }
 
         public void Reset()

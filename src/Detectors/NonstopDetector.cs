@@ -50,7 +50,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, _weight,
                 string.Format("mic never paused for {0:0} s", _window),
                 string.Format("active={0:0.0}s", active),
-                b.Time, ongoing: false);
+                b.Time);
         }
 
         public Hit Tick(double now)

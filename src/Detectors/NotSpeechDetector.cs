@@ -72,7 +72,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, _weight,
                 string.Format("{0:0} s of audio with no speech rhythm", _window),
                 string.Format("depth={0:0.0}dB", depth),
-                b.Time, ongoing: false);
+                b.Time);
         }
 
         public Hit Tick(double now)

@@ -133,7 +133,7 @@ namespace BadScoutWatcher.Detectors
                 return new Hit(Id, _weight,
                     string.Format("played the same {0:0.0} s clip again ({1}x)", seconds, previous.Plays),
                     string.Format("corr={0:0.000} seconds={1:0.00}", corr, seconds),
-                    time, ongoing: false);
+                    time);
             }
 
             _history.Add(new Print { Shape = shape, Seconds = seconds, Plays = 1 });

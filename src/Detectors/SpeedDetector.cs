@@ -52,7 +52,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, _weight,
                 string.Format("ran {0:0} m/s on the ground", speed),
                 string.Format("speed={0:0.0} limit={1:0.0}", speed, _maxSpeed),
-                s.Time, ongoing: false);
+                s.Time);
         }
 
         public void Reset()

@@ -53,7 +53,7 @@ namespace BadScoutWatcher.Detectors
             Hit hit = new Hit(Id, _weight,
                 string.Format("stamina never dropped during {0:0} s of sprinting or climbing", _window),
                 string.Format("start={0:0.00} end={1:0.00} max={2:0.00}", _startStamina, s.Stamina, s.MaxStamina),
-                s.Time, ongoing: false);
+                s.Time);
             // Restarting here means a stamina that never drops is reported once per window, every
             // 15 s by default.
             _start = s.Time;

@@ -74,7 +74,7 @@ namespace BadScoutWatcher.Detectors
                     status.ToLowerInvariant(), rising, state),
                 string.Format("status={0} target_rise={1:0.000} rising_peers={2}",
                     status, targetRise, rising),
-                time, ongoing: false);
+                time);
         }
 
         public void Reset()

@@ -91,7 +91,7 @@ namespace BadScoutWatcher.Detectors
                 return new Hit(Id, _weight,
                     string.Format("jumped {0:0} m high from flat ground", rise),
                     string.Format("rise={0:0.0}m", rise),
-                    s.Time, ongoing: false);
+                    s.Time);
             }
 
             return null;

@@ -63,7 +63,7 @@ namespace BadScoutWatcher.Detectors
             _since = 0;
             return new Hit(Id, _weight,
                 string.Format("jumped {0:0} m in one update{1}", dist, more),
-                values, s.Time, ongoing: false);
+                values, s.Time);
         }
 
         public void Reset()

@@ -44,7 +44,7 @@ namespace BadScoutWatcher.Detectors
             return new Hit(Id, 0.6f,
                 string.Format("is {0:0} m below the map (position hidden in the void)", -s.Y),
                 string.Format("y={0:0.0}", s.Y),
-                s.Time, ongoing: false);
+                s.Time);
         }
 
         public void Reset()
