@@ -169,6 +169,10 @@ public static class Program
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "sleep": System.Threading.Thread.Sleep((int)(Num(w[1]) * 1000)); break;
+            case "showprops":
+                foreach (System.Collections.DictionaryEntry e in P(w[1]).CustomProperties) Console.WriteLine("prop " + w[1] + " " + e.Key + "=" + e.Value);
+                break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
