@@ -147,7 +147,7 @@ namespace UnityEngine
         public Font font { get; set; }
         public GUIStyle box { get; set; } = new GUIStyle { padding = new RectOffset(4, 4, 4, 4) };
         public GUIStyle button { get; set; } = new GUIStyle { padding = new RectOffset(6, 6, 3, 3), alignment = TextAnchor.MiddleCenter };
-        public GUIStyle label { get; set; } = new GUIStyle { padding = new RectOffset(2, 2, 2, 2) };
+        public GUIStyle label { get; set; } = new GUIStyle { padding = new RectOffset(2, 2, 2, 2), wordWrap = true }; // the default skin wraps labels
         public GUIStyle textField { get; set; } = new GUIStyle { padding = new RectOffset(3, 3, 3, 3) };
         public GUIStyle toggle { get; set; } = new GUIStyle { padding = new RectOffset(16, 2, 2, 2), stretchWidth = false };
         public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { stretchWidth = false, stretchHeight = true };

@@ -24,6 +24,9 @@ namespace UnityEngine
         public virtual void CalcW()
         {
             minW = prefW = content != null ? style.CalcSize(content).x : baseW;
+            // Wrapped text can shrink to its longest word, as the engine's word-wrap sizer allows.
+            if (content != null && style.wordWrap && !string.IsNullOrEmpty(content.text))
+                minW = content.text.Split(' ').Max(word => style.CalcSize(new GUIContent(word)).x);
             stretchW = sw;
             Apply(true);
         }
@@ -146,6 +149,7 @@ namespace UnityEngine
 
         // Windows: z order (front first), rects of the windows drawn in the last Layout pass, drag state.
         private static readonly List<int> zOrder = new List<int>();
+        private static readonly List<int> frontRequests = new List<int>();
         private static readonly Dictionary<int, Rect> liveWindows = new Dictionary<int, Rect>();
         private static int window = NoWindow, dragging = NoWindow;
         private static Rect windowRect;
@@ -169,6 +173,7 @@ namespace UnityEngine
 
         internal static void BeginPass(Event e)
         {
+            ApplyFrontRequests();
             layoutPass = e.type == EventType.Layout;
             mouseAbs = e.mousePosition;
             controlId = 0;
@@ -360,10 +365,18 @@ namespace UnityEngine
         private static bool Inside(Rect r) => r.Contains(Ev.mousePosition) && !(window == NoWindow && Covered(NoWindow, mouseAbs));
         private static bool Hit(Rect r) => Ev != null && Ev.type == EventType.MouseDown && GUI.enabled && Inside(r);
 
-        internal static void BringToFront(int id)
+        // As in the engine, the order changes after the current pass, so the last call of a frame wins and
+        // events of this pass still go to the windows in the order they were shown.
+        internal static void BringToFront(int id) => frontRequests.Add(id);
+
+        private static void ApplyFrontRequests()
         {
-            zOrder.Remove(id);
-            zOrder.Insert(0, id);
+            foreach (int id in frontRequests)
+            {
+                zOrder.Remove(id);
+                zOrder.Insert(0, id);
+            }
+            frontRequests.Clear();
         }
 
         internal static Rect DoWindow(int id, Rect rect, GUI.WindowFunction func, string title, GUIStyle style)
