@@ -169,6 +169,10 @@ public static class Program
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "rename":
+                P(w[1]).NickName = w[2];
+                players[w[2]] = P(w[1]);
+                break;
             case "sleep": System.Threading.Thread.Sleep((int)(Num(w[1]) * 1000)); break;
             case "showprops":
                 foreach (System.Collections.DictionaryEntry e in P(w[1]).CustomProperties) Console.WriteLine("prop " + w[1] + " " + e.Key + "=" + e.Value);
@@ -314,7 +318,8 @@ public static class Program
         if (s == "true" || s == "false") return s == "true";
         if (s.StartsWith("b:")) return byte.Parse(s.Substring(2));
         if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
-        if (float.TryParse(s.TrimEnd('f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
+        // A whole number too long for an int (an account id) stays a string.
+        if ((s.Contains('.') || s.EndsWith("f")) && float.TryParse(s.TrimEnd('f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
         return s;
     }
 
