@@ -165,8 +165,10 @@ public static class Program
                 Console.WriteLine("--- end screen ---");
                 break;
             case "cat":
+                // A * may also stand in the last folder name, e.g. BepInEx/BSWLobbyLogs/*/BSWLogs.log.
                 string dir = Path.Combine(game, Path.GetDirectoryName(w[1]) ?? "");
-                foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
+                string[] dirs = Path.GetFileName(dir).Contains('*') ? (Directory.Exists(Path.GetDirectoryName(dir)) ? Directory.GetDirectories(Path.GetDirectoryName(dir), Path.GetFileName(dir)) : new string[0]) : new[] { dir };
+                foreach (string f in dirs.Where(Directory.Exists).OrderBy(d => d).SelectMany(d => Directory.GetFiles(d, Path.GetFileName(w[1]))))
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
