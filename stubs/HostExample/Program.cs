@@ -171,6 +171,18 @@ public static class Program
                 foreach (string f in dirs.Where(Directory.Exists).OrderBy(d => d).SelectMany(d => Directory.GetFiles(d, Path.GetFileName(w[1]))))
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "muted":
+                if (w.Count > 2) CharacterOf(w[1]).data.isMuted = bool.Parse(w[2]);
+                Console.WriteLine("muted " + w[1] + " = " + CharacterOf(w[1]).data.isMuted);
+                break;
+            case "kicked": Console.WriteLine("kicked " + w[1] + " = " + PlayerHandler.kickedActors.Contains(P(w[1]).ActorNumber) + ", in room = " + (PhotonNetwork.CurrentRoom?.GetPlayer(P(w[1]).ActorNumber) != null)); break;
+            case "log":
+                string said = string.Join(" ", w.Skip(2));
+                if (w[1] == "bepinex") BepInEx.Logging.Logger.CreateLogSource("OtherMod").LogWarning(said);
+                else if (w[1] == "error") Debug.LogError(said);
+                else if (w[1] == "warning") Debug.LogWarning(said);
+                else Debug.Log(said);
+                break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
