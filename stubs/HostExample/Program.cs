@@ -176,6 +176,7 @@ public static class Program
                 Console.WriteLine("muted " + w[1] + " = " + CharacterOf(w[1]).data.isMuted);
                 break;
             case "kicked": Console.WriteLine("kicked " + w[1] + " = " + PlayerHandler.kickedActors.Contains(P(w[1]).ActorNumber) + ", in room = " + (PhotonNetwork.CurrentRoom?.GetPlayer(P(w[1]).ActorNumber) != null)); break;
+            case "ids": Console.WriteLine("game reads " + string.Join(", ", PhotonNetwork.PlayerList.Select(p => p.NickName + " = " + p.UserId))); break;
             case "log":
                 string said = string.Join(" ", w.Skip(2));
                 if (w[1] == "bepinex") BepInEx.Logging.Logger.CreateLogSource("OtherMod").LogWarning(said);
@@ -190,7 +191,8 @@ public static class Program
     /// <summary>Before the start the line goes into the config file; after it, through the plugin's ConfigFile, as an edit in the game would.</summary>
     private static void SetConfig(string section, string key, string value)
     {
-        ConfigFile config = plugins.Count > 0 ? plugins[0].Config : null;
+        // The plugin that bound the setting (other plugins may be loaded too), else the first.
+        ConfigFile config = plugins.Select(p => p.Config).FirstOrDefault(c => c.Keys.Contains(new ConfigDefinition(section, key))) ?? (plugins.Count > 0 ? plugins[0].Config : null);
         if (config != null && config.Keys.Contains(new ConfigDefinition(section, key)))
         {
             config[new ConfigDefinition(section, key)].SetSerializedValue(value);
