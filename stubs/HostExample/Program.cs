@@ -109,6 +109,7 @@ public static class Program
             case "wait": for (float t = 0f; t < Num(w[1]) - 1e-4f; t += FrameSeconds) Frame(); break;
             case "echo": Console.WriteLine(string.Join(" ", w.Skip(1))); break;
             case "join":
+                Peak.Network.NetworkingUtilities.LocalUsername = w[3]; // the game names its player with this machine's user name
                 PhotonHost.JoinRoom(w[2], w[3], w[4], w[1] == "host");
                 foreach (var p in PhotonNetwork.PlayerList) Spawn(p, Vector3.zero);
                 break;

@@ -42,6 +42,9 @@ namespace BadScoutWatcher.Tests
             return found.Length == 0 ? "" : File.ReadAllText(found[0]);
         }
 
+        /// <summary>The build configuration these tests were built in (Debug or Release).</summary>
+        public static string BuildName => Build;
+
         private static string Build =>
 #if DEBUG
             "Debug";
