@@ -109,6 +109,7 @@ public static class Program
             case "wait": for (float t = 0f; t < Num(w[1]) - 1e-4f; t += FrameSeconds) Frame(); break;
             case "echo": Console.WriteLine(string.Join(" ", w.Skip(1))); break;
             case "join":
+                Peak.Network.NetworkingUtilities.LocalUsername = w[3]; // the game names its player with this machine's user name
                 PhotonHost.JoinRoom(w[2], w[3], w[4], w[1] == "host");
                 foreach (var p in PhotonNetwork.PlayerList) Spawn(p, Vector3.zero);
                 break;
@@ -165,8 +166,10 @@ public static class Program
                 Console.WriteLine("--- end screen ---");
                 break;
             case "cat":
+                // A * may also stand in the last folder name, e.g. BepInEx/BSWLobbyLogs/*/BSWLogs.log.
                 string dir = Path.Combine(game, Path.GetDirectoryName(w[1]) ?? "");
-                foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
+                string[] dirs = Path.GetFileName(dir).Contains('*') ? (Directory.Exists(Path.GetDirectoryName(dir)) ? Directory.GetDirectories(Path.GetDirectoryName(dir), Path.GetFileName(dir)) : new string[0]) : new[] { dir };
+                foreach (string f in dirs.Where(Directory.Exists).OrderBy(d => d).SelectMany(d => Directory.GetFiles(d, Path.GetFileName(w[1]))))
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
             case "rename":
@@ -177,6 +180,19 @@ public static class Program
             case "showprops":
                 foreach (System.Collections.DictionaryEntry e in P(w[1]).CustomProperties) Console.WriteLine("prop " + w[1] + " " + e.Key + "=" + e.Value);
                 break;
+            case "muted":
+                if (w.Count > 2) CharacterOf(w[1]).data.isMuted = bool.Parse(w[2]);
+                Console.WriteLine("muted " + w[1] + " = " + CharacterOf(w[1]).data.isMuted);
+                break;
+            case "kicked": Console.WriteLine("kicked " + w[1] + " = " + PlayerHandler.kickedActors.Contains(P(w[1]).ActorNumber) + ", in room = " + (PhotonNetwork.CurrentRoom?.GetPlayer(P(w[1]).ActorNumber) != null)); break;
+            case "ids": Console.WriteLine("game reads " + string.Join(", ", PhotonNetwork.PlayerList.Select(p => p.NickName + " = " + p.UserId))); break;
+            case "log":
+                string said = string.Join(" ", w.Skip(2));
+                if (w[1] == "bepinex") BepInEx.Logging.Logger.CreateLogSource("OtherMod").LogWarning(said);
+                else if (w[1] == "error") Debug.LogError(said);
+                else if (w[1] == "warning") Debug.LogWarning(said);
+                else Debug.Log(said);
+                break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
@@ -184,7 +200,8 @@ public static class Program
     /// <summary>Before the start the line goes into the config file; after it, through the plugin's ConfigFile, as an edit in the game would.</summary>
     private static void SetConfig(string section, string key, string value)
     {
-        ConfigFile config = plugins.Count > 0 ? plugins[0].Config : null;
+        // The plugin that bound the setting (other plugins may be loaded too), else the first.
+        ConfigFile config = plugins.Select(p => p.Config).FirstOrDefault(c => c.Keys.Contains(new ConfigDefinition(section, key))) ?? (plugins.Count > 0 ? plugins[0].Config : null);
         if (config != null && config.Keys.Contains(new ConfigDefinition(section, key)))
         {
             config[new ConfigDefinition(section, key)].SetSerializedValue(value);
