@@ -169,6 +169,25 @@ public static class Program
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "get": Console.WriteLine("get " + w[1] + " " + w[2] + " = " + Member(w[1], w[2], null, false)); break;
+            case "set": Member(w[1], w[2], Arg(w[3]), true); break;
+            case "hold":
+                Item held = new GameObject(w[2]).AddComponent<Item>();
+                PhotonHost.AddView(held.gameObject, P(w[1]));
+                CharacterOf(w[1]).data.currentItem = held;
+                break;
+            case "mouse":
+                EngineLoop.SetMousePosition(new Vector2(Num(w[1]), Num(w[2])));
+                Frame();
+                break;
+            case "collision":
+                Collider ca = CharacterOf(w[1]).GetComponent<Collider>(), cb = CharacterOf(w[2]).GetComponent<Collider>();
+                Console.WriteLine("collision " + w[1] + " " + w[2] + (Physics.GetIgnoreCollision(ca, cb) ? " ignored" : " on"));
+                break;
+            case "rpcs":
+                for (int i = 0; i < (int)Num(w[1]); i++) PhotonHost.ReceiveRpc(P(w[2]).ActorNumber, ViewOf(w[3]), w[4], w.Skip(5).Select(Arg).ToArray());
+                Frame();
+                break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
@@ -225,6 +244,31 @@ public static class Program
         if (target.EndsWith(":player"))
             return CharacterOf(target.Substring(0, target.Length - 7)).player.GetComponent<PhotonView>().ViewID;
         return CharacterOf(target).GetComponent<PhotonView>().ViewID;
+    }
+
+    /// <summary>get/set TARGET Type.member.member: a field or property (static too) of that component on the target's object, read or set by reflection.</summary>
+    private static object Member(string target, string path, object value, bool set)
+    {
+        string[] names = path.Split('.');
+        int id = ViewOf(target);
+        GameObject go = Object.FindObjectsByType<PhotonView>(FindObjectsSortMode.None).First(v => v.ViewID == id).gameObject;
+        object obj = go.GetComponentsInChildren<Component>(true).First(c => c.GetType().Name == names[0]);
+        const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+        for (int i = 1; i < names.Length; i++)
+        {
+            FieldInfo field = obj.GetType().GetField(names[i], any);
+            PropertyInfo property = field == null ? obj.GetType().GetProperty(names[i], any) : null;
+            if (set && i == names.Length - 1)
+            {
+                Type type = field != null ? field.FieldType : property.PropertyType;
+                object converted = value is IConvertible && type.IsPrimitive ? Convert.ChangeType(value, type, CultureInfo.InvariantCulture) : value;
+                if (field != null) field.SetValue(obj, converted);
+                else property.SetValue(obj, converted);
+                return converted;
+            }
+            obj = field != null ? field.GetValue(obj) : property.GetValue(obj);
+        }
+        return obj;
     }
 
     /// <summary>move NAME x y z [ground|air|climb|rope] [sprint] [vel=x,y,z] [stamina=f] [extra=f]: one movement packet, then a frame.</summary>
