@@ -1,0 +1,51 @@
+using Xunit;
+
+namespace BadScoutWatcher.Tests
+{
+    /// <summary>Section G of the jobs: network rules, the RPC shield and the unidentified-RPC block.</summary>
+    public class NetworkProtectionTests
+    {
+        private static string LobbyLog(HostRun run) => run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+
+        [Fact]
+        public void G1_ForgedCommandsAreBlockedBeforeTheGameAndComeOutAsHits()
+        {
+            HostRun run = HostRun.Start("NetworkRules");
+            string log = LobbyLog(run);
+            foreach (string effect in new[] { "get Me Character.data._dead = False", "get Me Character.gameWonByForce = False",
+                "get Me:player Player.kicked = False", "get @RunManager RunManager.timeSinceRunStarted = 0",
+                "get Gus Character.transform.position = (20.00, 0.00, 5.00)", "get Hal Character.data.currentItem = \n" })
+                Assert.Contains(effect, run.Output);
+            foreach (string blocked in new[] { "RPCA_Die | Bob", "RPCEndGame_ForceWin | Carl", "RPC_GetKicked | Dana",
+                "RPC_SyncTime | Eve", "WarpPlayerRPC | Gus", "RPC_SpawnItemInHandMaster | Hal" })
+                Assert.Contains("RPC      BLOCKED " + blocked, log);
+            foreach (string hit in new[] { "Bob (actor 2) | Puppeteer", "Carl (actor 3) | Forced run end", "Dana (actor 4) | Kick without being host",
+                "Eve (actor 5) | Timer change without being host", "Finn (actor 6) | Impossible push", "Gus (actor 7) | Self-warp",
+                "Hal (actor 8) | Spawn request to host" })
+                Assert.Contains("EVIDENCE " + hit + " confirmed", log);
+            Assert.Contains("RPC      SHIELD BYPASSED | Gus (actor 7)", log);
+        }
+
+        [Fact]
+        public void G2_MalformedPayloadsAreDroppedBurstsWarnedAndValidCallsArrive()
+        {
+            string output = HostRun.Start("NetworkShield").Output;
+            Assert.Contains("RPC Shield blocked malformed incoming RPC from Bob (actor 2): invalid view id.", output);
+            Assert.Contains("RPC Shield blocked malformed incoming RPC from Carl (actor 3): missing RPC method name.", output);
+            Assert.Contains("RPC Shield blocked malformed incoming RPC from Dana (actor 4): invalid RPC argument list.", output);
+            Assert.Contains("get Bob CharacterMovement.crouching = True", output);
+            Assert.Contains("get Dana CharacterMovement.crouching = False", output);
+            Assert.Contains("RPC Shield observed a high RPC rate from Eve (actor 5)", output);
+            Assert.Contains("get Eve CharacterMovement.jumps = 70", output);
+        }
+
+        [Fact]
+        public void G3_AnRpcNoGameOrPluginDefinesIsDropped()
+        {
+            HostRun run = HostRun.Start("NetworkUnidentified");
+            Assert.Contains("RPC      BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Bob (actor 2) | not the game's and not from a mod you have installed", LobbyLog(run));
+            Assert.DoesNotContain("no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
+            Assert.Contains("get Carl CharacterMovement.crouching = True", run.Output);
+        }
+    }
+}
