@@ -72,5 +72,20 @@ namespace BadScoutWatcher.Tests
             Assert.True(frozen >= 0, output);
             Assert.True(output.IndexOf("get Me CharacterInput.lookInput = (40.00, -20.00)") > frozen, output);
         }
+
+        [Fact]
+        public void OriginalChecksFlagOnlyPastTheirLimitsAndHonourCooldownPointsAndSwitch()
+        {
+            HostRun run = HostRun.Start("MovementThresholds");
+            string log = LobbyLog(run);
+            string under = run.Output.Substring(run.Output.IndexOf("-- under"), run.Output.IndexOf("-- over") - run.Output.IndexOf("-- under"));
+            Assert.DoesNotContain("FLAG:", under);
+            Assert.Contains("FLAG     Bob (actor 2) | Teleport | Low risk | +10 -> threat 10% | Moved 51.0 m", log);
+            Assert.Contains("FLAG     Carl (actor 3) | Landing / Height Damageable Fall | Low risk | +5 -> threat 5% | Fell 23.0 m", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "FLAG     Dana"));
+            Assert.Contains("Speed 28.3 m/s", log);
+            Assert.Contains("LOADOUT  actor 5 | Airborne", log);
+            Assert.DoesNotContain("FLAG     Eve", log);
+        }
     }
 }

@@ -47,5 +47,67 @@ namespace BadScoutWatcher.Tests
             Assert.DoesNotContain("no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
             Assert.Contains("get Carl CharacterMovement.crouching = True", run.Output);
         }
+
+        [Fact]
+        public void RpcsInsideTheJoinGraceAreNotJudgedAndSwitchedOffBlockingStillFlags()
+        {
+            HostRun run = HostRun.Start("NetworkGrace");
+            string log = LobbyLog(run);
+            Assert.Contains("get Carl Character.data.passedOut = True", run.Output);
+            Assert.Contains("get Me Character.data._dead = True", run.Output);
+            Assert.DoesNotContain("BLOCKED", log);
+            Assert.DoesNotContain("RPCA_PassOut", log);
+            Assert.Contains("EVIDENCE Bob (actor 2) | Puppeteer confirmed | made Me die", log);
+        }
+
+        [Fact]
+        public void TheHostAndTheRecentHostAreTrustedOthersAreBlocked()
+        {
+            HostRun run = HostRun.Start("NetworkHostGrace");
+            string log = LobbyLog(run);
+            Assert.Contains("timeSinceRunStarted = 100", run.Output);
+            Assert.DoesNotContain("timeSinceRunStarted = 300", run.Output);
+            Assert.Contains("timeSinceRunStarted = 200", run.Output);
+            Assert.Contains("RPC      BLOCKED RPC_SyncTime | Carl (actor 4)", log);
+            Assert.DoesNotContain("BLOCKED RPC_SyncTime | Host", log);
+        }
+
+        [Fact]
+        public void SelfWarpInARunWaitsAndIsDroppedForAGroupTeleport()
+        {
+            HostRun run = HostRun.Start("NetworkSelfWarpInRun");
+            string log = LobbyLog(run);
+            Assert.Contains("get Bob Character.transform.position = (60.00, 0.00, 0.00)", run.Output);
+            Assert.Contains("NOTE     Bob (actor 2) | Self-warp noted, waiting for a second sighting | teleported themselves 60 m", log);
+            Assert.Contains("SKIP     Carl (actor 3) | Self warp not flagged | other players warped at the same moment", log);
+            Assert.Contains("SKIP     Dana (actor 4) | Self warp not flagged | other players warped at the same moment", log);
+            Assert.DoesNotContain("BLOCKED", log);
+            Assert.DoesNotContain("5 m with no warp item", log);
+        }
+
+        [Fact]
+        public void ShieldWarningsKeepTheirLimitsAndCooldowns()
+        {
+            string output = HostRun.Start("NetworkShieldLimits").Output;
+            string first = output.Substring(0, output.IndexOf("-- 5 s later"));
+            Assert.Contains("from Bob (actor 2): invalid view id.", first);
+            Assert.DoesNotContain("missing RPC method name", first);
+            Assert.Contains("from Bob (actor 2): missing RPC method name.", output);
+            Assert.DoesNotContain("high RPC rate from Carl", output);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "high RPC rate from Dana"));
+            Assert.DoesNotContain("from Me", output);
+            Assert.Contains("Received RPC \"RPCA_SetCrouch\" for viewID -5", output);
+        }
+
+        [Fact]
+        public void UnidentifiedRpcsPassUntilTheModMapsExistAndAreNotedOncePerSender()
+        {
+            HostRun run = HostRun.Start("NetworkUnidentifiedGates");
+            string log = LobbyLog(run);
+            Assert.Contains("PhotonView with ID 2001 has no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "BLOCKED-UNIDENTIFIED RPC_CheatMenuSync \\| Bob"));
+            Assert.Contains("BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Carl (actor 3)", log);
+            Assert.Contains("PhotonView with ID 1001 has no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
+        }
     }
 }
