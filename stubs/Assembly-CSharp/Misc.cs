@@ -20,13 +20,8 @@ public static class PlayerHandler
         return null;
     }
 
-    /// <summary>Records the kick and closes that player's connection.</summary>
-    public static void Kick(int actorNumber)
-    {
-        kickedActors.Add(actorNumber);
-        Photon.Realtime.Player player = PhotonNetwork.CurrentRoom?.GetPlayer(actorNumber);
-        if (player != null) PhotonNetwork.CloseConnection(player);
-    }
+    /// <summary>Records the kick; the caller closes that player's connection.</summary>
+    public static void Kick(int actorNumber) => kickedActors.Add(actorNumber);
 }
 
 public enum SETTINGTYPE { HungerRate = 10000, FallDamage = 10100, KickMode = 10200 }

@@ -159,6 +159,10 @@ public static class Program
                 Frame();
                 break;
             case "click": Click(w.Count == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? new Vector2(Num(w[1]), Num(w[2])) : Find(w[1])); break;
+            case "scroll":
+                EngineLoop.Gui(new Event { type = EventType.ScrollWheel, mousePosition = new Vector2(Num(w[1]), Num(w[2])), delta = new Vector2(0f, Num(w[3])) });
+                Frame();
+                break;
             case "drag": Drag(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4]))); break;
             case "screen":
                 Console.WriteLine("--- screen ---");
