@@ -518,7 +518,8 @@ namespace BadScoutWatcher.Detectors
                     times = new List<double>();
                     st.Sightings[id] = times;
                 }
-                times.RemoveAll(t => now - t > SightingWindowSeconds);
+                // Hunger reports at most once per 480 s window, so its sightings are kept for two.
+                times.RemoveAll(t => now - t > (id == "Hunger" ? 960.0 : SightingWindowSeconds));
                 times.Add(now);
                 if (times.Count < need)
                 {

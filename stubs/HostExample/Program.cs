@@ -169,6 +169,17 @@ public static class Program
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "every":
+                for (int i = 0; i < (int)Num(w[2]); i++)
+                {
+                    foreach (string part in string.Join(" ", w.Skip(3)).Split(';')) Run(Split(part));
+                    for (float t = 0f; t < Num(w[1]) - 1e-4f; t += FrameSeconds) Frame();
+                }
+                break;
+            case "run":
+                ViewOf("@RunManager");
+                if (w[1] == "start") RunManager.Instance.StartRun(); else RunManager.Instance.EndRun();
+                break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
