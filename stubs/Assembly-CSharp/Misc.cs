@@ -141,6 +141,21 @@ namespace Peak.Network
 /// </summary>
 public static class GameWorld
 {
+    /// <summary>World objects only the host makes; every other spawned prefab is an item.</summary>
+    public static readonly HashSet<string> WorldPrefabs = new HashSet<string> { "GhostBall", "PetrifiedScout", "Peak_Eruption", "Peak_Waterfall", "Peak_TornadoSpawner", "Peak_FrameBeacon" };
+
+    /// <summary>The prefab pool: an item prefab comes out as an Item (its id from the item list) with fresh instance data.</summary>
+    public static GameObject MakePrefab(string name)
+    {
+        var go = new GameObject(name);
+        if (WorldPrefabs.Contains(name)) return go;
+        Item item = go.AddComponent<Item>();
+        item.data = new ItemInstanceData();
+        foreach (KeyValuePair<ushort, string> entry in ItemDatabase.Names)
+            if (entry.Value == name) item.itemID = entry.Key;
+        return go;
+    }
+
     public static Character SpawnCharacter(Photon.Realtime.Player owner, Vector3 position)
     {
         var body = new GameObject("Character [" + owner?.NickName + "]");

@@ -39,6 +39,7 @@ public static class Program
         Directory.CreateDirectory(Paths.ConfigPath);
         Directory.CreateDirectory(Paths.PluginPath);
         File.Copy(Path.Combine(AppContext.BaseDirectory, "plugin", "BadScoutWatcher.dll"), Path.Combine(Paths.PluginPath, "BadScoutWatcher.dll"), true);
+        PhotonHost.PrefabFactory = GameWorld.MakePrefab;
         Logger.Listeners.Add(new ConsoleLogListener());
         Logger.Listeners.Add(new DiskLogListener(Path.Combine(Paths.BepInExRootPath, "LogOutput.log")));
         Console.WriteLine("game folder: " + game);
@@ -138,7 +139,9 @@ public static class Program
                 foreach (string kv in w.Skip(2)) data[byte.Parse(kv.Substring(0, kv.IndexOf('=')))] = Arg(kv.Substring(kv.IndexOf('=') + 1));
                 PhotonHost.ReceiveRpc(P(w[1]).ActorNumber, data);
                 break;
-            case "spawn": PhotonHost.ReceiveInstantiate(P(w[1]).ActorNumber, w[2]); break;
+            case "spawn":
+                for (int i = 0; i < (w.Count > 3 ? (int)Num(w[3]) : 1); i++) PhotonHost.ReceiveInstantiate(P(w[1]).ActorNumber, w[2]);
+                break;
             case "terrain":
                 var box = new GameObject("Terrain").AddComponent<Collider>();
                 Vector3 a = Vec(w[1], w[2], w[3]), b = Vec(w[4], w[5], w[6]);
@@ -180,6 +183,13 @@ public static class Program
                 ViewOf("@RunManager");
                 if (w[1] == "start") RunManager.Instance.StartRun(); else RunManager.Instance.EndRun();
                 break;
+            case "pickup":
+                Item lying = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).LastOrDefault(i => i.name == w[2]) ?? throw new InvalidOperationException("no item " + w[2]);
+                CharacterOf(w[1]).player.AddItem(lying.itemID, lying.data, out _);
+                Object.Destroy(lying.gameObject);
+                Frame();
+                break;
+            case "count": Console.WriteLine("count " + w[1] + ": " + Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Count(i => i.name == w[1])); break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }
