@@ -169,6 +169,12 @@ public static class Program
                 foreach (string f in Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(w[1])) : new string[0])
                     Console.WriteLine("--- " + Path.GetRelativePath(game, f) + " ---\n" + File.ReadAllText(f) + "--- end ---");
                 break;
+            case "scroll":
+                EngineLoop.SetMousePosition(new Vector2(Num(w[1]), Num(w[2])));
+                EngineLoop.Gui(new Event { type = EventType.ScrollWheel, mousePosition = new Vector2(Num(w[1]), Num(w[2])), delta = new Vector2(0f, Num(w[3])) });
+                Frame();
+                break;
+            case "cursor": Console.WriteLine("cursor visible=" + Cursor.visible + " lockState=" + Cursor.lockState); break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }

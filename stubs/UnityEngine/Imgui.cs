@@ -146,6 +146,7 @@ namespace UnityEngine
 
         // Windows: z order (front first), rects of the windows drawn in the last Layout pass, drag state.
         private static readonly List<int> zOrder = new List<int>();
+        private static readonly List<int> raised = new List<int>();
         private static readonly Dictionary<int, Rect> liveWindows = new Dictionary<int, Rect>();
         private static int window = NoWindow, dragging = NoWindow;
         private static Rect windowRect;
@@ -169,6 +170,7 @@ namespace UnityEngine
 
         internal static void BeginPass(Event e)
         {
+            ApplyRaised();
             layoutPass = e.type == EventType.Layout;
             mouseAbs = e.mousePosition;
             controlId = 0;
@@ -360,10 +362,18 @@ namespace UnityEngine
         private static bool Inside(Rect r) => r.Contains(Ev.mousePosition) && !(window == NoWindow && Covered(NoWindow, mouseAbs));
         private static bool Hit(Rect r) => Ev != null && Ev.type == EventType.MouseDown && GUI.enabled && Inside(r);
 
-        internal static void BringToFront(int id)
+        // As in the engine, a window raised during a pass comes to the front when the pass ends, so the
+        // last raise of a pass wins and every window of the pass is hit-tested in the same order.
+        internal static void BringToFront(int id) => raised.Add(id);
+
+        private static void ApplyRaised()
         {
-            zOrder.Remove(id);
-            zOrder.Insert(0, id);
+            foreach (int id in raised)
+            {
+                zOrder.Remove(id);
+                zOrder.Insert(0, id);
+            }
+            raised.Clear();
         }
 
         internal static Rect DoWindow(int id, Rect rect, GUI.WindowFunction func, string title, GUIStyle style)
