@@ -125,7 +125,7 @@ namespace BadScoutWatcher
             Rect measured = GUILayoutUtility.GetRect(1f, 0f, GUILayout.ExpandWidth(true));
             // The stored width changes only on a Layout event with a rect wider than 1; otherwise
             // the previous measurement stays in use.
-            if (Event.current.type == EventType.Layout && measured.width > 1f)
+            if (Event.current.type != EventType.Layout && measured.width > 1f)
             {
                 lobbyContentWidth = measured.width;
             }

@@ -126,6 +126,14 @@ namespace UnityEngine
             return new Vector2(longest * CharWidth + padding.horizontal, h);
         }
 
+        // The width of the longest word plus padding: how narrow word-wrapped text can get.
+        internal float CalcMinWidth(GUIContent content)
+        {
+            int longest = 0;
+            foreach (string word in Plain(content?.text).Split(' ', '\n')) longest = Math.Max(longest, word.Length);
+            return longest * CharWidth + padding.horizontal;
+        }
+
         public float CalcHeight(GUIContent content, float width)
         {
             if (fixedHeight > 0f) return fixedHeight;
@@ -147,7 +155,7 @@ namespace UnityEngine
         public Font font { get; set; }
         public GUIStyle box { get; set; } = new GUIStyle { padding = new RectOffset(4, 4, 4, 4) };
         public GUIStyle button { get; set; } = new GUIStyle { padding = new RectOffset(6, 6, 3, 3), alignment = TextAnchor.MiddleCenter };
-        public GUIStyle label { get; set; } = new GUIStyle { padding = new RectOffset(2, 2, 2, 2) };
+        public GUIStyle label { get; set; } = new GUIStyle { padding = new RectOffset(2, 2, 2, 2), wordWrap = true };
         public GUIStyle textField { get; set; } = new GUIStyle { padding = new RectOffset(3, 3, 3, 3) };
         public GUIStyle toggle { get; set; } = new GUIStyle { padding = new RectOffset(16, 2, 2, 2), stretchWidth = false };
         public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { stretchWidth = false, stretchHeight = true };

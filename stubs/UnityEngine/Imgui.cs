@@ -24,6 +24,8 @@ namespace UnityEngine
         public virtual void CalcW()
         {
             minW = prefW = content != null ? style.CalcSize(content).x : baseW;
+            // As in the engine, word-wrapped text may shrink to its longest word and wrap onto more lines.
+            if (content != null && style.wordWrap && style.fixedHeight <= 0f) minW = style.CalcMinWidth(content);
             stretchW = sw;
             Apply(true);
         }
