@@ -161,7 +161,7 @@ public static class Program
             case "drag": Drag(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4]))); break;
             case "screen":
                 Console.WriteLine("--- screen ---");
-                Console.WriteLine(EngineLoop.FormatDrawn());
+                Console.WriteLine(EngineLoop.FormatDrawn(w.Count > 1 && w[1] == "textures"));
                 Console.WriteLine("--- end screen ---");
                 break;
             case "cat":
