@@ -163,13 +163,14 @@ public static class Program
                 break;
             case "click": Click(w.Count == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? new Vector2(Num(w[1]), Num(w[2])) : Find(w[1])); break;
             case "scroll":
+                EngineLoop.SetMousePosition(new Vector2(Num(w[1]), Num(w[2])));
                 EngineLoop.Gui(new Event { type = EventType.ScrollWheel, mousePosition = new Vector2(Num(w[1]), Num(w[2])), delta = new Vector2(0f, Num(w[3])) });
                 Frame();
                 break;
             case "drag": Drag(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4]))); break;
             case "screen":
                 Console.WriteLine("--- screen ---");
-                Console.WriteLine(EngineLoop.FormatDrawn());
+                Console.WriteLine(EngineLoop.FormatDrawn(w.Count > 1 && w[1] == "textures"));
                 Console.WriteLine("--- end screen ---");
                 break;
             case "cat":
@@ -237,6 +238,7 @@ public static class Program
                 Frame();
                 break;
             case "count": Console.WriteLine("count " + w[1] + ": " + Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Count(i => i.name == w[1])); break;
+            case "cursor": Console.WriteLine("cursor visible=" + Cursor.visible + " lockState=" + Cursor.lockState); break;
             default: throw new InvalidOperationException("unknown command " + w[0]);
         }
     }

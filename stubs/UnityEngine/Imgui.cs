@@ -24,9 +24,8 @@ namespace UnityEngine
         public virtual void CalcW()
         {
             minW = prefW = content != null ? style.CalcSize(content).x : baseW;
-            // Wrapped text can shrink to its longest word, as the engine's word-wrap sizer allows.
-            if (content != null && style.wordWrap && !string.IsNullOrEmpty(content.text))
-                minW = content.text.Split(' ').Max(word => style.CalcSize(new GUIContent(word)).x);
+            // As in the engine, word-wrapped text may shrink to its longest word and wrap onto more lines.
+            if (content != null && style.wordWrap && style.fixedHeight <= 0f) minW = style.CalcMinWidth(content);
             stretchW = sw;
             Apply(true);
         }
@@ -149,7 +148,7 @@ namespace UnityEngine
 
         // Windows: z order (front first), rects of the windows drawn in the last Layout pass, drag state.
         private static readonly List<int> zOrder = new List<int>();
-        private static readonly List<int> frontRequests = new List<int>();
+        private static readonly List<int> raised = new List<int>();
         private static readonly Dictionary<int, Rect> liveWindows = new Dictionary<int, Rect>();
         private static int window = NoWindow, dragging = NoWindow;
         private static Rect windowRect;
@@ -173,7 +172,7 @@ namespace UnityEngine
 
         internal static void BeginPass(Event e)
         {
-            ApplyFrontRequests();
+            ApplyRaised();
             layoutPass = e.type == EventType.Layout;
             mouseAbs = e.mousePosition;
             controlId = 0;
@@ -365,18 +364,18 @@ namespace UnityEngine
         private static bool Inside(Rect r) => r.Contains(Ev.mousePosition) && !(window == NoWindow && Covered(NoWindow, mouseAbs));
         private static bool Hit(Rect r) => Ev != null && Ev.type == EventType.MouseDown && GUI.enabled && Inside(r);
 
-        // As in the engine, the order changes after the current pass, so the last call of a frame wins and
-        // events of this pass still go to the windows in the order they were shown.
-        internal static void BringToFront(int id) => frontRequests.Add(id);
+        // As in the engine, a window raised during a pass comes to the front when the pass ends, so the
+        // last raise of a pass wins and every window of the pass is hit-tested in the same order.
+        internal static void BringToFront(int id) => raised.Add(id);
 
-        private static void ApplyFrontRequests()
+        private static void ApplyRaised()
         {
-            foreach (int id in frontRequests)
+            foreach (int id in raised)
             {
                 zOrder.Remove(id);
                 zOrder.Insert(0, id);
             }
-            frontRequests.Clear();
+            raised.Clear();
         }
 
         internal static Rect DoWindow(int id, Rect rect, GUI.WindowFunction func, string title, GUIStyle style)
