@@ -123,8 +123,8 @@ namespace BadScoutWatcher
             // Zero-height rect only measures the list, so row name clamps
             // track real width instead of the fixed window width
             Rect measured = GUILayoutUtility.GetRect(1f, 0f, GUILayout.ExpandWidth(true));
-            // The stored width changes only on a Layout event with a rect wider than 1; otherwise
-            // the previous measurement stays in use.
+            // The stored width changes only after the Layout event (whose rect is a 1 px placeholder)
+            // and with a rect wider than 1; otherwise the previous measurement stays in use.
             if (Event.current.type != EventType.Layout && measured.width > 1f)
             {
                 lobbyContentWidth = measured.width;
