@@ -8,7 +8,7 @@ namespace BadScoutWatcher.Tests
         public void BlacklistTabCardAndModsPageAddPlayersAndModsAndTheHostKicksThem()
         {
             HostRun run = HostRun.Start("BlacklistTab");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("No player with that name is in the lobby.", run.Output);
             Assert.Contains("More than one player here has that name.", run.Output);
             Assert.Contains("BLACKLIST added Bob", log);
@@ -28,7 +28,7 @@ namespace BadScoutWatcher.Tests
         public void BlacklistFileIsReadOnStartWarnsAsClientAndBansAsHost()
         {
             HostRun run = HostRun.Start("BlacklistFile");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("BLACKLIST Ned (actor 3) | blacklisted player | not removed: only the host can remove players", log);
             Assert.Contains("BLACKLIST Ace (actor 4) | blacklisted mod: Glow Trail 1.2.0 | not removed", log);
             Assert.Contains("BAN      Ned (actor 3)", log);
@@ -44,7 +44,7 @@ namespace BadScoutWatcher.Tests
             HostRun run = HostRun.Start("BlacklistOldSwitchOff");
             Assert.Contains("PlayersEnabled = false", run.Output);
             Assert.Contains("ModsEnabled = false", run.Output);
-            Assert.DoesNotContain("BLACKLIST", run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log"));
+            Assert.DoesNotContain("BLACKLIST", run.LobbyLog);
         }
     }
 }

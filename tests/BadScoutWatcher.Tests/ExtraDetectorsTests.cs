@@ -15,15 +15,13 @@ namespace BadScoutWatcher.Tests
     /// </summary>
     public class ExtraDetectorsTests
     {
-        private static string LobbyLog(HostRun run) => run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
-
         private static int Count(string text, string pattern) => Regex.Matches(text, Regex.Escape(pattern)).Count;
 
         [Fact]
         public void PipelineClampsTheWeightHonoursTheSwitchCooldownAndSecondSighting()
         {
             HostRun run = HostRun.Start("ExtraDetectorsPipeline");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             // Weight 1.5 is clamped to 1.0, so a Teleport flag is worth 15 points, not 5.
             Assert.Contains("EVIDENCE Bob (actor 2) | Teleport confirmed | jumped 40 m", log);
             Assert.Contains("FLAG     Bob (actor 2) | Teleport | High risk | +15 -> threat 15%", log);
@@ -40,7 +38,7 @@ namespace BadScoutWatcher.Tests
         public void SampleDetectorsEachConfirmTheirCheat()
         {
             HostRun run = HostRun.Start("ExtraDetectorsMovement");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             foreach (string line in new[]
             {
                 "Bob (actor 2) | Fling confirmed", "Cat (actor 3) | Walking on air confirmed", "Dan (actor 4) | Noclip confirmed",
@@ -69,7 +67,7 @@ namespace BadScoutWatcher.Tests
                 "move Cat 15 0 0 ground",
                 "every 60 17 move Bob 10 0 0 ground ; status Cat Hunger 0.05 ; move Cat 15 0 0 ground",
                 ""));
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("NOTE     Bob (actor 2) | No hunger noted, waiting for a second sighting", log);
             Assert.Contains("EVIDENCE Bob (actor 2) | No hunger confirmed", log);
             Assert.Contains("FLAG     Bob (actor 2) | No hunger | Low risk | +10", log);
@@ -80,7 +78,7 @@ namespace BadScoutWatcher.Tests
         public void ForceSpamFlagsTheSenderOfEightPushes()
         {
             HostRun run = HostRun.Start("ExtraDetectorsForceSpam");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("EVIDENCE Bob (actor 2) | Force spam confirmed | shoved Cat 8 times in 2 s", log);
             Assert.Contains("FLAG     Bob (actor 2) | Force spam | High risk | +15", log);
             Assert.DoesNotContain("Dan (actor 4) | Force spam", log);
@@ -90,7 +88,7 @@ namespace BadScoutWatcher.Tests
         public void WarpAndReviveCancelTeleportsAndJumpsNeedTheJumpRpc()
         {
             HostRun run = HostRun.Start("ExtraDetectorsHooks");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("EVIDENCE Dan (actor 4) | Teleport confirmed", log);
             Assert.DoesNotContain("Bob (actor 2) | Teleport", log);
             Assert.DoesNotContain("Cat (actor 3) | Teleport", log);
@@ -104,7 +102,7 @@ namespace BadScoutWatcher.Tests
         public void ColdHeatFlagsTheScoutWhoNeverFreezesButNotAHuddler()
         {
             HostRun run = HostRun.Start("ExtraDetectorsColdHeat");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("EVIDENCE Bob (actor 2) | Immune to cold/heat confirmed | cold never rose while 2 scouts nearby were freezing", log);
             Assert.Contains("FLAG     Bob (actor 2) | Immune to cold/heat | Medium risk | +10", log);
             Assert.DoesNotContain("Eve (actor 5) | Immune", log);
@@ -138,7 +136,7 @@ namespace BadScoutWatcher.Tests
                 "wait 1",
                 ""));
             Directory.Delete(dir, true);
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("EVIDENCE Bob (actor 2) | Earrape confirmed", log);
             Assert.Contains("NOTE     Cat (actor 3) | Replayed clip noted", log);
             Assert.Contains("EVIDENCE Cat (actor 3) | Replayed clip confirmed", log);

@@ -13,7 +13,7 @@ namespace BadScoutWatcher.Tests
         public void TwoTeleportsRaiseThreatToTheCapWithBannerHistoryAndFlagLines()
         {
             HostRun run = HostRun.Start("FlagsThreatAndBanner");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("FLAG     Bob (actor 2) | Teleport | Low risk | +60 -> threat 60%", log);
             Assert.Contains("FLAG     Bob (actor 2) | Teleport | Low risk | +60 -> threat 100%", log);
             Assert.Contains("(+60 · 100%)", run.Output);
@@ -27,7 +27,7 @@ namespace BadScoutWatcher.Tests
         public void AutoKickWaitsOutLagSparesTheTrustedAndKicksOnce()
         {
             HostRun run = HostRun.Start("FlagsAutoKick");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("TRUSTED  Bob (actor 3) | Velocity observed, score suppressed (trusted)", log);
             Assert.Contains("threat 100% from 3 flags by 2 different checks", log);
             Assert.Single(Regex.Matches(log, "AUTOKICK"));
@@ -41,7 +41,7 @@ namespace BadScoutWatcher.Tests
         public void KickAndBanFromTheCardsCloseTheConnectionAndLogIt()
         {
             HostRun run = HostRun.Start("FlagsKickAndBan");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("kicked Bob = False, in room = False", run.Output);
             Assert.Contains("kicked Cat = True, in room = False", run.Output);
             Assert.Contains("KICK     Bob (actor 2) | threat 0% | Photon close accepted: True", log);
@@ -55,7 +55,7 @@ namespace BadScoutWatcher.Tests
             HostRun run = HostRun.Start("FlagsMute");
             Assert.Contains("muted Bob = True\nmuted Cat = False\nmuted Bob = False\nmuted Bob = True", run.Output.Replace("\r", ""));
             Assert.Contains("button \"Unmute\"", run.Output);
-            Assert.Contains("MUTE     Bob (actor 2) muted", run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log"));
+            Assert.Contains("MUTE     Bob (actor 2) muted", run.LobbyLog);
         }
 
         [Fact]

@@ -34,6 +34,9 @@ namespace BadScoutWatcher.Tests
             return run;
         }
 
+        /// <summary>The lobby log (BSWLogs.log) of the first lobby folder.</summary>
+        public string LobbyLog => Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+
         /// <summary>A file of the game folder, e.g. the lobby log, found by a pattern below a folder.</summary>
         public string Read(string folder, string pattern)
         {

@@ -8,7 +8,7 @@ namespace BadScoutWatcher.Tests
         public void RenamesAndSharedAccountsGiveIdentityLines()
         {
             HostRun run = HostRun.Start("IdentityLobby");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("IDENTITY Bobby (actor 2) | renamed themselves mid-game (first seen as 'Bob')", log);
             Assert.Contains("IDENTITY Robert (actor 2) | renamed themselves mid-game (first seen as 'Bob')", log);
             Assert.Contains("IDENTITY Eve (actor 4) and Cal (actor 3) | report the same account (possible impersonation)", log);
@@ -20,7 +20,7 @@ namespace BadScoutWatcher.Tests
         public void DetailedLoggingWritesPropertyChangesAndTheMinuteLagAndStateLines()
         {
             HostRun run = HostRun.Start("IdentityDetailLines");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("PROPS    Bob (actor 2) | player properties: HatColor", log);
             Assert.Contains("PROPS    Bob (actor 2) | player properties: EmoteSet", log);
             Assert.Contains("LAG      1 lag episode(s) in the last minute (1 from high ping", log);
@@ -34,7 +34,7 @@ namespace BadScoutWatcher.Tests
             string scenario = System.IO.File.ReadAllText(System.IO.Path.Combine(HostRun.Root, "tests", "BadScoutWatcher.Tests", "Scenarios", "IdentityDetailLines.txt"))
                 .Replace("config Logging Detailed true", "config Logging Detailed false")
                 + "rename Bob Bobby\nwait 6\n";
-            string log = HostRun.Start(scenario).Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = HostRun.Start(scenario).LobbyLog;
             Assert.Contains("JOIN     Bob (actor 2)", log);
             Assert.DoesNotContain("PROPS", log);
             Assert.DoesNotContain("LAG ", log);

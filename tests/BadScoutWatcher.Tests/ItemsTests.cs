@@ -12,7 +12,7 @@ namespace BadScoutWatcher.Tests
         public void AsHostItemsAreTracedFloodsFlaggedAndRemovedForEveryone()
         {
             HostRun run = HostRun.Start("ItemsHost");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             // H1/H4: a spawn, the pick-up of Cat's lantern by Bob, and Bob's drop of it.
             Assert.Contains("ITEM     spawn | Cat (actor 3) | Lantern", log);
             Assert.Matches(@"ITEM     inventory\+ \| Bob \(actor 2\) \| Lantern \| id \w+ \| created by 3 \| added to their inventory", log);

@@ -8,7 +8,7 @@ namespace BadScoutWatcher.Tests
         public void ModScanListsOwnModsPublishesThemAndReadsOtherPlayersAfterItsDelay()
         {
             HostRun run = HostRun.Start("ModScanLobby");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             // The scan waits for its start delay, then names the plugins the loader gave it.
             int delay = run.Output.IndexOf("before the scan delay");
             Assert.True(delay >= 0 && run.Output.IndexOf("[ModScan] You have 1 mod(s): BadScoutWatcher 2.0.2") > delay);
@@ -26,7 +26,7 @@ namespace BadScoutWatcher.Tests
         public void KnownModsFileNamesPropertiesRpcsAndHostPluginIds()
         {
             HostRun run = HostRun.Start("ModScanKnownModsFile");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             // The comment and the line without '=' are skipped.
             Assert.Contains("1 RPC name(s), 1 property key(s), 1 plugin id(s)", run.Output);
             Assert.Contains("MODS     Ace (actor 3) | Mods: 2 identified (Emote Wheel, Hat Pack)", log);
@@ -39,7 +39,7 @@ namespace BadScoutWatcher.Tests
         public void KeysReadFromAnInstalledModDllNameThatModOnOtherPlayers()
         {
             HostRun run = HostRun.Start("ModScanInstalledModKeys");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Contains("You have 2 mod(s): BadScoutWatcher 2.0.2, Glow Trail 1.2.0", run.Output);
             Assert.Contains("prop: gtx_tint = Glow Trail", run.Read("BepInEx/config", "BadScoutWatcher.LearnedMods.txt"));
             Assert.Contains("prop: gtx_tint = Glow Trail", run.Read("BepInEx/config", "BadScoutWatcher.KnownMods.txt"));
@@ -51,7 +51,7 @@ namespace BadScoutWatcher.Tests
         public void WithSharingAndCheatModKickOffCheatMarkersAreOnlyReported()
         {
             HostRun run = HostRun.Start("ModScanRulesOff");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.DoesNotContain("prop Me BSW", run.Output);
             Assert.Contains("CHEATMOD Eve (actor 2) | Cherry cheat user", log);
             Assert.Contains("CHEATMOD Ned (actor 3) | PeakConsole user (admin console)", log);

@@ -5,13 +5,11 @@ namespace BadScoutWatcher.Tests
     /// <summary>Section E of the jobs: the movement checks, each run through the host example.</summary>
     public class MovementChecksTests
     {
-        private static string LobbyLog(HostRun run) => run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
-
         [Fact]
         public void E1_RemoteAirborneAndSpeedAreFlaggedWithBannerAndThreat()
         {
             HostRun run = HostRun.Start("MovementRemoteAirborne");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("FLAG     Bob (actor 2) | Airborne | High risk | +15 -> threat 15% | Airborne 10.0 s, no ground contact; 15.0 m", log);
             Assert.Contains("label \"Bob · Airborne\"", run.Output);
             Assert.Contains("FLAG     Carl (actor 3) | Velocity | Medium risk | +10 -> threat 10% | Speed 40.0 m/s sustained over 3 frames", log);
@@ -29,7 +27,7 @@ namespace BadScoutWatcher.Tests
         [Fact]
         public void E3_TeleportAndUnhurtLongFallAreFlaggedInThePollTick()
         {
-            string log = LobbyLog(HostRun.Start("MovementTeleportLanding"));
+            string log = HostRun.Start("MovementTeleportLanding").LobbyLog;
             Assert.Contains("FLAG     Carl (actor 3) | Teleport | Low risk | +10 -> threat 10% | Moved 80.0 m", log);
             Assert.Contains("FLAG     Dana (actor 4) | Landing / Height Damageable Fall | Low risk | +5 -> threat 5% | Fell 25.0 m", log);
             Assert.DoesNotContain("FLAG     Bob", log);
@@ -38,7 +36,7 @@ namespace BadScoutWatcher.Tests
         [Fact]
         public void E4_HoverItemWarpLagAndCutsceneKeepTheOriginalChecksQuiet()
         {
-            string log = LobbyLog(HostRun.Start("MovementExemptions"));
+            string log = HostRun.Start("MovementExemptions").LobbyLog;
             Assert.Contains("SKIP     Bob (actor 2) | air checks not flagged | carrying configured hover item SkyLift-2", log);
             Assert.Contains("SKIP     Dana (actor 4) | Airborne not flagged | they warped / respawned less than 10 s ago", log);
             Assert.Contains("SKIP     Carl (actor 3) | Velocity not flagged | the lobby is lagging", log);
@@ -59,7 +57,7 @@ namespace BadScoutWatcher.Tests
         [Fact]
         public void E6_TheGamesInjuryCallOnLandingClearsTheFallCheck()
         {
-            string log = LobbyLog(HostRun.Start("MovementLandingInjury"));
+            string log = HostRun.Start("MovementLandingInjury").LobbyLog;
             Assert.Contains("FLAG     Bob (actor 2) | Landing / Height Damageable Fall", log);
             Assert.DoesNotContain("FLAG     Carl", log);
         }
@@ -77,7 +75,7 @@ namespace BadScoutWatcher.Tests
         public void OriginalChecksFlagOnlyPastTheirLimitsAndHonourCooldownPointsAndSwitch()
         {
             HostRun run = HostRun.Start("MovementThresholds");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             string under = run.Output.Substring(run.Output.IndexOf("-- under"), run.Output.IndexOf("-- over") - run.Output.IndexOf("-- under"));
             Assert.DoesNotContain("FLAG:", under);
             Assert.Contains("FLAG     Bob (actor 2) | Teleport | Low risk | +10 -> threat 10% | Moved 51.0 m", log);

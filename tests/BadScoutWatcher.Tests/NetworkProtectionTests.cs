@@ -5,13 +5,11 @@ namespace BadScoutWatcher.Tests
     /// <summary>Section G of the jobs: network rules, the RPC shield and the unidentified-RPC block.</summary>
     public class NetworkProtectionTests
     {
-        private static string LobbyLog(HostRun run) => run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
-
         [Fact]
         public void G1_ForgedCommandsAreBlockedBeforeTheGameAndComeOutAsHits()
         {
             HostRun run = HostRun.Start("NetworkRules");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             foreach (string effect in new[] { "get Me Character.data._dead = False", "get Me Character.gameWonByForce = False",
                 "get Me:player Player.kicked = False", "get @RunManager RunManager.timeSinceRunStarted = 0",
                 "get Gus Character.transform.position = (20.00, 0.00, 5.00)", "get Hal Character.data.currentItem = \n" })
@@ -43,7 +41,7 @@ namespace BadScoutWatcher.Tests
         public void G3_AnRpcNoGameOrPluginDefinesIsDropped()
         {
             HostRun run = HostRun.Start("NetworkUnidentified");
-            Assert.Contains("RPC      BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Bob (actor 2) | not the game's and not from a mod you have installed", LobbyLog(run));
+            Assert.Contains("RPC      BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Bob (actor 2) | not the game's and not from a mod you have installed", run.LobbyLog);
             Assert.DoesNotContain("no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
             Assert.Contains("get Carl CharacterMovement.crouching = True", run.Output);
         }
@@ -52,7 +50,7 @@ namespace BadScoutWatcher.Tests
         public void RpcsInsideTheJoinGraceAreNotJudgedAndSwitchedOffBlockingStillFlags()
         {
             HostRun run = HostRun.Start("NetworkGrace");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("get Carl Character.data.passedOut = True", run.Output);
             Assert.Contains("get Me Character.data._dead = True", run.Output);
             Assert.DoesNotContain("BLOCKED", log);
@@ -64,7 +62,7 @@ namespace BadScoutWatcher.Tests
         public void TheHostAndTheRecentHostAreTrustedOthersAreBlocked()
         {
             HostRun run = HostRun.Start("NetworkHostGrace");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("timeSinceRunStarted = 100", run.Output);
             Assert.DoesNotContain("timeSinceRunStarted = 300", run.Output);
             Assert.Contains("timeSinceRunStarted = 200", run.Output);
@@ -76,7 +74,7 @@ namespace BadScoutWatcher.Tests
         public void SelfWarpInARunWaitsAndIsDroppedForAGroupTeleport()
         {
             HostRun run = HostRun.Start("NetworkSelfWarpInRun");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("get Bob Character.transform.position = (60.00, 0.00, 0.00)", run.Output);
             Assert.Contains("NOTE     Bob (actor 2) | Self-warp noted, waiting for a second sighting | teleported themselves 60 m", log);
             Assert.Contains("SKIP     Carl (actor 3) | Self warp not flagged | other players warped at the same moment", log);
@@ -103,7 +101,7 @@ namespace BadScoutWatcher.Tests
         public void UnidentifiedRpcsPassUntilTheModMapsExistAndAreNotedOncePerSender()
         {
             HostRun run = HostRun.Start("NetworkUnidentifiedGates");
-            string log = LobbyLog(run);
+            string log = run.LobbyLog;
             Assert.Contains("PhotonView with ID 2001 has no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "BLOCKED-UNIDENTIFIED RPC_CheatMenuSync \\| Bob"));
             Assert.Contains("BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Carl (actor 3)", log);

@@ -10,7 +10,7 @@ namespace BadScoutWatcher.Tests
         public void IdsBecomeTagsNamesAreHiddenAndTheCustomNameComesAndGoes()
         {
             HostRun run = HostRun.Start("PrivacyNames");
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             Assert.Matches(@"PRESENT  Zed \(actor 1\) \| id #[0-9a-f]{6} \| host \| you", log);
             Assert.Matches(@"JOIN     Bob \(actor 2\) \| id #[0-9a-f]{6}", log);
             Assert.DoesNotContain("7656119", log);
@@ -42,7 +42,7 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("game reads Me = 76561190000000001, Bob = 76561190000000002", after);
             Assert.Contains("SampleReader read Bob = 76561190000000002", after);
             Assert.Contains("SampleReader read Cat = 76561190000000003", after);
-            Assert.Contains("JOIN     Bob (actor 2) | id 76561190000000002", run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log"));
+            Assert.Contains("JOIN     Bob (actor 2) | id 76561190000000002", run.LobbyLog);
         }
 
         [Fact]

@@ -89,7 +89,7 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("[on]", cards.Split('\n').First(l => l.Contains("History (1)")));
             Assert.Contains("Mods  ·  Bob", Screen(run, "MODS"));
             Assert.Contains("[Windows]", Screen(run, "KICKED"));
-            string log = run.Read("BepInEx/BSWLobbyLogs", "BSWLogs.log");
+            string log = run.LobbyLog;
             foreach (string line in new[] { "MUTE     Bob (actor 4) muted", "TRUST    Bob (actor 4) trusted", "TRUST    Bob (actor 4) untrusted",
                 "MUTE     Bob (actor 4) unmuted", "KICK     Bob (actor 4)", "BAN      Ann (actor 3)", "BLACKLIST added Cid" })
                 Assert.Contains(line, log);
