@@ -44,6 +44,7 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("RPC      BLOCKED-UNIDENTIFIED RPC_CheatMenuSync | Bob (actor 2) | not the game's and not from a mod you have installed", run.LobbyLog);
             Assert.DoesNotContain("no (non-static) method \"RPC_CheatMenuSync\"", run.Output);
             Assert.Contains("get Carl CharacterMovement.crouching = True", run.Output);
+            Assert.DoesNotContain("BLOCKED-UNIDENTIFIED RPC_GlowTrailSync", run.LobbyLog);
         }
 
         [Fact]

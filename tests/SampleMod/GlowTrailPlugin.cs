@@ -6,7 +6,7 @@ namespace SampleMod
 {
     /// <summary>
     /// A small mod as players install them: once in a room it tells the others its trail colour
-    /// through a player property whose key does not carry the mod's name.
+    /// through a player property whose key does not carry the mod's name, and has a call of its own.
     /// </summary>
     [BepInPlugin("com.example.glowtrail", "Glow Trail", "1.2.0")]
     public class GlowTrailPlugin : BaseUnityPlugin
@@ -20,6 +20,13 @@ namespace SampleMod
             props["gtx_tint"] = "pink";
             PhotonNetwork.LocalPlayer.SetCustomProperties(props);
             published = true;
+        }
+
+        /// <summary>The mod's own call: another player's trail colour.</summary>
+        [PunRPC]
+        private void RPC_GlowTrailSync(string tint)
+        {
+            Logger.LogInfo("trail colour " + tint);
         }
     }
 }
