@@ -358,7 +358,7 @@ namespace BadScoutWatcher
                         Tr("History ({0})", data.Offenses.Count),
                         flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(120f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX)));
                     GUILayout.EndHorizontal();
-                    GUILayout.Label(latest.Description, MenuLabel);
+                    GUILayout.Label(StreamerText(latest.Description), MenuLabel);
                 }
                 else
                 {
@@ -389,7 +389,7 @@ namespace BadScoutWatcher
                     for (int e = 0; e < historyCount; e++)
                     {
                         var off = data.Offenses[e];
-                        GUILayout.Label($"{off.Timestamp}  ·  {off.Detector} ({off.Severity}, +{off.Points})  ·  {off.Description}", MenuLabel);
+                        GUILayout.Label($"{off.Timestamp}  ·  {off.Detector} ({off.Severity}, +{off.Points})  ·  {StreamerText(off.Description)}", MenuLabel);
                     }
                     if (data.Offenses.Count > historyCount)
                         GUILayout.Label(Tr("…and {0} older event(s)", data.Offenses.Count - historyCount), MenuLabel);

@@ -367,10 +367,10 @@ namespace BadScoutWatcher
                 int colourIndex = Array.IndexOf(OpacityNames, searchPickTerm);
                 if (colourIndex >= 0) opacityChoice = colourIndex;
                 searchMarkConfigKey = null;
-                // Terms are stored lowercase in English and translated. A category-name hit has an
+                // Terms are stored lowercase in English and as drawn. A category-name hit has an
                 // empty term, so searchMarkEnglish is null and SearchMark outlines nothing.
                 searchMarkEnglish = searchPickTerm.Length > 0 ? searchPickTerm.ToLowerInvariant() : null;
-                searchMarkShown = searchPickTerm.Length > 0 ? TrPlain(searchPickTerm).ToLowerInvariant() : "";
+                searchMarkShown = searchPickTerm.Length > 0 ? Tr(searchPickTerm).ToLowerInvariant() : "";
             }
             else
             {
@@ -530,7 +530,7 @@ namespace BadScoutWatcher
                 foreach (var hit in settingsHits.Take(SearchMaxResults))
                 {
                     string category = Tr(SettingsCategories[hit.Key]);
-                    string row = hit.Value.Length == 0 ? category : TrPlain(hit.Value).TrimEnd(':') + "  -  " + category;
+                    string row = hit.Value.Length == 0 ? category : Tr("{0}  -  {1}", TrPlain(hit.Value).TrimEnd(':'), TrPlain(SettingsCategories[hit.Key]));
                     if (GUILayout.Button(row, rowStyle, GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f))))
                     {
                         // Only records the pick; ApplySearchState acts on it on a later Layout

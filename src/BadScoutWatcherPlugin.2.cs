@@ -321,6 +321,8 @@ namespace BadScoutWatcher
                 // AirborneFlagged is cleared so the caller can try again, but only after the
                 // restarted timer climbs past 10 s anew.
                 p.AirborneFlagged = false;
+                // The seconds up are read before the restart zeroes the timer.
+                float airSeconds = p.AirborneTimer;
                 RestartAirClock(p);
                 // The skip message is limited to once per 10 s per player through
                 // AirborneReportAt.
@@ -330,10 +332,10 @@ namespace BadScoutWatcher
                     if (Instance != null)
                         Instance.Logger.LogInfo(string.Format(
                             "[Airborne] {0}: not grounded for {1:F1} s but standing on the floor ({2:F1} m); not flagged.",
-                            p.PlayerName, p.AirborneTimer, p.FloorHeightNow));
+                            p.PlayerName, airSeconds, p.FloorHeightNow));
                     LogSkip(actorNum, "Airborne", overFloor
-                        ? string.Format("not grounded for {0:F1} s but standing on the floor ({1:F1} m)", p.AirborneTimer, p.FloorHeightNow)
-                        : string.Format("not grounded for {0:F1} s, no floor found below and no climb (0.0 m): ground check glitch", p.AirborneTimer));
+                        ? string.Format("not grounded for {0:F1} s but standing on the floor ({1:F1} m)", airSeconds, p.FloorHeightNow)
+                        : string.Format("not grounded for {0:F1} s, no floor found below and no climb (0.0 m): ground check glitch", airSeconds));
                 }
                 return;
             }

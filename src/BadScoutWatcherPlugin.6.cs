@@ -192,6 +192,17 @@ namespace BadScoutWatcher
             return s;
         }
 
+        // Drops the mod findings kept for an actor who left, so a recycled actor number does not
+        // inherit them.
+        private static void ForgetModState(int actorNum)
+        {
+            ModSignalsByActor.Remove(actorNum);
+            SharedByActor.Remove(actorNum);
+            CheatModUsers.Remove(actorNum);
+            CheatModReported.RemoveWhere(k => k.StartsWith(actorNum + "|", StringComparison.Ordinal));
+            LastPropertyKeys.Remove(actorNum);
+        }
+
         private static void ReportCheatMod(Photon.Realtime.Player player, string key, string label)
         {
             // When the setting doesn't exist, reporting stays on. Only an explicit false turns it

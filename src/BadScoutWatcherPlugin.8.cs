@@ -32,6 +32,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         // everything above; Forget keeps a rejoining player with a recycled
         // actor number from inheriting stale position history.
         if (otherPlayer != null) BadScoutWatcher.Detectors.ExtraDetectorEngine.Forget(otherPlayer.ActorNumber);
+        if (otherPlayer != null) ForgetModState(otherPlayer.ActorNumber);
     }
 
     public void OnRoomPropertiesUpdate(ExitGames.Client.Photon.Hashtable propertiesThatChanged) { }
@@ -666,6 +667,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             Players.Remove(key);
             AntiCheatRpcShieldPatch.ForgetActor(key);
             BadScoutWatcher.Detectors.ExtraDetectorEngine.Forget(key);
+            ForgetModState(key);
         }
     }
 

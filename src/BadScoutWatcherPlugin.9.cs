@@ -31,7 +31,8 @@ namespace BadScoutWatcher
             if (GUILayout.Button(text, active ? (navTabActiveStyle ?? GUI.skin.button) : (navTabStyle ?? GUI.skin.button), GUILayout.Height(Sz(BadScoutWatcherPlugin.OverlayHeaderHeight))))
             {
                 // The new page is drawn in this same pass, because DrawWindowContent draws the
-                // page body after the tabs.
+                // page body after the tabs. Switching the page ends any key listening.
+                if (page != currentPage) { isListeningForKey = false; listeningBannerKey = false; listeningOverlayKey = false; configListening = null; }
                 currentPage = page;
             }
 
@@ -73,8 +74,8 @@ namespace BadScoutWatcher
             // The close button is as wide as the header is tall and is vertically centered, with
             // the same 2 px drop as the title.
             Rect closeRect = new Rect(headerRow.xMax - closeWidth, headerRow.y + 2f + (headerRow.height - buttonHeight) * 0.5f, closeWidth, buttonHeight);
-            // Hiding the window also refreshes the cursor state.
-            if (GUI.Button(closeRect, "X", flatButtonStyle ?? GUI.skin.button)) { ShowUI = false; UpdateCursorState(); }
+            // Hiding the window also ends any key listening and refreshes the cursor state.
+            if (GUI.Button(closeRect, "X", flatButtonStyle ?? GUI.skin.button)) { ShowUI = false; isListeningForKey = false; listeningBannerKey = false; listeningOverlayKey = false; configListening = null; UpdateCursorState(); }
 
             GUILayout.BeginHorizontal();
             DrawNavTab(Tr("Lobby Watch"), 0);

@@ -175,6 +175,10 @@ namespace BadScoutWatcher
             toggleBoxStyle.onNormal.textColor = Color.white;
             toggleBoxStyle.onHover.textColor = Color.white;
             toggleBoxStyle.onActive.textColor = Color.white;
+            // The rebuilt styles get their base sizes recorded now, as OnGUI does for the others,
+            // so styles copied from them in this pass (the Language and Config pills) don't take
+            // an already enlarged size as their base.
+            ScaleMenuStyles();
         }
 
         /// <summary>

@@ -66,13 +66,14 @@ namespace BadScoutWatcher
 
         /// <summary>
         /// When the lobby of this folder started: the date in its name, else its last write time.
+        /// The name is read in the current culture's calendar, the one LobbyLogger writes it in.
         /// </summary>
         private static DateTime FolderTime(string folder)
         {
             Match match = FolderName.Match(Path.GetFileName(folder));
             DateTime started;
             if (match.Success && DateTime.TryParseExact(match.Groups[1].Value, "yyyy-MM-dd_HH-mm",
-                CultureInfo.InvariantCulture, DateTimeStyles.None, out started))
+                CultureInfo.CurrentCulture, DateTimeStyles.None, out started))
             {
                 return started;
             }

@@ -6,7 +6,7 @@
  * to the voice detectors. The sound itself is never changed. Unity calls must stay on the main
  * thread, so Update publishes the current WatchClock time and output sample rate for the audio
  * thread to read; block times run on from the previous buffer and are only moved up to the
- * published time when they fall more than a second behind it, as after the voice stopped playing.
+ * published time when they fall more than 0.25 s behind it, as after the voice stopped playing.
  */
 using System;
 using System.Collections.Concurrent;
@@ -29,9 +29,10 @@ namespace BadScoutWatcher.Detectors
 
         /// <summary>
         /// Block times further than this behind the published clock, e.g. after the voice stopped
-        /// playing for a while, are moved up to it.
+        /// playing for a while, are moved up to it. It stays below the 0.3 s of silence after which
+        /// ReplayDetector closes a clip, so a lagging block time never cuts a clip short.
         /// </summary>
-        private const double MaxDrift = 1.0;
+        private const double MaxDrift = 0.25;
 
         /// <summary>
         /// Captures only while true. Set on the main thread, read on the audio thread.

@@ -115,10 +115,10 @@ namespace BadScoutWatcher.Tests
             Directory.CreateDirectory(dir);
             const int rate = 8000;
             var random = new System.Random(1);
-            // A clipped full-scale square, a 2 s shaped clip played three times, a steady hum.
+            // A clipped full-scale square, a 2 s shaped clip played three times 0.5 s apart, a steady hum.
             WriteWav(Path.Combine(dir, "loud.wav"), rate, Enumerable.Range(0, 5 * rate).Select(i => (i / 20) % 2 == 0 ? -1f : 1f));
             float[] clip = Enumerable.Range(0, 2 * rate).Select(i => (float)((0.05 + 0.5 * Math.Abs(Math.Sin(Math.PI * 3 * i / (2.0 * rate)))) * (random.NextDouble() * 2 - 1))).ToArray();
-            WriteWav(Path.Combine(dir, "clip.wav"), rate, Enumerable.Repeat(clip.Concat(new float[rate / 2]), 3).SelectMany(x => x));
+            WriteWav(Path.Combine(dir, "clip.wav"), rate, clip);
             WriteWav(Path.Combine(dir, "hum.wav"), rate, Enumerable.Range(0, 62 * rate).Select(i => (float)(0.3 * Math.Sin(2 * Math.PI * 220 * i / rate))));
             HostRun run = HostRun.Start(string.Join("\n",
                 "join host Lobby1 Me 76561190000000001",
@@ -131,6 +131,10 @@ namespace BadScoutWatcher.Tests
                 "move Dan 20 0 0 ground",
                 "wait 1.2",
                 "voice Bob " + Path.Combine(dir, "loud.wav"),
+                "voice Cat " + Path.Combine(dir, "clip.wav"),
+                "wait 0.5",
+                "voice Cat " + Path.Combine(dir, "clip.wav"),
+                "wait 0.5",
                 "voice Cat " + Path.Combine(dir, "clip.wav"),
                 "voice Dan " + Path.Combine(dir, "hum.wav"),
                 "wait 1",

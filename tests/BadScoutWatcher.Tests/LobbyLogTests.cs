@@ -1,5 +1,8 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace BadScoutWatcher.Tests
@@ -70,6 +73,27 @@ namespace BadScoutWatcher.Tests
             Assert.True(File.Exists(Path.Combine(logs, "Shared", "LobbyLog 2020-01-02_10-00", "BSWLogs.log")));
             string log = File.ReadAllText(Directory.GetFiles(logs, "BSWLogs.log", SearchOption.AllDirectories).Single(f => f.Contains(System.DateTime.Now.Year + "-") && !f.Contains("Shared")));
             Assert.Contains("JOIN     Bob [ip] (actor 2)", log);
+        }
+
+        /// <summary>A folder name written in a culture's own calendar reads back as the same time.</summary>
+        [Fact]
+        public void RetentionReadsAFolderDateInTheCalendarItWasWrittenIn()
+        {
+            MethodInfo folderTime = typeof(LogRetention).GetMethod("FolderTime", BindingFlags.NonPublic | BindingFlags.Static);
+            CultureInfo before = CultureInfo.CurrentCulture;
+            try
+            {
+                var started = new DateTime(2026, 3, 14, 21, 7, 0);
+                foreach (string culture in new[] { "ar-SA", "th-TH" })
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo(culture);
+                    Assert.Equal(started, folderTime.Invoke(null, new object[] { "LobbyLog " + started.ToString("yyyy-MM-dd_HH-mm") }));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = before;
+            }
         }
 
         [Fact]

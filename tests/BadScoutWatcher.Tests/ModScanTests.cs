@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace BadScoutWatcher.Tests
@@ -20,6 +22,16 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("AUTOKICK Eve (actor 5) | uses a known cheat mod (Cherry cheat user)", log);
             Assert.Contains("label \"Auto-kicked Eve\"", run.Output);
             Assert.Contains("label \"•  rpc RPC_HatSync\"", run.Output);
+        }
+
+        [Fact]
+        public void APlayerGivenTheActorNumberOfACheatModUserWhoLeftStartsClean()
+        {
+            HostRun run = HostRun.Start("ModScanTwoLobbies");
+            string logs = string.Concat(Directory.GetFiles(Path.Combine(run.Game, "BepInEx", "BSWLobbyLogs"), "BSWLogs.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+            Assert.Contains("CHEATMOD Eve (actor 3) | Cherry cheat owner", logs);
+            Assert.Contains("PROPS    Dan (actor 3)", logs);
+            Assert.DoesNotContain("AUTOKICK", logs);
         }
 
         [Fact]

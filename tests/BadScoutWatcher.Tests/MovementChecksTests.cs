@@ -13,6 +13,7 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("FLAG     Bob (actor 2) | Airborne | High risk | +15 -> threat 15% | Airborne 10.0 s, no ground contact; 15.0 m", log);
             Assert.Contains("label \"Bob · Airborne\"", run.Output);
             Assert.Contains("FLAG     Carl (actor 3) | Velocity | Medium risk | +10 -> threat 10% | Speed 40.0 m/s sustained over 3 frames", log);
+            Assert.Contains("SKIP     Dana (actor 4) | Airborne not flagged | not grounded for 10.2 s but standing on the floor (0.5 m)", log);
         }
 
         [Fact]

@@ -22,6 +22,8 @@ namespace BadScoutWatcher.Tests
             Assert.Contains("label \"Player 2\"", streaming);
             Assert.Contains("label \"You\"", streaming);
             Assert.DoesNotContain("label \"Bob\"", streaming);
+            Assert.Contains("(High risk, +100)  ·  made Player 3 die", streaming);
+            Assert.DoesNotContain("label \"made Cat die", streaming);
             Assert.Contains("game reads Me = 76561190000000001", normal);
             Assert.Contains("label \"Bob\"", normal);
         }

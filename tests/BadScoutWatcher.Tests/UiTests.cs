@@ -136,6 +136,8 @@ namespace BadScoutWatcher.Tests
             Assert.Equal("B51A68FF", Setting(run, "UI Theme", "TopLineColor"));
             Assert.Equal("1.2", Setting(run, "Customize", "MenuSize"));
             Assert.Contains("window \"#8888\" @40,40 600x480", Screen(run, "UISIZE"));
+            // A saved text size of 150 % enlarges the header's Language button once (font 21, not 32).
+            Assert.Contains("button \"Language\" @205,54 128x33", HostRun.Start("config Customize TextScale 1.5\njoin host Lobby1 Me 76561190000000001\nwait 0.3\nscreen").Output);
             // Blacklist and Logs.
             Assert.Contains("P|76561190000000002|Bob|", run.Read("BepInEx/config", "BadScoutWatcher.blacklist.txt"));
             Assert.Contains("Hidden while streamer mode is on.", Screen(run, "LOGS"));
@@ -175,6 +177,8 @@ namespace BadScoutWatcher.Tests
             string jump2 = Screen(run, "JUMP2");
             Assert.Contains("label \"KeepLogDays\"", jump2);
             Assert.Contains("texture \"white\" @55,228 2x140", jump2);
+            Assert.Contains("button \"ﺪﻋﺍﻮﻘﻟﺍﻭ ﺔﻴﺻﻮﺼﺨﻟﺍ  -  ﺚﺒﻟﺍ ﻊﺿﻭ\"", Screen(run, "ARABIC-RESULTS"));
+            Assert.Matches("texture \"white\" @55,\\d+ 2x\\d+", Screen(run, "ARABIC-JUMP"));
         }
 
         [Fact]
@@ -190,6 +194,7 @@ namespace BadScoutWatcher.Tests
             };
             foreach (var (choice, text) in expected)
                 Assert.Contains("button \"" + text + "\"", Screen(run, "LANGUAGE " + choice));
+            Assert.Contains("label \"[ﻒﻴﻀﻤﻟﺍ]\"", Screen(run, "LANGUAGE ﺔﻴﺑﺮﻌﻟﺍ"));
         }
 
         [Fact]
