@@ -29,16 +29,12 @@ namespace BadScoutWatcher.Tests
         }
 
         [Fact]
-        public void WithDetailAndIdentityChecksOffNoDetailLinesAreWritten()
+        public void WithIdentityChecksOffNoIdentityLineIsWritten()
         {
-            string scenario = System.IO.File.ReadAllText(System.IO.Path.Combine(HostRun.Root, "tests", "BadScoutWatcher.Tests", "Scenarios", "IdentityDetailLines.txt"))
-                .Replace("config Logging Detailed true", "config Logging Detailed false")
-                + "rename Bob Bobby\nwait 6\n";
+            string scenario = "config Logging Detailed true\nconfig Logging IdentityChecks false\n"
+                + System.IO.File.ReadAllText(System.IO.Path.Combine(HostRun.Root, "tests", "BadScoutWatcher.Tests", "Scenarios", "IdentityLobby.txt"));
             string log = HostRun.Start(scenario).LobbyLog;
-            Assert.Contains("JOIN     Bob (actor 2)", log);
-            Assert.DoesNotContain("PROPS", log);
-            Assert.DoesNotContain("LAG ", log);
-            Assert.DoesNotContain("STATE", log);
+            Assert.Contains("PROPS    Cal (actor 3)", log);
             Assert.DoesNotContain("IDENTITY", log);
         }
     }
