@@ -115,11 +115,7 @@ public static class Program
                 foreach (var p in PhotonNetwork.PlayerList) Spawn(p, Vector3.zero);
                 break;
             case "player": Spawn(PhotonHost.AddRemotePlayer(w[1], w[2]), w.Count >= 6 ? Vec(w[3], w[4], w[5]) : Vector3.zero); break;
-            case "leave":
-                Character gone = Character.AllCharacters.FirstOrDefault(c => c.photonView.Owner == P(w[1]));
-                PhotonHost.RemovePlayer(P(w[1]).ActorNumber);
-                if (gone != null) Object.Destroy(gone.gameObject);
-                break;
+            case "leave": PhotonHost.RemovePlayer(P(w[1]).ActorNumber); break;
             case "master": PhotonHost.SetMaster(P(w[1]).ActorNumber); break;
             case "ping": PhotonHost.SetPing((int)Num(w[1])); break;
             case "props":
@@ -275,7 +271,7 @@ public static class Program
         players.TryGetValue(nick, out var p) ? p : throw new InvalidOperationException("no player " + nick);
 
     private static Character CharacterOf(string nick) =>
-        Character.AllCharacters.First(c => c != null && c.photonView.Owner == P(nick));
+        Character.AllCharacters.FirstOrDefault(c => c != null && c.photonView.Owner == P(nick)) ?? throw new InvalidOperationException("no character of " + nick);
 
     /// <summary>NAME: that player's character; NAME:player: their inventory object; @Type: a scene object of that game type, made on first use.</summary>
     private static int ViewOf(string target)
@@ -287,7 +283,7 @@ public static class Program
             {
                 Type type = typeof(Character).Assembly.GetType(target.Substring(1), true);
                 go = new GameObject(type.Name);
-                PhotonHost.AddView(go, PhotonNetwork.MasterClient);
+                PhotonHost.AddView(go, PhotonNetwork.MasterClient, true);
                 go.AddComponent(type);
                 sceneObjects[target] = go;
             }

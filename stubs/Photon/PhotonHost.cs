@@ -60,9 +60,9 @@ namespace Photon.Pun
         }
 
         /// <summary>
-        /// A player leaves (or is closed by the master): OnPlayerLeftRoom, then, when it was the
-        /// master, the lowest remaining actor becomes master (OnMasterClientSwitched). Removing the
-        /// local player leaves the room.
+        /// A player leaves (or is closed by the master): OnPlayerLeftRoom, then the objects they
+        /// instantiated are destroyed and, when it was the master, the lowest remaining actor
+        /// becomes master (OnMasterClientSwitched). Removing the local player leaves the room.
         /// </summary>
         public static void RemovePlayer(int actor)
         {
@@ -76,6 +76,7 @@ namespace Photon.Pun
             room.Players.Remove(actor);
             player.IsInactive = true;
             PhotonNetwork.ForEachTarget(cb => cb.OnPlayerLeftRoom(player));
+            PhotonNetwork.DestroyPlayerObjects(actor);
             if (room.MasterClientId == actor && room.Players.Count > 0 && PhotonNetwork.CurrentRoom == room)
                 SetMaster(room.Players.Keys.Min());
         }
@@ -121,13 +122,13 @@ namespace Photon.Pun
         public static GameObject ReceiveInstantiate(int senderActor, string prefabName) =>
             ReceiveInstantiate(senderActor, new Hashtable { [(byte)0] = prefabName });
 
-        /// <summary>Gives the object a PhotonView owned by the player, with a fresh view id.</summary>
-        public static PhotonView AddView(GameObject go, Player owner)
+        /// <summary>Gives the object a PhotonView owned by the player, with a fresh view id (a scene object's when asked).</summary>
+        public static PhotonView AddView(GameObject go, Player owner, bool sceneObject = false)
         {
             PhotonView view = go.GetComponent<PhotonView>();
             if (view == null) view = go.AddComponent<PhotonView>();
             view.Owner = owner;
-            view.ViewID = AllocateViewId(owner != null ? owner.ActorNumber : 0);
+            view.ViewID = AllocateViewId(owner != null && !sceneObject ? owner.ActorNumber : 0);
             return view;
         }
 

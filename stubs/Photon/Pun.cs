@@ -138,11 +138,22 @@ namespace Photon.Pun
             return true;
         }
 
+        /// <summary>Leaving cleans up every object the players instantiated; outside a room the local player has no actor number.</summary>
         public static bool LeaveRoom(bool becomeInactive = true)
         {
             if (CurrentRoom == null) return false;
             CurrentRoom = null;
+            DestroyPlayerObjects(0);
+            LocalPlayer.ActorNumber = -1;
             return true;
+        }
+
+        /// <summary>Destroys the objects this actor instantiated (view ids actor * 1000 + n), every player's for actor 0.</summary>
+        internal static void DestroyPlayerObjects(int actor)
+        {
+            List<PhotonView> views;
+            lock (Views) views = Views.Values.Where(v => v != null && v.ViewID >= 1000 && (actor == 0 || v.ViewID / 1000 == actor)).ToList();
+            foreach (PhotonView view in views) Destroy(view.gameObject);
         }
 
         /// <summary>Destroys the networked object for everyone.</summary>

@@ -21,7 +21,7 @@ namespace BadScoutWatcher.Tests
                 "Eve (actor 5) | Timer change without being host", "Finn (actor 6) | Impossible push", "Gus (actor 7) | Self-warp",
                 "Hal (actor 8) | Spawn request to host" })
                 Assert.Contains("EVIDENCE " + hit + " confirmed", log);
-            Assert.Contains("RPC      SHIELD BYPASSED | Gus (actor 7)", log);
+            Assert.Contains("RPC      SHIELD BYPASSED | Ivy (actor 9)", log);
         }
 
         [Fact]
