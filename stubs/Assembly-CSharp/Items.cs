@@ -5,11 +5,20 @@ using System.Runtime.CompilerServices;
 using Photon.Pun;
 using UnityEngine;
 
-/// <summary>Item names by item id (the game's item list).</summary>
+/// <summary>Item names by item id (the game's item list; the stand-in lists a name when it first makes an item of it).</summary>
 public static class ItemDatabase
 {
     public static readonly Dictionary<ushort, string> Names = new Dictionary<ushort, string>();
     public static string NameOf(ushort itemID) => Names.TryGetValue(itemID, out string name) ? name : "Item" + itemID;
+
+    /// <summary>The id of that item name; a new name gets the next id.</summary>
+    public static ushort IdOf(string name)
+    {
+        foreach (KeyValuePair<ushort, string> entry in Names)
+            if (entry.Value == name) return entry.Key;
+        Names[(ushort)Names.Count] = name;
+        return (ushort)(Names.Count - 1);
+    }
 }
 
 public enum DataEntryKey : byte { None = 0, Uses = 1, Fuel = 2, Cooked = 3, Color = 4, Charge = 5, Freshness = 6, Backpack = 7 }
@@ -216,8 +225,7 @@ public class CharacterItems : MonoBehaviourPun
     public void RPC_SpawnItemInHandMaster(string itemName)
     {
         if (PhotonNetwork.InRoom && !PhotonNetwork.IsMasterClient) return;
-        Item item = new GameObject(itemName).AddComponent<Item>();
-        item.data = new ItemInstanceData();
+        Item item = GameWorld.MakePrefab(itemName).GetComponent<Item>();
         if (character != null) character.data.currentItem = item;
     }
 
@@ -238,10 +246,11 @@ public class CharacterItems : MonoBehaviourPun
         if (!owner.backpackSlot.IsEmpty()) carriedItems++;
     }
 
-    private static Item NewItem(ushort itemID)
+    /// <summary>The dropped item: a network object of the dropper's, as a spawn makes it.</summary>
+    private Item NewItem(ushort itemID)
     {
-        Item item = new GameObject(ItemDatabase.NameOf(itemID)).AddComponent<Item>();
-        item.itemID = itemID;
+        Item item = GameWorld.MakePrefab(ItemDatabase.NameOf(itemID)).GetComponent<Item>();
+        PhotonHost.AddView(item.gameObject, photonView.Owner);
         return item;
     }
 }

@@ -146,8 +146,7 @@ public static class GameWorld
         if (WorldPrefabs.Contains(name)) return go;
         Item item = go.AddComponent<Item>();
         item.data = new ItemInstanceData();
-        foreach (KeyValuePair<ushort, string> entry in ItemDatabase.Names)
-            if (entry.Value == name) item.itemID = entry.Key;
+        item.itemID = ItemDatabase.IdOf(name);
         return go;
     }
 

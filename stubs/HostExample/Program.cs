@@ -200,7 +200,7 @@ public static class Program
             case "get": Console.WriteLine("get " + w[1] + " " + w[2] + " = " + Member(w[1], w[2], null, false)); break;
             case "set": Member(w[1], w[2], Arg(w[3]), true); break;
             case "hold":
-                Item held = new GameObject(w[2]).AddComponent<Item>();
+                Item held = GameWorld.MakePrefab(w[2]).GetComponent<Item>();
                 PhotonHost.AddView(held.gameObject, P(w[1]));
                 CharacterOf(w[1]).data.currentItem = held;
                 break;

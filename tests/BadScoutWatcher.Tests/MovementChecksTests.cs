@@ -38,6 +38,7 @@ namespace BadScoutWatcher.Tests
         {
             string log = HostRun.Start("MovementExemptions").LobbyLog;
             Assert.Contains("SKIP     Bob (actor 2) | air checks not flagged | carrying configured hover item SkyLift-2", log);
+            Assert.Contains("SKIP     Eve (actor 5) | air checks not flagged | carrying Glider", log);
             Assert.Contains("SKIP     Dana (actor 4) | Airborne not flagged | they warped / respawned less than 10 s ago", log);
             Assert.Contains("SKIP     Carl (actor 3) | Velocity not flagged | the lobby is lagging", log);
             Assert.Contains("SKIP     Carl (actor 3) | Velocity not flagged | the ending cutscene / credits is playing", log);
