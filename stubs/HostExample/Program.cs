@@ -40,6 +40,10 @@ public static class Program
         Directory.CreateDirectory(Paths.PluginPath);
         File.Copy(Path.Combine(AppContext.BaseDirectory, "plugin", "BadScoutWatcher.dll"), Path.Combine(Paths.PluginPath, "BadScoutWatcher.dll"), true);
         PhotonHost.PrefabFactory = GameWorld.MakePrefab;
+        // The game's RPC list, as its build puts it in the network settings: every [PunRPC] method name of the game.
+        PhotonNetwork.PhotonServerSettings.RpcList.AddRange(typeof(Character).Assembly.GetTypes()
+            .SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(m => m.IsDefined(typeof(PunRPC), false)).Select(m => m.Name).Distinct().OrderBy(n => n, StringComparer.Ordinal));
         Logger.Listeners.Add(new ConsoleLogListener());
         Logger.Listeners.Add(new DiskLogListener(Path.Combine(Paths.BepInExRootPath, "LogOutput.log")));
         Console.WriteLine("game folder: " + game);
@@ -130,7 +134,7 @@ public static class Program
             case "affliction":
                 CharacterOf(w[1]).refs.afflictions.afflictionList.Add(new Affliction(Enum.Parse<Affliction.AfflictionType>(w[2], true)));
                 break;
-            case "rpc": PhotonHost.ReceiveRpc(P(w[1]).ActorNumber, ViewOf(w[2]), w[3], w.Skip(4).Select(Arg).ToArray()); break;
+            case "rpc": PhotonHost.ReceiveRpc(P(w[1]).ActorNumber, ViewOf(w[2]), Arg(w[3]), w.Skip(4).Select(Arg).ToArray()); break;
             case "rawrpc":
                 var data = new Hashtable();
                 foreach (string kv in w.Skip(2)) data[byte.Parse(kv.Substring(0, kv.IndexOf('=')))] = Arg(kv.Substring(kv.IndexOf('=') + 1));
@@ -213,7 +217,7 @@ public static class Program
                 Console.WriteLine("collision " + w[1] + " " + w[2] + (Physics.GetIgnoreCollision(ca, cb) ? " ignored" : " on"));
                 break;
             case "rpcs":
-                for (int i = 0; i < (int)Num(w[1]); i++) PhotonHost.ReceiveRpc(P(w[2]).ActorNumber, ViewOf(w[3]), w[4], w.Skip(5).Select(Arg).ToArray());
+                for (int i = 0; i < (int)Num(w[1]); i++) PhotonHost.ReceiveRpc(P(w[2]).ActorNumber, ViewOf(w[3]), Arg(w[4]), w.Skip(5).Select(Arg).ToArray());
                 Frame();
                 break;
             case "every":
@@ -391,7 +395,10 @@ public static class Program
         Frame();
     }
 
-    /// <summary>An argument: (x,y,z) a Vector3, true/false, a whole number an int, 1.5 or 2f a float, b:3 a byte, else a string.</summary>
+    /// <summary>
+    /// An argument: (x,y,z) a Vector3, true/false, a whole number an int, 1.5 or 2f a float, b:3 a
+    /// byte, i:NAME the byte index of that RPC in the RPC list, else a string.
+    /// </summary>
     private static object Arg(string s)
     {
         if (s.StartsWith("(") && s.EndsWith(")"))
@@ -401,6 +408,7 @@ public static class Program
         }
         if (s == "true" || s == "false") return s == "true";
         if (s.StartsWith("b:")) return byte.Parse(s.Substring(2));
+        if (s.StartsWith("i:")) return checked((byte)PhotonNetwork.PhotonServerSettings.RpcList.IndexOf(s.Substring(2)));
         if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
         // A whole number too long for an int (an account id) stays a string.
         if ((s.Contains('.') || s.EndsWith("f")) && float.TryParse(s.TrimEnd('f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;

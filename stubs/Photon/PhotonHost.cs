@@ -106,10 +106,10 @@ namespace Photon.Pun
         /// <summary>A raw RPC message from this actor (null sender when the actor is not in the room).</summary>
         public static void ReceiveRpc(int senderActor, Hashtable rpcData) => PhotonNetwork.ExecuteRpc(rpcData, GetPlayer(senderActor));
 
-        /// <summary>An RPC from this actor on the view, by method name.</summary>
-        public static void ReceiveRpc(int senderActor, int viewId, string methodName, params object[] args)
+        /// <summary>An RPC from this actor on the view, by method name (key 3) or by its byte index in the RPC list (key 5).</summary>
+        public static void ReceiveRpc(int senderActor, int viewId, object method, params object[] args)
         {
-            var rpcData = new Hashtable { [(byte)0] = viewId, [(byte)3] = methodName };
+            var rpcData = new Hashtable { [(byte)0] = viewId, [method is byte ? (byte)5 : (byte)3] = method };
             if (args != null && args.Length > 0) rpcData[(byte)4] = args;
             ReceiveRpc(senderActor, rpcData);
         }
