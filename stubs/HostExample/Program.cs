@@ -232,9 +232,18 @@ public static class Program
                 if (w[1] == "start") RunManager.Instance.StartRun(); else RunManager.Instance.EndRun();
                 break;
             case "pickup":
-                Item lying = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).LastOrDefault(i => i.name == w[2]) ?? throw new InvalidOperationException("no item " + w[2]);
-                CharacterOf(w[1]).player.AddItem(lying.itemID, lying.data, out _);
+                Item lying = ItemNamed(w[2]);
+                Player inventory = CharacterOf(w[1]).player;
+                inventory.AddItem(lying.itemID, lying.data, out ItemSlot slot);
                 Object.Destroy(lying.gameObject);
+                // A client's copy changes only by the host's sync: the item is taken back out of the
+                // slot and arrives with the inventory the host sends.
+                if (!PhotonNetwork.IsMasterClient)
+                {
+                    byte[] synced = inventory.SerializeInventory();
+                    slot?.EmptyOut();
+                    PhotonHost.ReceiveRpc(PhotonNetwork.MasterClient.ActorNumber, inventory.view.ViewID, "SyncInventoryRPC", synced, false);
+                }
                 Frame();
                 break;
             case "count": Console.WriteLine("count " + w[1] + ": " + Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Count(i => i.name == w[1])); break;
@@ -273,6 +282,10 @@ public static class Program
 
     private static Photon.Realtime.Player P(string nick) =>
         players.TryGetValue(nick, out var p) ? p : throw new InvalidOperationException("no player " + nick);
+
+    /// <summary>The last made item of that name that still exists (lying, or in a hand).</summary>
+    private static Item ItemNamed(string name) =>
+        Object.FindObjectsByType<Item>(FindObjectsSortMode.None).LastOrDefault(i => i.name == name) ?? throw new InvalidOperationException("no item " + name);
 
     private static Character CharacterOf(string nick) =>
         Character.AllCharacters.FirstOrDefault(c => c != null && c.photonView.Owner == P(nick)) ?? throw new InvalidOperationException("no character of " + nick);
@@ -396,19 +409,23 @@ public static class Program
     }
 
     /// <summary>
-    /// An argument: (x,y,z) a Vector3, true/false, a whole number an int, 1.5 or 2f a float, b:3 a
-    /// byte, i:NAME the byte index of that RPC in the RPC list, else a string.
+    /// An argument: (x,y,z) a Vector3, (x,y,z,w) a Quaternion, true/false, a whole number an int,
+    /// 1.5 or 2f a float, b:3 a byte, i:NAME the byte index of that RPC in the RPC list, inv:NICK
+    /// that player's inventory (Player.SerializeInventory), data:ITEM the instance data of the
+    /// last item of that name, else a string.
     /// </summary>
     private static object Arg(string s)
     {
         if (s.StartsWith("(") && s.EndsWith(")"))
         {
             string[] p = s.Trim('(', ')').Split(',');
-            return Vec(p[0], p[1], p[2]);
+            return p.Length == 4 ? new Quaternion(Num(p[0]), Num(p[1]), Num(p[2]), Num(p[3])) : Vec(p[0], p[1], p[2]);
         }
         if (s == "true" || s == "false") return s == "true";
         if (s.StartsWith("b:")) return byte.Parse(s.Substring(2));
         if (s.StartsWith("i:")) return checked((byte)PhotonNetwork.PhotonServerSettings.RpcList.IndexOf(s.Substring(2)));
+        if (s.StartsWith("inv:")) return CharacterOf(s.Substring(4)).player.SerializeInventory();
+        if (s.StartsWith("data:")) return ItemNamed(s.Substring(5)).data;
         if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
         // A whole number too long for an int (an account id) stays a string.
         if ((s.Contains('.') || s.EndsWith("f")) && float.TryParse(s.TrimEnd('f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;

@@ -18,8 +18,10 @@ namespace BadScoutWatcher.Tests
             Assert.Matches(@"ITEM     inventory\+ \| Bob \(actor 2\) \| Lantern \| id \w+ \| created by 3 \| added to their inventory", log);
             Assert.Matches(@"ITEM     drop \| Bob \(actor 2\) \| Lantern \| id \w+ \| created by 3 \| rpc sender 2", log);
             Assert.Matches(@"\[ItemTrace\] drop \| Bob \(actor 2\) \| Lantern", run.Output);
+            // Bob sets his bugle's data (its name and origin are kept) and throws it from his hand.
+            Assert.Matches(@"ITEM     drop \| Bob \(actor 2\) \| Bugle \| id \w+ \| created by 2 \| rpc sender 2", log);
             // The drop from the empty slot 2 gives nothing.
-            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"ITEM     drop"));
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, @"ITEM     drop").Count);
             // H2: six ropes at once flood and are removed for everyone; twelve apples in 10 s flood.
             Assert.Contains("FLAG     Bob (actor 2) | Item Flood | High risk | +30 -> threat 30% | 6 item spawns in 500 ms", log);
             Assert.Contains("Item flood from actor 2: removed spam item(s) for everyone.", run.Output);
@@ -32,9 +34,10 @@ namespace BadScoutWatcher.Tests
         }
 
         [Fact]
-        public void AsClientFloodedItemsAreRemovedLocally()
+        public void AsClientPickUpsAreTracedFromTheSyncAndFloodedItemsAreRemovedLocally()
         {
             HostRun run = HostRun.Start("ItemsClient");
+            Assert.Matches(@"ITEM     inventory\+ \| Bob \(actor 4\) \| Lantern \| id \w+ \| created by 3 \| added to their inventory", run.LobbyLog);
             Assert.Contains("FLAG: Cat | +30% Threat | Reason: 6 item spawns in 500 ms", run.Output);
             Assert.Contains("removed spam item(s) from your game only", run.Output);
             Assert.Contains("count Apple: 0", run.Output);
