@@ -67,10 +67,11 @@ public class Character : MonoBehaviourPun
         else WarpPlayerRPC(position, poof);
     }
 
+    /// <summary>Puts the character's centre at the position.</summary>
     [PunRPC, MethodImpl(MethodImplOptions.NoInlining)]
     public void WarpPlayerRPC(Vector3 position, bool poof)
     {
-        transform.position = position;
+        transform.position += position - Center;
         warping = true;
         timeLastWarped = Time.time;
         data.fallSeconds = 0f;

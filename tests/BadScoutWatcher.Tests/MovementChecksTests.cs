@@ -20,7 +20,8 @@ namespace BadScoutWatcher.Tests
         {
             HostRun run = HostRun.Start("MovementLocalSnapback");
             Assert.Contains("get Me Character.transform.position = (0.00, 30.00, 0.00)", run.Output);
-            Assert.Contains("get Me Character.transform.position = (0.00, 1.00, 0.00)", run.Output);
+            // The warp puts the scout's centre back at the stored centre: it stands where it left the ground.
+            Assert.Contains("get Me Character.transform.position = (0.00, 0.00, 0.00)", run.Output);
             Assert.Contains("label \"Me returned to last ground point after 5s airborne\"", run.Output);
         }
 

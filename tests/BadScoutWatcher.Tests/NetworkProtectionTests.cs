@@ -76,7 +76,7 @@ namespace BadScoutWatcher.Tests
         {
             HostRun run = HostRun.Start("NetworkSelfWarpInRun");
             string log = run.LobbyLog;
-            Assert.Contains("get Bob Character.transform.position = (60.00, 0.00, 0.00)", run.Output);
+            Assert.Contains("get Bob Character.Center = (60.00, 0.00, 0.00)", run.Output);
             Assert.Contains("NOTE     Bob (actor 2) | Self-warp noted, waiting for a second sighting | teleported themselves 60 m", log);
             Assert.Contains("SKIP     Carl (actor 3) | Self warp not flagged | other players warped at the same moment", log);
             Assert.Contains("SKIP     Dana (actor 4) | Self warp not flagged | other players warped at the same moment", log);
