@@ -40,6 +40,10 @@ public static class Program
         Directory.CreateDirectory(Paths.PluginPath);
         File.Copy(Path.Combine(AppContext.BaseDirectory, "plugin", "BadScoutWatcher.dll"), Path.Combine(Paths.PluginPath, "BadScoutWatcher.dll"), true);
         PhotonHost.PrefabFactory = GameWorld.MakePrefab;
+        // The game's RPC list, as its build puts it in the network settings: every [PunRPC] method name of the game.
+        PhotonNetwork.PhotonServerSettings.RpcList.AddRange(typeof(Character).Assembly.GetTypes()
+            .SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(m => m.IsDefined(typeof(PunRPC), false)).Select(m => m.Name).Distinct().OrderBy(n => n, StringComparer.Ordinal));
         Logger.Listeners.Add(new ConsoleLogListener());
         Logger.Listeners.Add(new DiskLogListener(Path.Combine(Paths.BepInExRootPath, "LogOutput.log")));
         Console.WriteLine("game folder: " + game);
@@ -115,11 +119,7 @@ public static class Program
                 foreach (var p in PhotonNetwork.PlayerList) Spawn(p, Vector3.zero);
                 break;
             case "player": Spawn(PhotonHost.AddRemotePlayer(w[1], w[2]), w.Count >= 6 ? Vec(w[3], w[4], w[5]) : Vector3.zero); break;
-            case "leave":
-                Character gone = Character.AllCharacters.FirstOrDefault(c => c.photonView.Owner == P(w[1]));
-                PhotonHost.RemovePlayer(P(w[1]).ActorNumber);
-                if (gone != null) Object.Destroy(gone.gameObject);
-                break;
+            case "leave": PhotonHost.RemovePlayer(P(w[1]).ActorNumber); break;
             case "master": PhotonHost.SetMaster(P(w[1]).ActorNumber); break;
             case "ping": PhotonHost.SetPing((int)Num(w[1])); break;
             case "props":
@@ -134,7 +134,7 @@ public static class Program
             case "affliction":
                 CharacterOf(w[1]).refs.afflictions.afflictionList.Add(new Affliction(Enum.Parse<Affliction.AfflictionType>(w[2], true)));
                 break;
-            case "rpc": PhotonHost.ReceiveRpc(P(w[1]).ActorNumber, ViewOf(w[2]), w[3], w.Skip(4).Select(Arg).ToArray()); break;
+            case "rpc": PhotonHost.ReceiveRpc(P(w[1]).ActorNumber, ViewOf(w[2]), Arg(w[3]), w.Skip(4).Select(Arg).ToArray()); break;
             case "rawrpc":
                 var data = new Hashtable();
                 foreach (string kv in w.Skip(2)) data[byte.Parse(kv.Substring(0, kv.IndexOf('=')))] = Arg(kv.Substring(kv.IndexOf('=') + 1));
@@ -204,7 +204,7 @@ public static class Program
             case "get": Console.WriteLine("get " + w[1] + " " + w[2] + " = " + Member(w[1], w[2], null, false)); break;
             case "set": Member(w[1], w[2], Arg(w[3]), true); break;
             case "hold":
-                Item held = new GameObject(w[2]).AddComponent<Item>();
+                Item held = GameWorld.MakePrefab(w[2]).GetComponent<Item>();
                 PhotonHost.AddView(held.gameObject, P(w[1]));
                 CharacterOf(w[1]).data.currentItem = held;
                 break;
@@ -217,7 +217,7 @@ public static class Program
                 Console.WriteLine("collision " + w[1] + " " + w[2] + (Physics.GetIgnoreCollision(ca, cb) ? " ignored" : " on"));
                 break;
             case "rpcs":
-                for (int i = 0; i < (int)Num(w[1]); i++) PhotonHost.ReceiveRpc(P(w[2]).ActorNumber, ViewOf(w[3]), w[4], w.Skip(5).Select(Arg).ToArray());
+                for (int i = 0; i < (int)Num(w[1]); i++) PhotonHost.ReceiveRpc(P(w[2]).ActorNumber, ViewOf(w[3]), Arg(w[4]), w.Skip(5).Select(Arg).ToArray());
                 Frame();
                 break;
             case "every":
@@ -232,9 +232,18 @@ public static class Program
                 if (w[1] == "start") RunManager.Instance.StartRun(); else RunManager.Instance.EndRun();
                 break;
             case "pickup":
-                Item lying = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).LastOrDefault(i => i.name == w[2]) ?? throw new InvalidOperationException("no item " + w[2]);
-                CharacterOf(w[1]).player.AddItem(lying.itemID, lying.data, out _);
+                Item lying = ItemNamed(w[2]);
+                Player inventory = CharacterOf(w[1]).player;
+                inventory.AddItem(lying.itemID, lying.data, out ItemSlot slot);
                 Object.Destroy(lying.gameObject);
+                // A client's copy changes only by the host's sync: the item is taken back out of the
+                // slot and arrives with the inventory the host sends.
+                if (!PhotonNetwork.IsMasterClient)
+                {
+                    byte[] synced = inventory.SerializeInventory();
+                    slot?.EmptyOut();
+                    PhotonHost.ReceiveRpc(PhotonNetwork.MasterClient.ActorNumber, inventory.view.ViewID, "SyncInventoryRPC", synced, false);
+                }
                 Frame();
                 break;
             case "count": Console.WriteLine("count " + w[1] + ": " + Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Count(i => i.name == w[1])); break;
@@ -274,8 +283,12 @@ public static class Program
     private static Photon.Realtime.Player P(string nick) =>
         players.TryGetValue(nick, out var p) ? p : throw new InvalidOperationException("no player " + nick);
 
+    /// <summary>The last made item of that name that still exists (lying, or in a hand).</summary>
+    private static Item ItemNamed(string name) =>
+        Object.FindObjectsByType<Item>(FindObjectsSortMode.None).LastOrDefault(i => i.name == name) ?? throw new InvalidOperationException("no item " + name);
+
     private static Character CharacterOf(string nick) =>
-        Character.AllCharacters.First(c => c != null && c.photonView.Owner == P(nick));
+        Character.AllCharacters.FirstOrDefault(c => c != null && c.photonView.Owner == P(nick)) ?? throw new InvalidOperationException("no character of " + nick);
 
     /// <summary>NAME: that player's character; NAME:player: their inventory object; @Type: a scene object of that game type, made on first use.</summary>
     private static int ViewOf(string target)
@@ -287,7 +300,7 @@ public static class Program
             {
                 Type type = typeof(Character).Assembly.GetType(target.Substring(1), true);
                 go = new GameObject(type.Name);
-                PhotonHost.AddView(go, PhotonNetwork.MasterClient);
+                PhotonHost.AddView(go, PhotonNetwork.MasterClient, true);
                 go.AddComponent(type);
                 sceneObjects[target] = go;
             }
@@ -395,16 +408,24 @@ public static class Program
         Frame();
     }
 
-    /// <summary>An argument: (x,y,z) a Vector3, true/false, a whole number an int, 1.5 or 2f a float, b:3 a byte, else a string.</summary>
+    /// <summary>
+    /// An argument: (x,y,z) a Vector3, (x,y,z,w) a Quaternion, true/false, a whole number an int,
+    /// 1.5 or 2f a float, b:3 a byte, i:NAME the byte index of that RPC in the RPC list, inv:NICK
+    /// that player's inventory (Player.SerializeInventory), data:ITEM the instance data of the
+    /// last item of that name, else a string.
+    /// </summary>
     private static object Arg(string s)
     {
         if (s.StartsWith("(") && s.EndsWith(")"))
         {
             string[] p = s.Trim('(', ')').Split(',');
-            return Vec(p[0], p[1], p[2]);
+            return p.Length == 4 ? new Quaternion(Num(p[0]), Num(p[1]), Num(p[2]), Num(p[3])) : Vec(p[0], p[1], p[2]);
         }
         if (s == "true" || s == "false") return s == "true";
         if (s.StartsWith("b:")) return byte.Parse(s.Substring(2));
+        if (s.StartsWith("i:")) return checked((byte)PhotonNetwork.PhotonServerSettings.RpcList.IndexOf(s.Substring(2)));
+        if (s.StartsWith("inv:")) return CharacterOf(s.Substring(4)).player.SerializeInventory();
+        if (s.StartsWith("data:")) return ItemNamed(s.Substring(5)).data;
         if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
         // A whole number too long for an int (an account id) stays a string.
         if ((s.Contains('.') || s.EndsWith("f")) && float.TryParse(s.TrimEnd('f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;

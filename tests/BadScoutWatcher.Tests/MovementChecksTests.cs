@@ -21,7 +21,8 @@ namespace BadScoutWatcher.Tests
         {
             HostRun run = HostRun.Start("MovementLocalSnapback");
             Assert.Contains("get Me Character.transform.position = (0.00, 30.00, 0.00)", run.Output);
-            Assert.Contains("get Me Character.transform.position = (0.00, 1.00, 0.00)", run.Output);
+            // The warp puts the scout's centre back at the stored centre: it stands where it left the ground.
+            Assert.Contains("get Me Character.transform.position = (0.00, 0.00, 0.00)", run.Output);
             Assert.Contains("label \"Me returned to last ground point after 5s airborne\"", run.Output);
         }
 
@@ -39,6 +40,7 @@ namespace BadScoutWatcher.Tests
         {
             string log = HostRun.Start("MovementExemptions").LobbyLog;
             Assert.Contains("SKIP     Bob (actor 2) | air checks not flagged | carrying configured hover item SkyLift-2", log);
+            Assert.Contains("SKIP     Eve (actor 5) | air checks not flagged | carrying Glider", log);
             Assert.Contains("SKIP     Dana (actor 4) | Airborne not flagged | they warped / respawned less than 10 s ago", log);
             Assert.Contains("SKIP     Carl (actor 3) | Velocity not flagged | the lobby is lagging", log);
             Assert.Contains("SKIP     Carl (actor 3) | Velocity not flagged | the ending cutscene / credits is playing", log);
