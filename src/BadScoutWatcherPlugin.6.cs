@@ -94,7 +94,7 @@ namespace BadScoutWatcher
                             continue;
                         }
                         if (entryMod.StartsWith("ambiguous (", StringComparison.OrdinalIgnoreCase))
-                            entryMod = GroupPrefix + entryMod.Substring(SwatchColumns).TrimEnd(')');
+                            entryMod = GroupPrefix + entryMod.Substring("ambiguous (".Length).TrimEnd(')');
                         else if (entryMod.Equals("ambiguous", StringComparison.OrdinalIgnoreCase))
                             entryMod = "used by several mods";
                         if (isRpc) { KnownRpcMods[entryKey] = entryMod; rpcCount++; }
@@ -736,7 +736,7 @@ namespace BadScoutWatcher
                 border = new RectOffset(cap, cap, cap, cap),
                 padding = new RectOffset(8, 8, 0, 0),
                 margin = new RectOffset(3, 3, 3, 3),
-                fixedHeight = SafeLandingMinFallHeightMeters,
+                fixedHeight = h,
             };
             s.normal.background = n;
             s.hover.background = h2;
