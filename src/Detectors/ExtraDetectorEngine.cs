@@ -533,15 +533,15 @@ namespace BadScoutWatcher.Detectors
                 // one point to weather or a campfire rather than a cheat.
                 if (id == "ColdHeat" && times.Count > 0)
                 {
-                    // Other scouts are compared against times[0], the oldest sighting still in
-                    // this player's window.
+                    // Other scouts are compared against now, the current sighting in this
+                    // player's window.
                     int simultaneous = 0;
                     foreach (KeyValuePair<int, ExtraPlayerState> other in States)
                     {
                         if (other.Key == st.Actor || other.Value == null)
                             continue;
                         if (other.Value.Sightings.TryGetValue(id, out List<double> otherTimes)
-                            && otherTimes != null && otherTimes.Exists(t => Math.Abs(t - times[0]) <= 5.0))
+                            && otherTimes != null && otherTimes.Exists(t => Math.Abs(t - now) <= 5.0))
                             simultaneous++;
                     }
                     if (simultaneous >= 2)

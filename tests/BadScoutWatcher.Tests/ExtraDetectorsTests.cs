@@ -109,6 +109,14 @@ namespace BadScoutWatcher.Tests
         }
 
         [Fact]
+        public void ColdHeatSkipsAScoutWhenOthersShowTheSameAtThisSighting()
+        {
+            string log = HostRun.Start("ExtraDetectorsColdHeatShared").LobbyLog;
+            Assert.Contains("SKIP     Fay (actor 6) | Immune to cold/heat not flagged | 3 scouts showed the same result within 5 s", log);
+            Assert.DoesNotContain("FLAG     Fay", log);
+        }
+
+        [Fact]
         public void VoiceDetectorsConfirmEarrapeReplayNotSpeechAndNonstop()
         {
             string dir = Path.Combine(Path.GetTempPath(), "bsw-voice-" + Guid.NewGuid().ToString("N"));
