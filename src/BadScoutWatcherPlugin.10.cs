@@ -85,14 +85,14 @@ namespace BadScoutWatcher
             {
                 // Vertical and horizontal wheel deltas are added, so a plain vertical wheel also
                 // moves the strip sideways.
-                state.Scroll.x += (current.delta.y + current.delta.x) * Sz(MaxClimbStep);
+                state.Scroll.x += (current.delta.y + current.delta.x) * Sz(40f);
                 current.Use();
             }
 
             float num = Sz(26f);
             float[] array = new float[names.Length];
             for (int i = 0; i < names.Length; i++)
-                array[i] = (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(names[i])).x + Sz(OverlayRowHeight);
+                array[i] = (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(names[i])).x + Sz(24f);
             // num2 is only used as an index for the bar label; with an empty names array it stays
             // 0 and the label is left blank.
             int num2 = Mathf.Clamp(active, 0, Mathf.Max(0, names.Length - 1));
@@ -103,7 +103,7 @@ namespace BadScoutWatcher
             GUIStyle guistyle = chipStyle ?? GUI.skin.button;
             // The mode button names the mode it switches to, not the current one.
             string text = flag ? Tr("Slide") : Tr("List");
-            float num3 = guistyle.CalcSize(new GUIContent(text)).x + Sz(OverlayRowHeight);
+            float num3 = guistyle.CalcSize(new GUIContent(text)).x + Sz(24f);
             if (flag)
             {
                 // Row is zeroed in list mode so a stale strip rect cannot catch wheel events.
@@ -114,8 +114,8 @@ namespace BadScoutWatcher
                 });
                 float num4 = 4f;
                 // The bar button takes the row width left over after the mode button and a gap,
-                // but never less than OverlayDefaultX.
-                Rect rect2 = new Rect(rect.x + 2f, rect.y + 3f, Mathf.Max(OverlayDefaultX, rect.width - num3 - num4 - 4f), num);
+                // but never less than 20 pixels.
+                Rect rect2 = new Rect(rect.x + 2f, rect.y + 3f, Mathf.Max(20f, rect.width - num3 - num4 - 4f), num);
                 Rect rect3 = new Rect(rect2.xMax + num4, rect2.y, num3, num);
                 string text2 = (state.ListOpen ? "▲ " : "▼ ") + ((names.Length != 0) ? names[num2] : "");
                 if (GUI.Button(rect2, text2, chipActiveStyle ?? GUI.skin.button))
@@ -191,7 +191,7 @@ namespace BadScoutWatcher
         {
             // Only page 1 (settings) and page 2 (config) own tab states; on any other page nothing
             // is drawn.
-            BadScoutWatcherPlugin.SlidingTabsState slidingTabsState = (currentPage == 1) ? settingsTabs : ((currentPage == 2) ? configTabs : null);
+            BadScoutWatcherPlugin.SlidingTabsState slidingTabsState = (currentPage == 1) ? settingsTabs : ((currentPage == ConfigPageIndex) ? configTabs : null);
             ConfigEntry<bool> configEntry = (slidingTabsState != null) ? slidingTabsState.ModeEntry() : null;
             bool flag = slidingTabsState != null && configEntry != null && configEntry.Value;
             if (!(flag && slidingTabsState.ListOpen))
@@ -207,8 +207,8 @@ namespace BadScoutWatcher
             // to place the list just under the bar on screen.
             Rect rect = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.yMax + 2f, slidingTabsState.Bar.width, num);
             // The list is cut off at the screen bottom with a 4-pixel margin, but never made
-            // shorter than Sz(AfterEndGraceSeconds).
-            rect.height = Mathf.Max(Sz(AfterEndGraceSeconds), Mathf.Min(rect.height, (float)Screen.height - rect.y - 4f));
+            // shorter than Sz(60f).
+            rect.height = Mathf.Max(Sz(60f), Mathf.Min(rect.height, (float)Screen.height - rect.y - 4f));
             // GUI.Window calls its function with only the window id, so the state is handed over
             // through tabDropdownState.
             tabDropdownState = slidingTabsState;
@@ -272,9 +272,9 @@ namespace BadScoutWatcher
                     float num = 0f;
                     for (int j = 0; j < i && j < slidingTabsState.Widths.Length; j++)
                         num += slidingTabsState.Widths[j] + 4f;
-                    // The strip is pre-scrolled to that offset minus Sz(MaxClimbStep), floored at
+                    // The strip is pre-scrolled to that offset minus Sz(40f), floored at
                     // 0, so the picked tab is in view after a switch back to strip mode.
-                    slidingTabsState.Scroll.x = Mathf.Max(0f, num - Sz(MaxClimbStep));
+                    slidingTabsState.Scroll.x = Mathf.Max(0f, num - Sz(40f));
                 }
             }
             GUILayout.EndScrollView();
@@ -339,7 +339,7 @@ namespace BadScoutWatcher
             }) : Tr("Reset category");
             if (GUILayout.Button(text2, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
             {
-                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+                GUILayout.MinHeight(Sz(22f))
             }))
             {
                 // A two-click reset: the first click arms it for 2 seconds, and a second click
@@ -360,7 +360,7 @@ namespace BadScoutWatcher
                 else
                 {
                     configResetArmed = true;
-                    configResetArmedUntil = Time.realtimeSinceStartup + 2f;
+                    configResetArmedUntil = Time.realtimeSinceStartup + ConfigResetConfirmSeconds;
                 }
             }
             GUI.enabled = true;
@@ -482,7 +482,7 @@ namespace BadScoutWatcher
             if (GUILayout.Button(Tr("Reset"), flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
             {
                 GUILayout.Width(Sz(56f)),
-                GUILayout.MinHeight(Sz(OverlayDefaultX))
+                GUILayout.MinHeight(Sz(20f))
             }))
             {
                 SetConfigValue(entry, entry.DefaultValue);
@@ -642,7 +642,7 @@ namespace BadScoutWatcher
             string text = flag ? Tr("Press a key... (Esc cancels, Backspace clears)") : entry.BoxedValue.ToString();
             if (GUILayout.Button(text, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
             {
-                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+                GUILayout.MinHeight(Sz(22f))
             }))
             {
                 // A second click on a capturing button cancels the capture.
@@ -726,7 +726,7 @@ namespace BadScoutWatcher
             bool flag2 = GUILayout.Button(text, guistyle, new GUILayoutOption[]
             {
                 GUILayout.Width(num5),
-                GUILayout.MinHeight(Sz(OverlayRowHeight))
+                GUILayout.MinHeight(Sz(24f))
             });
             GUI.enabled = true;
             GUILayout.EndHorizontal();
@@ -758,7 +758,7 @@ namespace BadScoutWatcher
             GUILayout.Label(num2.ToString() + " px", guistyle2, new GUILayoutOption[]
             {
                 GUILayout.Width(num7),
-                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+                GUILayout.MinHeight(Sz(22f))
             });
             // The per-option Reset is enabled only when the shown value differs from the default
             // clamped to the same maximum.
@@ -767,7 +767,7 @@ namespace BadScoutWatcher
             {
                 GUILayout.MinWidth(Sz(56f)),
                 GUILayout.ExpandWidth(false),
-                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+                GUILayout.MinHeight(Sz(22f))
             });
             GUI.enabled = true;
             GUILayout.EndHorizontal();
@@ -802,10 +802,10 @@ namespace BadScoutWatcher
             GUIStyle guistyle;
             if (!roundedFillStyles.TryGetValue(num, out guistyle))
             {
-                // Each radius gets its own PlatformIconPixels-square texture and a border equal to
+                // Each radius gets its own 64-pixel-square texture and a border equal to
                 // the radius, so the corners keep their size while the middle stretches to the
                 // rect.
-                Texture2D texture = CreateRoundedTexture(PlatformIconPixels, PlatformIconPixels, Color.white, num);
+                Texture2D texture = CreateRoundedTexture(64, 64, Color.white, num);
                 guistyle = new GUIStyle
                 {
                     border = new RectOffset(num, num, num, num)
@@ -843,11 +843,11 @@ namespace BadScoutWatcher
             GUIStyle guistyle = flatButtonStyle ?? GUI.skin.button;
             // The label names the shape that a click switches to.
             string text = TriangleShape ? Tr("Square") : Tr("Triangle");
-            float num = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + OverlayBannerGap);
+            float num = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + 14f);
             if (GUILayout.Button(text, guistyle, new GUILayoutOption[]
             {
                 GUILayout.Width(num),
-                GUILayout.MinHeight(Sz(SafeLandingMinFallHeightMeters))
+                GUILayout.MinHeight(Sz(22f))
             }))
                 pickerShapePending = true;
         }
