@@ -47,10 +47,10 @@ namespace BadScoutWatcher
                 state.Picked = -1;
             }
 
-            // flag is true for drop-list mode and false for the sliding strip; a missing mode
+            // listMode is true for drop-list mode and false for the sliding strip; a missing mode
             // entry means strip mode.
             ConfigEntry<bool> configEntry = state.ModeEntry();
-            bool flag = configEntry != null && configEntry.Value;
+            bool listMode = configEntry != null && configEntry.Value;
             // Pending flags set by button clicks are applied only at the start of a Layout pass;
             // changing ListOpen or the mode mid-frame would give Repaint different controls than
             // Layout measured.
@@ -68,8 +68,8 @@ namespace BadScoutWatcher
                     state.ModePending = false;
                     state.TogglePending = false;
                     if (configEntry != null)
-                        configEntry.Value = !flag;
-                    flag = !flag;
+                        configEntry.Value = !listMode;
+                    listMode = !listMode;
                     state.ListOpen = false;
                 }
                 else if (state.TogglePending)
@@ -81,7 +81,7 @@ namespace BadScoutWatcher
 
             // The wheel only scrolls the strip while the pointer is over the row rect saved at the
             // last Repaint, and Use() stops the event from also scrolling the page below.
-            if (!flag && current.type == EventType.ScrollWheel && state.Row.Contains(current.mousePosition))
+            if (!listMode && current.type == EventType.ScrollWheel && state.Row.Contains(current.mousePosition))
             {
                 // Vertical and horizontal wheel deltas are added, so a plain vertical wheel also
                 // moves the strip sideways.
@@ -89,43 +89,43 @@ namespace BadScoutWatcher
                 current.Use();
             }
 
-            float num = Sz(26f);
-            float[] array = new float[names.Length];
+            float rowHeight = Sz(26f);
+            float[] widths = new float[names.Length];
             for (int i = 0; i < names.Length; i++)
-                array[i] = (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(names[i])).x + Sz(24f);
-            // num2 is only used as an index for the bar label; with an empty names array it stays
+                widths[i] = (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(names[i])).x + Sz(24f);
+            // labelIndex is only used as an index for the bar label; with an empty names array it stays
             // 0 and the label is left blank.
-            int num2 = Mathf.Clamp(active, 0, Mathf.Max(0, names.Length - 1));
+            int labelIndex = Mathf.Clamp(active, 0, Mathf.Max(0, names.Length - 1));
             state.Names = names;
             state.Active = active;
-            state.Widths = array;
-            state.RowHeight = num;
-            GUIStyle guistyle = chipStyle ?? GUI.skin.button;
+            state.Widths = widths;
+            state.RowHeight = rowHeight;
+            GUIStyle modeStyle = chipStyle ?? GUI.skin.button;
             // The mode button names the mode it switches to, not the current one.
-            string text = flag ? Tr("Slide") : Tr("List");
-            float num3 = guistyle.CalcSize(new GUIContent(text)).x + Sz(24f);
-            if (flag)
+            string modeLabel = listMode ? Tr("Slide") : Tr("List");
+            float modeWidth = modeStyle.CalcSize(new GUIContent(modeLabel)).x + Sz(24f);
+            if (listMode)
             {
                 // Row is zeroed in list mode so a stale strip rect cannot catch wheel events.
                 state.Row = Rect.zero;
-                Rect rect = GUILayoutUtility.GetRect(1f, num + 6f, new GUILayoutOption[]
+                Rect rowRect = GUILayoutUtility.GetRect(1f, rowHeight + 6f, new GUILayoutOption[]
                 {
                     GUILayout.ExpandWidth(true)
                 });
-                float num4 = 4f;
+                float gap = 4f;
                 // The bar button takes the row width left over after the mode button and a gap,
                 // but never less than 20 pixels.
-                Rect rect2 = new Rect(rect.x + 2f, rect.y + 3f, Mathf.Max(20f, rect.width - num3 - num4 - 4f), num);
-                Rect rect3 = new Rect(rect2.xMax + num4, rect2.y, num3, num);
-                string text2 = (state.ListOpen ? "▲ " : "▼ ") + ((names.Length != 0) ? names[num2] : "");
-                if (GUI.Button(rect2, text2, chipActiveStyle ?? GUI.skin.button))
+                Rect barRect = new Rect(rowRect.x + 2f, rowRect.y + 3f, Mathf.Max(20f, rowRect.width - modeWidth - gap - 4f), rowHeight);
+                Rect modeRect = new Rect(barRect.xMax + gap, barRect.y, modeWidth, rowHeight);
+                string barLabel = (state.ListOpen ? "▲ " : "▼ ") + ((names.Length != 0) ? names[labelIndex] : "");
+                if (GUI.Button(barRect, barLabel, chipActiveStyle ?? GUI.skin.button))
                     state.TogglePending = true;
-                if (GUI.Button(rect3, text, guistyle))
+                if (GUI.Button(modeRect, modeLabel, modeStyle))
                     state.ModePending = true;
                 // Layout rects are only valid during Repaint, so Bar is saved there;
                 // DrawTabDropdown uses it on the next frame to place the list and test clicks.
                 if (current.type == EventType.Repaint)
-                    state.Bar = rect;
+                    state.Bar = rowRect;
             }
             else
             {
@@ -134,30 +134,30 @@ namespace BadScoutWatcher
                 if (GUILayout.Button("<", flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
                 {
                     GUILayout.Width(Sz(26f)),
-                    GUILayout.Height(num)
+                    GUILayout.Height(rowHeight)
                 }))
                     state.Scroll.x -= Sz(180f);
                 // The scroll view uses GUIStyle.none for both scrollbar styles, so no bar is drawn
                 // and the strip moves only through the arrows, the wheel or the drop list.
                 state.Scroll = GUILayout.BeginScrollView(state.Scroll, true, false, GUIStyle.none, GUIStyle.none, new GUILayoutOption[]
                 {
-                    GUILayout.Height(num + 2f)
+                    GUILayout.Height(rowHeight + 2f)
                 });
                 GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
                 for (int j = 0; j < names.Length; j++)
                 {
-                    // The active index is compared with the raw active, not the clamped num2, so
+                    // The active index is compared with the raw active, not the clamped labelIndex, so
                     // an out-of-range active highlights no tab.
-                    GUIStyle guistyle2 = (j == active) ? chipActiveStyle : chipStyle;
-                    if (guistyle2 == null)
+                    GUIStyle tabStyle = (j == active) ? chipActiveStyle : chipStyle;
+                    if (tabStyle == null)
                     {
-                        guistyle2 = GUI.skin.button;
+                        tabStyle = GUI.skin.button;
                     }
-                    GUIStyle style = guistyle2;
+                    GUIStyle style = tabStyle;
                     if (GUILayout.Button(names[j], style, new GUILayoutOption[]
                     {
-                        GUILayout.Width(array[j]),
-                        GUILayout.Height(num)
+                        GUILayout.Width(widths[j]),
+                        GUILayout.Height(rowHeight)
                     }))
                         picked = j;
                 }
@@ -168,13 +168,13 @@ namespace BadScoutWatcher
                 if (GUILayout.Button(">", flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
                 {
                     GUILayout.Width(Sz(26f)),
-                    GUILayout.Height(num)
+                    GUILayout.Height(rowHeight)
                 }))
                     state.Scroll.x += Sz(180f);
-                if (GUILayout.Button(text, guistyle, new GUILayoutOption[]
+                if (GUILayout.Button(modeLabel, modeStyle, new GUILayoutOption[]
                 {
-                    GUILayout.Width(num3),
-                    GUILayout.Height(num)
+                    GUILayout.Width(modeWidth),
+                    GUILayout.Height(rowHeight)
                 }))
                     state.ModePending = true;
                 GUILayout.EndHorizontal();
@@ -193,8 +193,8 @@ namespace BadScoutWatcher
             // is drawn.
             BadScoutWatcherPlugin.SlidingTabsState slidingTabsState = (currentPage == 1) ? settingsTabs : ((currentPage == ConfigPageIndex) ? configTabs : null);
             ConfigEntry<bool> configEntry = (slidingTabsState != null) ? slidingTabsState.ModeEntry() : null;
-            bool flag = slidingTabsState != null && configEntry != null && configEntry.Value;
-            if (!(flag && slidingTabsState.ListOpen))
+            bool listMode = slidingTabsState != null && configEntry != null && configEntry.Value;
+            if (!(listMode && slidingTabsState.ListOpen))
                 return;
             // A zero-width bar means no Repaint has recorded its rect yet, so there is no anchor
             // for the list.
@@ -202,13 +202,13 @@ namespace BadScoutWatcher
                 return;
             // Height fits every row plus Sz(16f) padding, capped at Sz(260f); with 5 names and
             // RowHeight 26 that is 5 * 29 = 145 plus Sz(16f).
-            float num = Mathf.Min((float)slidingTabsState.Names.Length * (slidingTabsState.RowHeight + 3f) + Sz(16f), Sz(260f));
+            float listHeight = Mathf.Min((float)slidingTabsState.Names.Length * (slidingTabsState.RowHeight + 3f) + Sz(16f), Sz(260f));
             // Bar was recorded in window-local coordinates, so the main window's position is added
             // to place the list just under the bar on screen.
-            Rect rect = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.yMax + 2f, slidingTabsState.Bar.width, num);
+            Rect listRect = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.yMax + 2f, slidingTabsState.Bar.width, listHeight);
             // The list is cut off at the screen bottom with a 4-pixel margin, but never made
             // shorter than Sz(60f).
-            rect.height = Mathf.Max(Sz(60f), Mathf.Min(rect.height, (float)Screen.height - rect.y - 4f));
+            listRect.height = Mathf.Max(Sz(60f), Mathf.Min(listRect.height, (float)Screen.height - listRect.y - 4f));
             // GUI.Window calls its function with only the window id, so the state is handed over
             // through tabDropdownState.
             tabDropdownState = slidingTabsState;
@@ -218,20 +218,20 @@ namespace BadScoutWatcher
             }
             else
             {
-                Vector2 vector;
+                Vector2 pressPosition;
                 // Closing, like opening, goes through ClosePending and is applied on the next
                 // Layout pass by DrawSlidingTabs.
-                if (MousePressed(out vector) && !rect.Contains(vector))
+                if (MousePressed(out pressPosition) && !listRect.Contains(pressPosition))
                 {
-                    Rect rect2 = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.y, slidingTabsState.Bar.width, slidingTabsState.Bar.height);
+                    Rect barRect = new Rect(windowRect.x + slidingTabsState.Bar.x, windowRect.y + slidingTabsState.Bar.y, slidingTabsState.Bar.width, slidingTabsState.Bar.height);
                     // A press on the bar is left out because the bar button already sets
                     // TogglePending; setting ClosePending as well would close the list and then
                     // toggle it open again on the same Layout pass.
-                    if (!rect2.Contains(vector))
+                    if (!barRect.Contains(pressPosition))
                         slidingTabsState.ClosePending = true;
                 }
             }
-            GUI.Window(TabDropdownWindowId, rect, new GUI.WindowFunction(DrawTabDropdownContent), GUIContent.none, windowStyle ?? GUI.skin.window);
+            GUI.Window(TabDropdownWindowId, listRect, new GUI.WindowFunction(DrawTabDropdownContent), GUIContent.none, windowStyle ?? GUI.skin.window);
             // Raising the window each frame keeps the list drawn over the main window that it
             // overlaps.
             GUI.BringWindowToFront(TabDropdownWindowId);
@@ -250,12 +250,12 @@ namespace BadScoutWatcher
             });
             for (int i = 0; i < slidingTabsState.Names.Length; i++)
             {
-                GUIStyle guistyle = (i == slidingTabsState.Active) ? chipActiveStyle : chipStyle;
-                if (guistyle == null)
+                GUIStyle tabStyle = (i == slidingTabsState.Active) ? chipActiveStyle : chipStyle;
+                if (tabStyle == null)
                 {
-                    guistyle = GUI.skin.button;
+                    tabStyle = GUI.skin.button;
                 }
-                GUIStyle style = guistyle;
+                GUIStyle style = tabStyle;
                 if (GUILayout.Button(slidingTabsState.Names[i], style, new GUILayoutOption[]
                 {
                     GUILayout.ExpandWidth(true),
@@ -266,15 +266,15 @@ namespace BadScoutWatcher
                     // closes the list on the next Layout pass, since ListOpen is true here.
                     slidingTabsState.Picked = i;
                     slidingTabsState.TogglePending = true;
-                    // num estimates where the picked tab starts in the strip by adding the widths
+                    // stripOffset estimates where the picked tab starts in the strip by adding the widths
                     // of the tabs before it plus a 4-pixel gap each; widths 80 and 90 before index
                     // 2 give 80 + 4 + 90 + 4 = 178.
-                    float num = 0f;
+                    float stripOffset = 0f;
                     for (int j = 0; j < i && j < slidingTabsState.Widths.Length; j++)
-                        num += slidingTabsState.Widths[j] + 4f;
+                        stripOffset += slidingTabsState.Widths[j] + 4f;
                     // The strip is pre-scrolled to that offset minus Sz(40f), floored at
                     // 0, so the picked tab is in view after a switch back to strip mode.
-                    slidingTabsState.Scroll.x = Mathf.Max(0f, num - Sz(40f));
+                    slidingTabsState.Scroll.x = Mathf.Max(0f, stripOffset - Sz(40f));
                 }
             }
             GUILayout.EndScrollView();
@@ -282,35 +282,35 @@ namespace BadScoutWatcher
 
         private void DrawConfigPage()
         {
-            List<KeyValuePair<string, List<ConfigEntryBase>>> list = ConfigSections();
-            if (list.Count == 0)
+            List<KeyValuePair<string, List<ConfigEntryBase>>> sections = ConfigSections();
+            if (sections.Count == 0)
             {
                 GUILayout.Label(Tr("No config entries found."), MenuLabel, Array.Empty<GUILayoutOption>());
                 return;
             }
             // configSection can point past the end if the list of sections got shorter; it falls
             // back to the first section.
-            if (configSection >= list.Count)
+            if (configSection >= sections.Count)
                 configSection = 0;
-            string text = DrawSearchBar();
+            string searchText = DrawSearchBar();
             // While the search has text, the tabs are replaced by the results and an open drop
             // list is closed so it does not float over them.
-            if (text.Length > 0)
+            if (searchText.Length > 0)
             {
                 configTabs.ListOpen = false;
                 scrollPos = GUILayout.BeginScrollView(scrollPos, false, false, GUIStyle.none, GUI.skin.verticalScrollbar, new GUILayoutOption[] { GUILayout.ExpandHeight(true) });
                 SearchScrollStart();
-                DrawSearchResults(text);
+                DrawSearchResults(searchText);
                 GUILayout.EndScrollView();
                 return;
             }
-            string[] names = list.Select((KeyValuePair<string, List<ConfigEntryBase>> s) => s.Key).ToArray<string>();
-            int num = DrawSlidingTabs(names, configSection, configTabs);
+            string[] names = sections.Select((KeyValuePair<string, List<ConfigEntryBase>> s) => s.Key).ToArray<string>();
+            int picked = DrawSlidingTabs(names, configSection, configTabs);
             // Changing section clears scroll, any key capture and an armed category reset so none
             // of them carry over to entries of another section.
-            if (num >= 0 && num != configSection)
+            if (picked >= 0 && picked != configSection)
             {
-                configSection = num;
+                configSection = picked;
                 scrollPos = Vector2.zero;
                 configListening = null;
                 configResetArmed = false;
@@ -321,11 +321,11 @@ namespace BadScoutWatcher
                 GUILayout.ExpandHeight(true)
             });
             SearchScrollStart();
-            DrawHeading(list[configSection].Key);
-            List<ConfigEntryBase> value = list[configSection].Value;
+            DrawHeading(sections[configSection].Key);
+            List<ConfigEntryBase> sectionEntries = sections[configSection].Value;
             // An entry counts as changed when its boxed value is not object.Equals to its boxed
             // default.
-            int count = value.Count((ConfigEntryBase entry) => !object.Equals(entry.BoxedValue, entry.DefaultValue));
+            int count = sectionEntries.Count((ConfigEntryBase entry) => !object.Equals(entry.BoxedValue, entry.DefaultValue));
             // The arm expires on realtimeSinceStartup, which keeps running even when the game's
             // time scale is zero.
             if (count == 0 || (configResetArmed && Time.realtimeSinceStartup > configResetArmedUntil))
@@ -333,11 +333,11 @@ namespace BadScoutWatcher
             GUI.enabled = (count > 0);
             // The button label includes the count once armed, so the second click confirms how
             // many settings will change.
-            string text2 = configResetArmed ? Tr("Click again to reset {0} setting(s)", new object[]
+            string resetLabel = configResetArmed ? Tr("Click again to reset {0} setting(s)", new object[]
             {
                 count
             }) : Tr("Reset category");
-            if (GUILayout.Button(text2, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+            if (GUILayout.Button(resetLabel, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
             {
                 GUILayout.MinHeight(Sz(22f))
             }))
@@ -346,7 +346,7 @@ namespace BadScoutWatcher
                 // inside that window resets only entries not at their default.
                 if (configResetArmed)
                 {
-                    foreach (ConfigEntryBase configEntryBase in value)
+                    foreach (ConfigEntryBase configEntryBase in sectionEntries)
                     {
                         if (!object.Equals(configEntryBase.BoxedValue, configEntryBase.DefaultValue))
                             SetConfigValue(configEntryBase, configEntryBase.DefaultValue);
@@ -366,11 +366,11 @@ namespace BadScoutWatcher
             GUI.enabled = true;
             GUILayout.Space(3f);
             GUILayout.BeginVertical(bubbleStyle ?? GUI.skin.box, Array.Empty<GUILayoutOption>());
-            for (int i = 0; i < value.Count; i++)
+            for (int i = 0; i < sectionEntries.Count; i++)
             {
                 if (i > 0)
                     GUILayout.Space(4f);
-                DrawConfigEntry(value[i]);
+                DrawConfigEntry(sectionEntries[i]);
             }
             GUILayout.EndVertical();
             GUILayout.Space(3f);
@@ -433,19 +433,19 @@ namespace BadScoutWatcher
             GUILayout.BeginVertical(Array.Empty<GUILayoutOption>());
             // changed is read before any edit this frame, so the Reset button's enabled state
             // follows the value at frame start.
-            bool flag = !object.Equals(entry.BoxedValue, entry.DefaultValue);
-            Color color = GUI.color;
+            bool changed = !object.Equals(entry.BoxedValue, entry.DefaultValue);
+            Color previousColor = GUI.color;
             // Bool entries draw the key as the toggle's own label; all other types get a label
             // row, then an editor chosen by type. Types not listed get only the label and Reset.
             if (settingType == typeof(bool))
             {
                 GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
-                bool flag2 = (bool)entry.BoxedValue;
-                bool flag3 = DrawCustomToggle(flag2, key);
-                if (flag3 != flag2)
-                    SetConfigValue(entry, flag3);
+                bool isOn = (bool)entry.BoxedValue;
+                bool toggled = DrawCustomToggle(isOn, key);
+                if (toggled != isOn)
+                    SetConfigValue(entry, toggled);
                 GUILayout.FlexibleSpace();
-                DrawConfigReset(entry, flag);
+                DrawConfigReset(entry, changed);
                 GUILayout.EndHorizontal();
             }
             else
@@ -453,7 +453,7 @@ namespace BadScoutWatcher
                 GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
                 GUILayout.Label(key, MenuLabel, Array.Empty<GUILayoutOption>());
                 GUILayout.FlexibleSpace();
-                DrawConfigReset(entry, flag);
+                DrawConfigReset(entry, changed);
                 GUILayout.EndHorizontal();
                 if (settingType == typeof(int))
                     DrawConfigInt(entry);
@@ -466,10 +466,10 @@ namespace BadScoutWatcher
             }
             // Restores GUI.color so a tint set by an editor does not reach the description or
             // later entries.
-            GUI.color = color;
-            string text = ((entry.Description != null) ? entry.Description.Description : null) ?? "";
-            if (text.Length > 0)
-                GUILayout.Label(text, modLineStyle ?? MenuLabel, Array.Empty<GUILayoutOption>());
+            GUI.color = previousColor;
+            string description = ((entry.Description != null) ? entry.Description.Description : null) ?? "";
+            if (description.Length > 0)
+                GUILayout.Label(description, modLineStyle ?? MenuLabel, Array.Empty<GUILayoutOption>());
             GUILayout.EndVertical();
             // SearchMarkConfig is called after the entry's block has closed.
             SearchMarkConfig(entry);
@@ -496,7 +496,7 @@ namespace BadScoutWatcher
 
         private static void DrawConfigInt(ConfigEntryBase entry)
         {
-            int num = (int)entry.BoxedValue;
+            int current = (int)entry.BoxedValue;
             // Only an AcceptableValueRange<int> gives a slider and clamping; any other or missing
             // acceptable-values object leaves only the text field.
             AcceptableValueRange<int> acceptableValueRange = entry.Description != null ? entry.Description.AcceptableValues as AcceptableValueRange<int> : null;
@@ -505,124 +505,124 @@ namespace BadScoutWatcher
             {
                 // The slider works in floats and is rounded back to int, and only a change of the
                 // whole number is written.
-                int num2 = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)num, (float)acceptableValueRange.MinValue, (float)acceptableValueRange.MaxValue, new GUILayoutOption[]
+                int sliderValue = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)current, (float)acceptableValueRange.MinValue, (float)acceptableValueRange.MaxValue, new GUILayoutOption[]
                 {
                     GUILayout.ExpandWidth(true)
                 }));
-                if (num2 != num)
+                if (sliderValue != current)
                 {
-                    SetConfigValue(entry, num2);
-                    num = num2;
+                    SetConfigValue(entry, sliderValue);
+                    current = sliderValue;
                 }
             }
-            string text = num.ToString(CultureInfo.InvariantCulture);
+            string shown = current.ToString(CultureInfo.InvariantCulture);
             // ConfigBuffer always stores a buffer for this entry, so the lookup of
             // configBuffers[entry] below cannot miss.
-            string text2 = TrackedTextField(ConfigBuffer(entry, text), MenuField, new GUILayoutOption[]
+            string typed = TrackedTextField(ConfigBuffer(entry, shown), MenuField, new GUILayoutOption[]
             {
                 GUILayout.Width(Sz(70f))
             });
             GUILayout.EndHorizontal();
             // Only text the user changed this frame is parsed.
-            if (text2 != configBuffers[entry][0])
+            if (typed != configBuffers[entry][0])
             {
-                string text3 = text;
-                int num3;
+                string shownAfter = shown;
+                int parsed;
                 // A parsed number outside the range is clamped before it is stored: with range
                 // 0..10, typing "25" stores 10, and the buffer keeps "25" against shown "10", so
                 // the field keeps the typed text until the value changes elsewhere.
-                if (int.TryParse(text2.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out num3))
+                if (int.TryParse(typed.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
                 {
                     if (acceptableValueRange != null)
-                        num3 = Mathf.Clamp(num3, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
-                    if (num3 != num)
-                        SetConfigValue(entry, num3);
+                        parsed = Mathf.Clamp(parsed, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
+                    if (parsed != current)
+                        SetConfigValue(entry, parsed);
                     // Shown text is read back from the entry so it matches what was really stored,
                     // even when SetConfigValue failed or was skipped.
-                    text3 = ((int)entry.BoxedValue).ToString(CultureInfo.InvariantCulture);
+                    shownAfter = ((int)entry.BoxedValue).ToString(CultureInfo.InvariantCulture);
                 }
-                ConfigBufferEdited(entry, text2, text3);
+                ConfigBufferEdited(entry, typed, shownAfter);
             }
         }
 
         private static void DrawConfigFloat(ConfigEntryBase entry)
         {
-            float num = (float)entry.BoxedValue;
+            float current = (float)entry.BoxedValue;
             AcceptableValueRange<float> acceptableValueRange = entry.Description != null ? entry.Description.AcceptableValues as AcceptableValueRange<float> : null;
             GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
             if (acceptableValueRange != null)
             {
-                float num2 = GUILayout.HorizontalSlider(num, acceptableValueRange.MinValue, acceptableValueRange.MaxValue, new GUILayoutOption[]
+                float sliderValue = GUILayout.HorizontalSlider(current, acceptableValueRange.MinValue, acceptableValueRange.MaxValue, new GUILayoutOption[]
                 {
                     GUILayout.ExpandWidth(true)
                 });
                 // Slider values are rounded to two decimals, for example 0.4567 becomes 0.46, and
                 // the 0.004 threshold ignores moves smaller than one step.
-                num2 = Mathf.Round(num2 * 100f) / 100f;
-                if (Mathf.Abs(num2 - num) > 0.004f)
+                sliderValue = Mathf.Round(sliderValue * 100f) / 100f;
+                if (Mathf.Abs(sliderValue - current) > 0.004f)
                 {
-                    SetConfigValue(entry, num2);
-                    num = num2;
+                    SetConfigValue(entry, sliderValue);
+                    current = sliderValue;
                 }
             }
             // "0.###" shows at most three decimals and no trailing zeros, so 1.5 is shown as
             // "1.5".
-            string text = num.ToString("0.###", CultureInfo.InvariantCulture);
-            string text2 = TrackedTextField(ConfigBuffer(entry, text), MenuField, new GUILayoutOption[]
+            string shown = current.ToString("0.###", CultureInfo.InvariantCulture);
+            string typed = TrackedTextField(ConfigBuffer(entry, shown), MenuField, new GUILayoutOption[]
             {
                 GUILayout.Width(Sz(70f))
             });
             GUILayout.EndHorizontal();
-            if (text2 != configBuffers[entry][0])
+            if (typed != configBuffers[entry][0])
             {
-                string text3 = text;
-                float num3;
+                string shownAfter = shown;
+                float parsed;
                 // A comma is turned into a dot so "1,5" parses as 1.5 under the invariant culture;
                 // NaN and infinity are rejected and leave the stored value alone.
-                if (float.TryParse(text2.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out num3) && !float.IsNaN(num3) && !float.IsInfinity(num3))
+                if (float.TryParse(typed.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) && !float.IsNaN(parsed) && !float.IsInfinity(parsed))
                 {
                     if (acceptableValueRange != null)
-                        num3 = Mathf.Clamp(num3, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
-                    if (Mathf.Abs(num3 - num) > 0.0001f)
-                        SetConfigValue(entry, num3);
-                    text3 = ((float)entry.BoxedValue).ToString("0.###", CultureInfo.InvariantCulture);
+                        parsed = Mathf.Clamp(parsed, acceptableValueRange.MinValue, acceptableValueRange.MaxValue);
+                    if (Mathf.Abs(parsed - current) > 0.0001f)
+                        SetConfigValue(entry, parsed);
+                    shownAfter = ((float)entry.BoxedValue).ToString("0.###", CultureInfo.InvariantCulture);
                 }
-                ConfigBufferEdited(entry, text2, text3);
+                ConfigBufferEdited(entry, typed, shownAfter);
             }
         }
 
         private void DrawConfigString(ConfigEntryBase entry)
         {
-            string text = ((string)entry.BoxedValue) ?? "";
-            string[] array = null;
+            string current = ((string)entry.BoxedValue) ?? "";
+            string[] options = null;
             // The list is read by reflection from any acceptable-values object with an
             // AcceptableValues property, and is used only if that property gives a string array.
             if (entry.Description != null && entry.Description.AcceptableValues != null)
-                array = (entry.Description.AcceptableValues.GetType().GetProperty("AcceptableValues")?.GetValue(entry.Description.AcceptableValues, null) as string[]);
-            if (array != null && array.Length != 0)
+                options = (entry.Description.AcceptableValues.GetType().GetProperty("AcceptableValues")?.GetValue(entry.Description.AcceptableValues, null) as string[]);
+            if (options != null && options.Length != 0)
             {
                 // A current value not in the list gives index -1.
-                int num = DrawChipFlow(array, Array.IndexOf<string>(array, text), windowRect.width - 90f, 3);
-                if (num >= 0 && array[num] != text)
-                    SetConfigValue(entry, array[num]);
+                int picked = DrawChipFlow(options, Array.IndexOf<string>(options, current), windowRect.width - 90f, 3);
+                if (picked >= 0 && options[picked] != current)
+                    SetConfigValue(entry, options[picked]);
                 return;
             }
             // Free text has no buffer: every change is written straight to the entry as it is
             // typed.
-            string text2 = TrackedTextField(text, MenuField, new GUILayoutOption[]
+            string typed = TrackedTextField(current, MenuField, new GUILayoutOption[]
             {
                 GUILayout.ExpandWidth(true)
             });
-            if (text2 != text)
-                SetConfigValue(entry, text2);
+            if (typed != current)
+                SetConfigValue(entry, typed);
         }
 
         private void DrawConfigKey(ConfigEntryBase entry)
         {
             // configListening holds the one config entry waiting for a key press; it is compared
             // by reference.
-            bool flag = configListening == entry;
-            if (flag)
+            bool capturing = configListening == entry;
+            if (capturing)
             {
                 Event current = Event.current;
                 // Backspace clears the binding to None, Escape stops capturing without a change,
@@ -635,18 +635,18 @@ namespace BadScoutWatcher
                     else if (current.keyCode != KeyCode.Escape)
                         SetConfigValue(entry, current.keyCode);
                     configListening = null;
-                    flag = false;
+                    capturing = false;
                     current.Use();
                 }
             }
-            string text = flag ? Tr("Press a key... (Esc cancels, Backspace clears)") : entry.BoxedValue.ToString();
-            if (GUILayout.Button(text, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
+            string label = capturing ? Tr("Press a key... (Esc cancels, Backspace clears)") : entry.BoxedValue.ToString();
+            if (GUILayout.Button(label, flatButtonStyle ?? GUI.skin.button, new GUILayoutOption[]
             {
                 GUILayout.MinHeight(Sz(22f))
             }))
             {
                 // A second click on a capturing button cancels the capture.
-                configListening = (flag ? null : entry);
+                configListening = (capturing ? null : entry);
                 if (configListening != null)
                 {
                     // Starting a capture here turns off the plugin's other key-listening flags, so
@@ -664,10 +664,10 @@ namespace BadScoutWatcher
         // language change shows without a restart.
         private static string[] RoundnessShownNames()
         {
-            string[] array = new string[RoundnessNames.Length];
-            for (int i = 0; i < array.Length; i++)
-                array[i] = Tr(RoundnessNames[i]);
-            return array;
+            string[] names = new string[RoundnessNames.Length];
+            for (int i = 0; i < names.Length; i++)
+                names[i] = Tr(RoundnessNames[i]);
+            return names;
         }
         private static ConfigEntry<int> RoundnessEntry(int choice)
         {
@@ -696,74 +696,74 @@ namespace BadScoutWatcher
             }
             roundnessChoice = Mathf.Clamp(roundnessChoice, 0, RoundnessNames.Length - 1);
             ConfigEntry<int> configEntry = RoundnessEntry(roundnessChoice);
-            int num = RoundnessMax[roundnessChoice];
+            int max = RoundnessMax[roundnessChoice];
             // The stored value is clamped to the option's RoundnessMax for display only; nothing
             // is written unless the slider or Reset changes it.
-            int num2 = (configEntry != null) ? Mathf.Clamp(configEntry.Value, 0, num) : 0;
+            int shown = (configEntry != null) ? Mathf.Clamp(configEntry.Value, 0, max) : 0;
 
             GUILayout.Label(Tr("Corner Roundness"), MenuLabel, Array.Empty<GUILayoutOption>());
             SearchMark("Corner Roundness");
 
-            int num3 = (configEntry != null && configEntry.DefaultValue is int) ? ((int)configEntry.DefaultValue) : 0;
-            int num4 = Mathf.Clamp(num3, 0, num);
-            GUIStyle guistyle = flatButtonStyle ?? GUI.skin.button;
-            string text = Tr("Reset all");
+            int defaultValue = (configEntry != null && configEntry.DefaultValue is int) ? ((int)configEntry.DefaultValue) : 0;
+            int shownDefault = Mathf.Clamp(defaultValue, 0, max);
+            GUIStyle buttonStyle = flatButtonStyle ?? GUI.skin.button;
+            string resetAllText = Tr("Reset all");
             // Reset all is at least Sz(70f) wide and grows to fit its label plus 16 pixels.
-            float num5 = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + 16f);
-            bool flag = false;
+            float resetAllWidth = Mathf.Max(Sz(70f), buttonStyle.CalcSize(new GUIContent(resetAllText)).x + 16f);
+            bool anyChanged = false;
             // Reset all is enabled only if at least one option with an int default is not at that
             // default.
             for (int i = 0; i < RoundnessNames.Length; i++)
             {
-                ConfigEntry<int> configEntry2 = RoundnessEntry(i);
-                if (configEntry2 != null && configEntry2.DefaultValue is int && configEntry2.Value != (int)configEntry2.DefaultValue)
-                    flag = true;
+                ConfigEntry<int> optionEntry = RoundnessEntry(i);
+                if (optionEntry != null && optionEntry.DefaultValue is int && optionEntry.Value != (int)optionEntry.DefaultValue)
+                    anyChanged = true;
             }
 
             GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
             DrawChoice(roundnessList, RoundnessShownNames(), roundnessChoice, true);
-            GUI.enabled = flag;
-            bool flag2 = GUILayout.Button(text, guistyle, new GUILayoutOption[]
+            GUI.enabled = anyChanged;
+            bool resetAllPressed = GUILayout.Button(resetAllText, buttonStyle, new GUILayoutOption[]
             {
-                GUILayout.Width(num5),
+                GUILayout.Width(resetAllWidth),
                 GUILayout.MinHeight(Sz(24f))
             });
             GUI.enabled = true;
             GUILayout.EndHorizontal();
-            if (flag2)
+            if (resetAllPressed)
             {
                 for (int j = 0; j < RoundnessNames.Length; j++)
                 {
-                    ConfigEntry<int> configEntry3 = RoundnessEntry(j);
-                    if (configEntry3 != null && configEntry3.DefaultValue is int)
-                        configEntry3.Value = (int)configEntry3.DefaultValue;
+                    ConfigEntry<int> optionEntry = RoundnessEntry(j);
+                    if (optionEntry != null && optionEntry.DefaultValue is int)
+                        optionEntry.Value = (int)optionEntry.DefaultValue;
                 }
                 RebuildUIStyles();
                 // After Reset all, the slider starts from the new default this frame, so the old
                 // value is not written back.
-                num2 = ((configEntry != null && configEntry.DefaultValue is int) ? Mathf.Clamp((int)configEntry.DefaultValue, 0, num) : num2);
+                shown = ((configEntry != null && configEntry.DefaultValue is int) ? Mathf.Clamp((int)configEntry.DefaultValue, 0, max) : shown);
             }
 
             GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
-            // The slider reads the value before Reset all only when no reset happened; num6
-            // differs from num2 only if the user moved it.
-            int num6 = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)num2, 0f, (float)num, new GUILayoutOption[]
+            // The slider reads the value before Reset all only when no reset happened; sliderValue
+            // differs from shown only if the user moved it.
+            int sliderValue = Mathf.RoundToInt(GUILayout.HorizontalSlider((float)shown, 0f, (float)max, new GUILayoutOption[]
             {
                 GUILayout.ExpandWidth(true)
             }));
-            GUIStyle guistyle2 = SliderValueStyle();
+            GUIStyle valueStyle = SliderValueStyle();
             // The value label is sized to fit "100%" so its width stays the same as the number
             // changes.
-            float num7 = Mathf.Max(Sz(48f), guistyle2.CalcSize(new GUIContent("100%")).x + 10f);
-            GUILayout.Label(num2.ToString() + " px", guistyle2, new GUILayoutOption[]
+            float valueWidth = Mathf.Max(Sz(48f), valueStyle.CalcSize(new GUIContent("100%")).x + 10f);
+            GUILayout.Label(shown.ToString() + " px", valueStyle, new GUILayoutOption[]
             {
-                GUILayout.Width(num7),
+                GUILayout.Width(valueWidth),
                 GUILayout.MinHeight(Sz(22f))
             });
             // The per-option Reset is enabled only when the shown value differs from the default
             // clamped to the same maximum.
-            GUI.enabled = (configEntry != null && num2 != num4);
-            bool flag3 = GUILayout.Button(Tr("Reset"), guistyle, new GUILayoutOption[]
+            GUI.enabled = (configEntry != null && shown != shownDefault);
+            bool resetPressed = GUILayout.Button(Tr("Reset"), buttonStyle, new GUILayoutOption[]
             {
                 GUILayout.MinWidth(Sz(56f)),
                 GUILayout.ExpandWidth(false),
@@ -771,13 +771,13 @@ namespace BadScoutWatcher
             });
             GUI.enabled = true;
             GUILayout.EndHorizontal();
-            // Reset is handled through num6, so it goes through the same change check and write as
+            // Reset is handled through sliderValue, so it goes through the same change check and write as
             // a slider move.
-            if (flag3 && configEntry != null)
-                num6 = num4;
-            if (configEntry != null && num6 != num2)
+            if (resetPressed && configEntry != null)
+                sliderValue = shownDefault;
+            if (configEntry != null && sliderValue != shown)
             {
-                configEntry.Value = num6;
+                configEntry.Value = sliderValue;
                 // Only option 0, ConfigCornerRadius, triggers RebuildUIStyles on a single change.
                 if (roundnessChoice == 0)
                     RebuildUIStyles();
@@ -793,38 +793,38 @@ namespace BadScoutWatcher
                 return;
             // The radius is clamped to half the smaller side: a 40 x 20 rect with radius 15 uses
             // 10, and a radius of 0 or less draws a plain white square.
-            int num = Mathf.Clamp(radius, 0, Mathf.FloorToInt(Mathf.Min(rect.width, rect.height) / 2f));
-            if (num <= 0)
+            int clamped = Mathf.Clamp(radius, 0, Mathf.FloorToInt(Mathf.Min(rect.width, rect.height) / 2f));
+            if (clamped <= 0)
             {
                 GUI.DrawTexture(rect, Texture2D.whiteTexture);
                 return;
             }
-            GUIStyle guistyle;
-            if (!roundedFillStyles.TryGetValue(num, out guistyle))
+            GUIStyle style;
+            if (!roundedFillStyles.TryGetValue(clamped, out style))
             {
                 // Each radius gets its own 64-pixel-square texture and a border equal to
                 // the radius, so the corners keep their size while the middle stretches to the
                 // rect.
-                Texture2D texture = CreateRoundedTexture(64, 64, Color.white, num);
-                guistyle = new GUIStyle
+                Texture2D texture = CreateRoundedTexture(64, 64, Color.white, clamped);
+                style = new GUIStyle
                 {
-                    border = new RectOffset(num, num, num, num)
+                    border = new RectOffset(clamped, clamped, clamped, clamped)
                 };
-                guistyle.normal.background = texture;
-                roundedFillStyles[num] = guistyle;
+                style.normal.background = texture;
+                roundedFillStyles[clamped] = style;
             }
             // The cached style is white, so the colour comes from the caller's GUI.color.
-            guistyle.Draw(rect, GUIContent.none, false, false, false, false);
+            style.Draw(rect, GUIContent.none, false, false, false, false);
         }
 
         private void DestroyRoundedFills()
         {
             // Only textures made by DrawRoundedFill are in this cache, so destroying them here
             // does not touch shared skin textures.
-            foreach (GUIStyle guistyle in roundedFillStyles.Values)
+            foreach (GUIStyle style in roundedFillStyles.Values)
             {
-                if (guistyle.normal.background != null)
-                    Object.Destroy(guistyle.normal.background);
+                if (style.normal.background != null)
+                    Object.Destroy(style.normal.background);
             }
             // After clearing, the next DrawRoundedFill call builds new styles as needed.
             roundedFillStyles.Clear();
@@ -840,13 +840,13 @@ namespace BadScoutWatcher
         // is applied in ApplyPickerShape on the layout pass.
         private static void DrawPickerShapeButton()
         {
-            GUIStyle guistyle = flatButtonStyle ?? GUI.skin.button;
+            GUIStyle buttonStyle = flatButtonStyle ?? GUI.skin.button;
             // The label names the shape that a click switches to.
-            string text = TriangleShape ? Tr("Square") : Tr("Triangle");
-            float num = Mathf.Max(Sz(70f), guistyle.CalcSize(new GUIContent(text)).x + 14f);
-            if (GUILayout.Button(text, guistyle, new GUILayoutOption[]
+            string label = TriangleShape ? Tr("Square") : Tr("Triangle");
+            float width = Mathf.Max(Sz(70f), buttonStyle.CalcSize(new GUIContent(label)).x + 14f);
+            if (GUILayout.Button(label, buttonStyle, new GUILayoutOption[]
             {
-                GUILayout.Width(num),
+                GUILayout.Width(width),
                 GUILayout.MinHeight(Sz(22f))
             }))
                 pickerShapePending = true;
