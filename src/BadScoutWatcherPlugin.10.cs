@@ -153,8 +153,7 @@ namespace BadScoutWatcher
                     {
                         tabStyle = GUI.skin.button;
                     }
-                    GUIStyle style = tabStyle;
-                    if (GUILayout.Button(names[j], style, new GUILayoutOption[]
+                    if (GUILayout.Button(names[j], tabStyle, new GUILayoutOption[]
                     {
                         GUILayout.Width(widths[j]),
                         GUILayout.Height(rowHeight)
@@ -255,8 +254,7 @@ namespace BadScoutWatcher
                 {
                     tabStyle = GUI.skin.button;
                 }
-                GUIStyle style = tabStyle;
-                if (GUILayout.Button(slidingTabsState.Names[i], style, new GUILayoutOption[]
+                if (GUILayout.Button(slidingTabsState.Names[i], tabStyle, new GUILayoutOption[]
                 {
                     GUILayout.ExpandWidth(true),
                     GUILayout.Height(slidingTabsState.RowHeight)
