@@ -53,7 +53,7 @@ namespace BadScoutWatcher
             }
             if (pickerCircleTexture == null)
             {
-                int n = PlatformIconPixels;
+                int n = 64;
                 pickerCircleTexture = NewPickerTexture("BadScoutWatcherPickerCircle", n);
                 Color[] pixels = new Color[n * n];
                 // The half-pixel smaller radius lets the disc's edge fade out inside the texture
@@ -344,7 +344,7 @@ namespace BadScoutWatcher
                 launcherTextureHeight = pixelHeight;
             }
             float alpha = hover ? 0.95f : 0.85f;
-            float speed = EffectSpeedOf(SustainedSameItemCount);
+            float speed = EffectSpeedOf(12);
             if (effect == ColorEffectNames[2])
             {
                 // Per-column gradient: the color changes along the width.
@@ -360,7 +360,7 @@ namespace BadScoutWatcher
                 float middleWidth = rect.width - edge * 2f;
                 // Columns are about 4 pixels wide. For example, a width of 54 with radius 6 leaves
                 // 42 pixels, giving 11 columns of about 3.82 pixels.
-                int columns = Mathf.Max(1, Mathf.CeilToInt(middleWidth / 4f));
+                int columns = Mathf.Max(1, Mathf.CeilToInt(middleWidth / EffectSegmentWidth));
                 float columnWidth = middleWidth / columns;
                 for (int column = 0; column < columns; column++)
                 {
@@ -415,7 +415,7 @@ namespace BadScoutWatcher
             else if (launcherPressed && e.type == EventType.MouseDrag)
             {
                 // Movement under 4 pixels still counts as a click.
-                if (!launcherDragging && (e.mousePosition - launcherPressStart).magnitude >= 4f) launcherDragging = true;
+                if (!launcherDragging && (e.mousePosition - launcherPressStart).magnitude >= LauncherDragThreshold) launcherDragging = true;
                 if (launcherDragging)
                 {
                     // The raw position is clamped through LauncherRect and stored back. This keeps
@@ -451,10 +451,10 @@ namespace BadScoutWatcher
             bool hover = rect.Contains(e.mousePosition) || launcherDragging;
             Color previousColor = GUI.color;
             Color baseColor = ConfigLauncherColor != null ? ConfigLauncherColor.Value : new Color(0.1f, 0.1f, 0.12f, 1f);
-            string effect = EffectOf(SustainedSameItemCount);
+            string effect = EffectOf(12);
             bool effectsOn = HasEffect(effect);
-            // The corner radius is kept between 0 and SustainedSameItemCount.
-            int radius = Mathf.Clamp(ConfigLauncherCornerRadius != null ? ConfigLauncherCornerRadius.Value : 0, 0, SustainedSameItemCount);
+            // The corner radius is kept between 0 and 12.
+            int radius = Mathf.Clamp(ConfigLauncherCornerRadius != null ? ConfigLauncherCornerRadius.Value : 0, 0, 12);
 
             // Rounded fill with its own texture, plus the menu line across its top edge.
             DrawLauncherFill(rect, baseColor, effect, hover, radius);
@@ -467,9 +467,9 @@ namespace BadScoutWatcher
             {
                 launcherStyle = new GUIStyle(GUI.skin.label) { alignment = TextAnchor.MiddleCenter, fontSize = 14, fontStyle = FontStyle.Bold, padding = new RectOffset(0, 0, 0, 0), margin = new RectOffset(0, 0, 0, 0) };
             }
-            // The font size is recomputed every call from OverlayBannerGap times LauncherSize,
+            // The font size is recomputed every call from 14 times LauncherSize,
             // with a minimum of 8.
-            launcherStyle.fontSize = Mathf.Max(8, Mathf.RoundToInt(OverlayBannerGap * LauncherSize));
+            launcherStyle.fontSize = Mathf.Max(8, Mathf.RoundToInt(14f * LauncherSize));
             // Uses the 0.299, 0.587 and 0.114 luma weights. A light base above 0.6 gets dark text,
             // unless effects are on, which use white text with a shadow.
             bool lightBase = baseColor.r * 0.299f + baseColor.g * 0.587f + baseColor.b * 0.114f > 0.6f;
@@ -478,10 +478,10 @@ namespace BadScoutWatcher
             {
                 GUI.color = new Color(0f, 0f, 0f, 0.65f);
                 // The shadow copy is offset one pixel down and right.
-                GUI.Label(new Rect(rect.x + 1f, rect.y + 1f, rect.width, rect.height), ShareKey, launcherStyle);
+                GUI.Label(new Rect(rect.x + 1f, rect.y + 1f, rect.width, rect.height), "BSW", launcherStyle);
             }
             GUI.color = hover ? dark : new Color(dark.r, dark.g, dark.b, 0.85f);
-            GUI.Label(rect, ShareKey, launcherStyle);
+            GUI.Label(rect, "BSW", launcherStyle);
             GUI.color = previousColor;
         }
     }
