@@ -100,14 +100,14 @@ namespace BadScoutWatcher
 
             GUILayout.Space(3f);
             if (GUILayout.Button(Tr("Reset overlay position"), flatButtonStyle ?? GUI.skin.button,
-                GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                GUILayout.MinHeight(Sz(20f))))
                 ResetOverlayPosition();
             SearchMark("Reset overlay position");
             GUILayout.Label(Tr("Drag the overlay while this menu is open to move it."), MenuLabel);
 
             GUILayout.Space(3f);
             if (GUILayout.Button(Tr("Reset launcher position"), flatButtonStyle ?? GUI.skin.button,
-                GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                GUILayout.MinHeight(Sz(20f))))
                 ResetLauncherPosition();
             SearchMark("Reset launcher position");
             GUILayout.Label(Tr("Drag the launcher box to move it; it is shown while this menu is closed."), MenuLabel);
@@ -198,7 +198,7 @@ namespace BadScoutWatcher
             GUILayout.Space(10f);
             DrawCornerRoundness();
             DrawOpacityControls();
-            GUILayout.Space(OverlayBannerGap);
+            GUILayout.Space(14f);
             GUILayout.BeginHorizontal();
             GUILayout.Label(Tr("Color Picker: choose what to color"), MenuLabel);
             SearchMark("Color Picker");
@@ -244,7 +244,7 @@ namespace BadScoutWatcher
             float labelWidth = Mathf.Max(Sz(70f), MenuLabel.CalcSize(new GUIContent(groupLabel)).x + 10f);
             float chipsWidth = 0f;
             foreach (string chipLabel in chipLabels)
-                chipsWidth += (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(chipLabel)).x + OverlayBannerGap;
+                chipsWidth += (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(chipLabel)).x + 14f;
             bool sameLine = labelWidth + chipsWidth <= barWidth;
             int hovered;
             if (sameLine)
@@ -520,7 +520,7 @@ namespace BadScoutWatcher
                 GUILayout.Space(3f);
                 GUILayout.BeginHorizontal();
                 if (GUILayout.Button(Tr("Enable all"), flatButtonStyle ?? GUI.skin.button,
-                    GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                    GUILayout.MinHeight(Sz(20f))))
                 {
                     // Enable all and Disable all change every entry in both dictionaries,
                     // including detectors that have no row in the list below.
@@ -528,13 +528,13 @@ namespace BadScoutWatcher
                     foreach (ConfigEntry<bool> original in ConfigOriginalEnabled.Values) original.Value = true;
                 }
                 if (GUILayout.Button(Tr("Disable all"), flatButtonStyle ?? GUI.skin.button,
-                    GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                    GUILayout.MinHeight(Sz(20f))))
                 {
                     foreach (ConfigEntry<bool> detector in ConfigDetectors.Values) detector.Value = false;
                     foreach (ConfigEntry<bool> original in ConfigOriginalEnabled.Values) original.Value = false;
                 }
                 if (GUILayout.Button(Tr("Test banner"), flatButtonStyle ?? GUI.skin.button,
-                    GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                    GUILayout.MinHeight(Sz(20f))))
                 {
                     ShowNoticeBanner("Test warning\nThe banner works. Detectors only watch other players.");
                 }
