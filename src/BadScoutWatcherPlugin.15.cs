@@ -246,7 +246,7 @@ namespace BadScoutWatcher
             foreach (string chipLabel in chipLabels)
                 chipsWidth += (chipStyle ?? GUI.skin.button).CalcSize(new GUIContent(chipLabel)).x + 14f;
             bool sameLine = labelWidth + chipsWidth <= barWidth;
-            int hovered;
+            int clicked;
             if (sameLine)
             {
                 GUILayout.BeginHorizontal();
@@ -254,19 +254,19 @@ namespace BadScoutWatcher
                     GUILayout.Width(labelWidth), GUILayout.MinHeight(Sz(22f)));
                 // The active index is relative to first. When the selected target lies outside
                 // this group, no chip here is drawn as active.
-                hovered = DrawChipFlow(chipLabels, pickerTarget - first, barWidth - labelWidth, chipLabels.Length);
+                clicked = DrawChipFlow(chipLabels, pickerTarget - first, barWidth - labelWidth, chipLabels.Length);
                 GUILayout.EndHorizontal();
             }
             else
             {
                 GUILayout.Label(groupLabel, MenuLabel);
-                hovered = DrawChipFlow(chipLabels, pickerTarget - first, barWidth, chipLabels.Length);
+                clicked = DrawChipFlow(chipLabels, pickerTarget - first, barWidth, chipLabels.Length);
             }
-            // Despite its name, hovered holds the clicked chip. Selecting a different target calls
-            // SyncPickerFromSelectedColor, which runs only when the selection actually changes.
-            if (hovered >= 0 && pickerTarget != first + hovered)
+            // Selecting a different target calls SyncPickerFromSelectedColor, which runs only when
+            // the selection actually changes.
+            if (clicked >= 0 && pickerTarget != first + clicked)
             {
-                pickerTarget = first + hovered;
+                pickerTarget = first + clicked;
                 SyncPickerFromSelectedColor();
             }
         }
@@ -277,7 +277,7 @@ namespace BadScoutWatcher
         {
             // The active chip uses the active style. Both styles fall back to the skin's button
             // when they haven't been built.
-            int hovered = -1;
+            int clicked = -1;
             GUIStyle styleNormal = chipStyle ?? GUI.skin.button;
             GUIStyle styleActive = chipActiveStyle ?? GUI.skin.button;
             float rowWidth = 0f;
@@ -307,14 +307,14 @@ namespace BadScoutWatcher
                     inRow = true;
                 }
                 if (GUILayout.Button(texts[i], style,
-                    GUILayout.MinHeight(Sz(22f)))) hovered = i;
+                    GUILayout.MinHeight(Sz(22f)))) clicked = i;
                 rowWidth += chipWidth + 6f;
                 rowCount++;
             }
             // Every BeginHorizontal opened in the loop is closed, including the final partial row.
             // An empty array opens none.
             if (inRow) GUILayout.EndHorizontal();
-            return hovered;
+            return clicked;
         }
 
         // ---- shared controls ----
