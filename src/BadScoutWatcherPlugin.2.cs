@@ -246,9 +246,9 @@ namespace BadScoutWatcher
                 return;
             }
             float now = Time.time;
-            // At most one sample per LagHitchSeconds; between samples, the last FloorHeightNow and
+            // At most one sample per 0.25 s; between samples, the last FloorHeightNow and
             // peak stay in place.
-            if (now - p.FloorSampledAt < LagHitchSeconds)
+            if (now - p.FloorSampledAt < 0.25f)
                 return;
             p.FloorSampledAt = now;
 
