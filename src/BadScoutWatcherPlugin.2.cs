@@ -254,13 +254,13 @@ namespace BadScoutWatcher
 
             try
             {
-                object dataObj;
-                object machine;
+                object characterObj;
+                object characterData;
                 // With no component or no character data there is no sample, and the previous
                 // values remain.
-                if (p.PlayerComponent == null || !TryGetCharacterData(p.PlayerComponent, out dataObj, out machine))
+                if (p.PlayerComponent == null || !TryGetCharacterData(p.PlayerComponent, out characterObj, out characterData))
                     return;
-                Character character = dataObj as Character;
+                Character character = characterObj as Character;
                 if (character == null)
                     return;
                 float height = GameSampler.HeightAboveFloor(character);
@@ -347,9 +347,9 @@ namespace BadScoutWatcher
             // The head of the Offenses list is captured before flagging. Afterwards, a different
             // head with detector Airborne is taken as the offense this call created. If the flag
             // was dropped, the head is unchanged and AirborneOffense becomes null.
-            Offense library = p.Offenses.Count > 0 ? p.Offenses[0] : null;
+            Offense previousHead = p.Offenses.Count > 0 ? p.Offenses[0] : null;
             FlagOriginal("Airborne", actorNum, p.PlayerName, p.PlayerId, "Airborne", "High risk", AirborneText(p));
-            bool usedNewOffense = p.Offenses.Count > 0 && p.Offenses[0] != library && p.Offenses[0].Detector == "Airborne";
+            bool usedNewOffense = p.Offenses.Count > 0 && p.Offenses[0] != previousHead && p.Offenses[0].Detector == "Airborne";
             p.AirborneOffense = usedNewOffense ? p.Offenses[0] : null;
             p.AirborneReportAt = Time.time;
 
