@@ -915,8 +915,7 @@ namespace BadScoutWatcher
                     continue;
                 if (data.PlayerId == text)
                 {
-                    PlayerData match = data;
-                    NoticePlayerAdded(AddBlockedPlayerById(match.PlayerId, CleanName(match.PlayerName)), CleanName(match.PlayerName));
+                    NoticePlayerAdded(AddBlockedPlayerById(data.PlayerId, CleanName(data.PlayerName)), CleanName(data.PlayerName));
                     return;
                 }
                 if (string.Equals(CleanName(data.PlayerName).Trim(), text, System.StringComparison.OrdinalIgnoreCase))
