@@ -171,7 +171,7 @@ namespace BadScoutWatcher
                 // drawn through PublicId.
                 GUILayout.Label(StreamerOn ? Tr("Hidden (streamer mode)") : (string.IsNullOrEmpty(blocked.Name) ? Tr("Unknown Scout") : blocked.Name), MenuLabel, GUILayout.ExpandWidth(true));
                 GUILayout.Label(PublicId(blocked.Id), MenuLabel, GUILayout.ExpandWidth(false));
-                if (GUILayout.Button(Tr("Remove"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(70f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX)))) removePlayer = blocked;
+                if (GUILayout.Button(Tr("Remove"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(70f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f)))) removePlayer = blocked;
                 GUILayout.EndHorizontal();
             }
             if (removePlayer != null) RemoveBlockedPlayer(removePlayer);
@@ -239,7 +239,7 @@ namespace BadScoutWatcher
             {
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(mod, MenuLabel, GUILayout.ExpandWidth(true));
-                if (GUILayout.Button(Tr("Remove"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(70f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX)))) removeMod = mod;
+                if (GUILayout.Button(Tr("Remove"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(70f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f)))) removeMod = mod;
                 GUILayout.EndHorizontal();
             }
             // Same deferred removal as the player list, for the same reason.
@@ -314,7 +314,7 @@ namespace BadScoutWatcher
                 // results" label.
                 int shown = Mathf.Min(matches.Count, 6);
                 for (int i = 0; i < shown; i++)
-                    if (GUILayout.Button((string.Equals(matches[i], exactMatch, StringComparison.Ordinal) ? "> " : "+ ") + matches[i], flatButtonStyle ?? GUI.skin.button, GUILayout.MinHeight(Sz(OverlayDefaultX)))) pickedMod = matches[i];
+                    if (GUILayout.Button((string.Equals(matches[i], exactMatch, StringComparison.Ordinal) ? "> " : "+ ") + matches[i], flatButtonStyle ?? GUI.skin.button, GUILayout.MinHeight(Sz(20f)))) pickedMod = matches[i];
                 if (matches.Count > shown) GUILayout.Label(Tr("{0} more results", matches.Count - shown), MenuLabel);
             }
             // Only one action runs per event: a clicked pick first, then Enter, then the Add
@@ -518,13 +518,13 @@ namespace BadScoutWatcher
         }
 
         /// <summary>
-        /// Scans a player's afflictions no more than once per LagHitchSeconds. A matching one
+        /// Scans a player's afflictions no more than once per 0.25 s. A matching one
         /// extends that player's hover window to now plus HoverGraceSeconds.
         /// </summary>
         internal static void SampleHoverEffects(int actorNum, object character)
         {
             float now = UnityEngine.Time.time;
-            if (HoverSampledAt.TryGetValue(actorNum, out float sampledAt) && now - sampledAt < LagHitchSeconds) return;
+            if (HoverSampledAt.TryGetValue(actorNum, out float sampledAt) && now - sampledAt < 0.25f) return;
             // The timestamp is stored before the scan, so a scan that fails still waits out the
             // interval.
             HoverSampledAt[actorNum] = now;
