@@ -485,14 +485,14 @@ namespace BadScoutWatcher
             try
             {
                 if (Players.TryGetValue(actorNum, out PlayerData data) && data != null && data.PlayerComponent != null &&
-                    TryGetCharacterData(data.PlayerComponent, out object cd, out object qi) && cd != null)
+                    TryGetCharacterData(data.PlayerComponent, out object character, out object characterData) && character != null)
                 {
-                    object current = Member(qi, "currentItem");
+                    object current = Member(characterData, "currentItem");
                     // The held item gives its GameObject name. The Unity null check also skips a
                     // destroyed component.
                     if (current is Component item && item != null) names.Add(item.gameObject.name);
                     // Stowed items and the backpack are not in the held item.
-                    object inventory = Member(cd, "player");
+                    object inventory = Member(character, "player");
                     List<object> containers = new List<object>();
                     if (Member(inventory, "itemSlots") is System.Collections.IEnumerable slots)
                         foreach (object slot in slots) containers.Add(slot);
@@ -646,9 +646,9 @@ namespace BadScoutWatcher
                 // list was read but was empty.
                 string effects = "?";
                 if (Players.TryGetValue(actorNum, out PlayerData data) && data != null && data.PlayerComponent != null &&
-                    TryGetCharacterData(data.PlayerComponent, out object cd, out object qi) && cd != null)
+                    TryGetCharacterData(data.PlayerComponent, out object character, out object characterData) && character != null)
                 {
-                    object afflictions = Member(Member(cd, "refs"), "afflictions");
+                    object afflictions = Member(Member(character, "refs"), "afflictions");
                     if (Member(afflictions, "afflictionList") is System.Collections.IEnumerable list)
                     {
                         List<string> kinds = new List<string>();
