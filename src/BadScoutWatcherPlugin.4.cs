@@ -386,7 +386,7 @@ namespace BadScoutWatcher
                 // The key is built as an enum value when the parameter type is an enum and
                 // converted to that type otherwise, so the call matches whatever key type the
                 // method declares.
-                object dataKey = enumType.IsEnum ? Enum.ToObject(enumType, 7) : Convert.ChangeType(7, enumType);
+                object dataKey = enumType.IsEnum ? Enum.ToObject(enumType, BackpackDataEntryKey) : Convert.ChangeType(BackpackDataEntryKey, enumType);
                 // Reflection writes the out value back into the argument array, so the
                 // BackpackData arrives in the second element after Invoke.
                 var arguments = new object[] { dataKey, null };
