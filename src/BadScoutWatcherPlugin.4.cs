@@ -87,14 +87,14 @@ namespace BadScoutWatcher
         }
 
         /// <summary>Best name for an item: from the item component if still present, else the cache (survives destruction).</summary>
-        private static string ItemNameFor(Guid guid, GameObject obj = null)
+        private static string ItemNameFor(Guid guid, GameObject itemObject = null)
         {
             // A live object wins over the cache; the Item may be on the root or on any child,
             // inactive ones included. Example: "Rope(Clone)" gives "Rope".
-            if (obj != null)
+            if (itemObject != null)
             {
-                Item comp = obj.GetComponent<Item>() ?? obj.GetComponentInChildren<Item>(true);
-                if (comp != null) return comp.gameObject.name.Replace("(Clone)", "").Trim();
+                Item item = itemObject.GetComponent<Item>() ?? itemObject.GetComponentInChildren<Item>(true);
+                if (item != null) return item.gameObject.name.Replace("(Clone)", "").Trim();
             }
             // An empty Guid or one never named gives "?", which callers pass straight into log
             // lines.
@@ -114,7 +114,7 @@ namespace BadScoutWatcher
                 string who = Players.TryGetValue(actorNum, out PlayerData pd) && pd != null ? pd.PlayerName : $"actor {actorNum}";
                 // Shows whatever origin is stored for this Guid at the moment of logging; spawns
                 // record their origin just before tracing.
-                string creator = TryGetItemOrigin(guid, out int c) ? c.ToString() : "none";
+                string creator = TryGetItemOrigin(guid, out int creatorActor) ? creatorActor.ToString() : "none";
                 string host = IsRoomHost(actorNum) ? " (host)" : "";
                 // Only the first eight hex characters of the Guid are logged, enough to match
                 // lines about the same item.
@@ -187,29 +187,29 @@ namespace BadScoutWatcher
             if (instantiatedObj.GetComponentInChildren<Item>(true) == null) return;
 
             // When the host owns the instance but another player sent the RPC, attribute it to that sender.
-            int featuresActor = owner.ActorNumber;
+            int creditedActor = owner.ActorNumber;
             // Set to -1 when there is no master client, so no real actor matches it.
             int hostActor = PhotonNetwork.MasterClient != null ? PhotonNetwork.MasterClient.ActorNumber : -1;
             int senderActor = CurrentRpcSenderActorNumber;
             // Example: the host is actor 1, the object's owner is 1 and the RPC sender is 4, so
             // the spawn is credited to actor 4 if that player is found; otherwise it stays with
             // the host.
-            if (featuresActor == hostActor && senderActor > 0 && senderActor != hostActor)
+            if (creditedActor == hostActor && senderActor > 0 && senderActor != hostActor)
             {
                 Photon.Realtime.Player senderOwner = GetNetPlayerByActor(senderActor);
                 if (senderOwner != null)
                 {
                     owner = senderOwner;
-                    featuresActor = senderActor;
+                    creditedActor = senderActor;
                 }
             }
 
             // The origin is stored before tracing so ItemTrace can show it; without overwrite, an
             // origin that already exists is kept and only refreshed.
             Guid itemGuid = GetItemGuid(instantiatedObj);
-            RememberItemOrigin(featuresActor, itemGuid);
+            RememberItemOrigin(creditedActor, itemGuid);
             if (itemGuid != Guid.Empty) ItemNames[itemGuid] = ItemNameFor(itemGuid, instantiatedObj);   // keep the name: the object may be gone by the time it is dropped
-            ItemTrace("spawn", featuresActor, ItemNameFor(itemGuid, instantiatedObj), itemGuid, "rpc sender " + senderActor);
+            ItemTrace("spawn", creditedActor, ItemNameFor(itemGuid, instantiatedObj), itemGuid, "rpc sender " + senderActor);
 
             float now = Time.time;
             // Each Item component is tagged by its Unity instance ID with the creator and time, so
@@ -219,12 +219,12 @@ namespace BadScoutWatcher
             {
                 RecentItemInstanceCreators[comp.GetInstanceID()] = new ItemOriginRecord
                 {
-                    ActorNumber = featuresActor,
+                    ActorNumber = creditedActor,
                     LastSeenAt = now
                 };
                 // Items stored in this item's backpack data get the same origin and a ten-second
                 // ignore window.
-                RememberBackpackContents(GetItemInstanceData(comp), featuresActor);
+                RememberBackpackContents(GetItemInstanceData(comp), creditedActor);
             }
 
             // Records older than 30 seconds are pruned on every spawn; keys are gathered first
@@ -239,9 +239,9 @@ namespace BadScoutWatcher
             // data arriving shortly after can be seen; without one it is recorded now, unless the
             // item is already known backpack content.
             if (Instance != null)
-                Instance.StartCoroutine(RecordSpawnAfterBackpackData(owner, featuresActor, instantiatedObj, now));
+                Instance.StartCoroutine(RecordSpawnAfterBackpackData(owner, creditedActor, instantiatedObj, now));
             else if (!IsRecentBackpackContent(itemGuid))
-                RecordItemActivity(GetOrCreatePlayerData(owner), featuresActor, instantiatedObj, true, now);
+                RecordItemActivity(GetOrCreatePlayerData(owner), creditedActor, instantiatedObj, true, now);
         }
 
         /// <summary>
@@ -310,33 +310,33 @@ namespace BadScoutWatcher
                 PhotonView view = AccessTools.Field(typeof(Item), "view")?.GetValue(item) as PhotonView;
                 // Stays 0 when no source applies, and RememberItemOrigin ignores actor 0, so
                 // nothing is recorded in that case.
-                int featuresActor = 0;
+                int creditedActor = 0;
                 bool overwriteOrigin = false;
                 // A non-host sender and a spawn record no more than 30 s old both replace an
                 // existing origin; the view owner only fills one in when none is known. Example: a
                 // record 12 s old wins, while one 31 s old is skipped and the view owner is used.
                 if (senderActor > 0 && senderActor != masterActor)
                 {
-                    featuresActor = senderActor;
+                    creditedActor = senderActor;
                     overwriteOrigin = true;
                 }
                 else if (RecentItemInstanceCreators.TryGetValue(item.GetInstanceID(), out ItemOriginRecord receivedRecord)
                     && receivedRecord != null
                     && Time.time - receivedRecord.LastSeenAt <= 30f)
                 {
-                    featuresActor = receivedRecord.ActorNumber;
+                    creditedActor = receivedRecord.ActorNumber;
                     overwriteOrigin = true;
                 }
                 else if (view?.Owner != null)
                 {
-                    featuresActor = view.Owner.ActorNumber;
+                    creditedActor = view.Owner.ActorNumber;
                 }
 
-                RememberItemOrigin(featuresActor, itemGuid, overwriteOrigin);
+                RememberItemOrigin(creditedActor, itemGuid, overwriteOrigin);
                 // The name is cached here too, so later drop and inventory lines can still name
                 // the item after its object is destroyed.
                 if (itemGuid != Guid.Empty) ItemNames[itemGuid] = item.gameObject.name.Replace("(Clone)", "").Trim();
-                RememberBackpackContents(instanceData, featuresActor, overwriteOrigin);
+                RememberBackpackContents(instanceData, creditedActor, overwriteOrigin);
             }
             catch { }
         }
@@ -560,17 +560,17 @@ namespace BadScoutWatcher
             try
             {
                 object character = characterItems.GetType().GetField("character", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(characterItems);
-                var c = character as Character;
+                var typedCharacter = character as Character;
                 // Uses the Character's photonView when the object is a Character, else a field
                 // named view found by reflection.
-                PhotonView view = c != null ? ((MonoBehaviourPun)c).photonView : null;
+                PhotonView view = typedCharacter != null ? ((MonoBehaviourPun)typedCharacter).photonView : null;
                 if (view == null)
                     view = character?.GetType().GetField("view", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(character) as PhotonView;
                 Photon.Realtime.Player owner = view != null ? view.Owner : null;
 
                 // Without a view owner, a local character belongs to the local player; a non-host RPC sender
                 // takes precedence over the view owner.
-                if (owner == null && c != null && c.IsLocal)
+                if (owner == null && typedCharacter != null && typedCharacter.IsLocal)
                     owner = PhotonNetwork.LocalPlayer;
                 int senderActor = CurrentRpcSenderActorNumber;
                 int hostActor = PhotonNetwork.MasterClient != null ? PhotonNetwork.MasterClient.ActorNumber : -1;
@@ -590,9 +590,9 @@ namespace BadScoutWatcher
                 // object is found, so the move holds even if no object turns up.
                 if (droppedData != null)
                 {
-                    Guid dGuid = GetItemGuid(droppedData);
-                    ItemTrace("drop", owner.ActorNumber, ItemNameFor(dGuid, null), dGuid, "rpc sender " + senderActor);
-                    RememberItemOrigin(owner.ActorNumber, dGuid, true);
+                    Guid droppedGuid = GetItemGuid(droppedData);
+                    ItemTrace("drop", owner.ActorNumber, ItemNameFor(droppedGuid, null), droppedGuid, "rpc sender " + senderActor);
+                    RememberItemOrigin(owner.ActorNumber, droppedGuid, true);
                 }
                 else ItemTrace("drop", owner.ActorNumber, "?", Guid.Empty, "no item data, rpc sender " + senderActor);
 
