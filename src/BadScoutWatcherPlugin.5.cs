@@ -208,9 +208,9 @@ namespace BadScoutWatcher
             {
                 int instanceId = droppedObject.GetInstanceID();
                 float lastRecorded;
-                // An instance reported again within POLL_INTERVAL is ignored. After recording,
+                // An instance reported again within 0.2 s is ignored. After recording,
                 // entries older than 2 s are swept.
-                if (p.RecentItemDropIds.TryGetValue(instanceId, out lastRecorded) && now - lastRecorded < POLL_INTERVAL) return;
+                if (p.RecentItemDropIds.TryGetValue(instanceId, out lastRecorded) && now - lastRecorded < 0.2f) return;
                 p.RecentItemDropIds[instanceId] = now;
                 var expired = new List<int>();
                 foreach (var kvp in p.RecentItemDropIds) if (now - kvp.Value > 2f) expired.Add(kvp.Key);
