@@ -46,7 +46,7 @@ namespace BadScoutWatcher
             // number of deliveries in the last half second, this one included.
             PruneItemFloodWindow(recipientData.UnattributedInventoryTimes, now);
 
-            if (recipientData.UnattributedInventoryTimes.Count >= 6 &&
+            if (recipientData.UnattributedInventoryTimes.Count >= ItemFloodTriggerCount &&
                 now - recipientData.LastInventoryThresholdLogTime >= 1.0f)
             {
                 recipientData.LastInventoryThresholdLogTime = now;
@@ -83,7 +83,7 @@ namespace BadScoutWatcher
             // Six deliveries inside 0.5 s are needed. For example, times 10.0, 10.1, 10.2, 10.3,
             // 10.4 and 10.45 s give six entries and continue. A sixth at 10.5 instead would find
             // 10.0 pruned (10.5 − 10.0 = 0.5) and stop at five.
-            if (sourceData.InventoryAddedItemsCount < 6) return;
+            if (sourceData.InventoryAddedItemsCount < ItemFloodTriggerCount) return;
 
             if (now - sourceData.LastInventoryThresholdLogTime >= 1.0f)
             {
@@ -95,7 +95,7 @@ namespace BadScoutWatcher
 
             // At most one flag per 6 s per sender. LastItemFloodFlagTime is shared with the spawn,
             // drop and same-item paths, so a flag from any of them starts the cooldown for all.
-            if (now - sourceData.LastItemFloodFlagTime >= 6.0f)
+            if (now - sourceData.LastItemFloodFlagTime >= ItemFloodFlagCooldownSeconds)
             {
                 sourceData.LastItemFloodFlagTime = now;
                 FlagOriginal("ItemFlood", sourceActorNum, sourceData.PlayerName, sourceData.PlayerId,
@@ -159,7 +159,7 @@ namespace BadScoutWatcher
             // Catches slower spam of a single item that never reaches six events in half a second.
             if (scorePlayer) CheckSustainedSameItem(p, actorNum, itemObject, spawnedAt);
 
-            if (p.SpawnedItemsCount < 6) return;
+            if (p.SpawnedItemsCount < ItemFloodTriggerCount) return;
 
             HandleItemFloodResponse(p, actorNum, p.SpawnedItemsCount,
                 string.Format("{0} item spawns in {1:F0} ms", p.SpawnedItemsCount, 500f),
@@ -181,14 +181,14 @@ namespace BadScoutWatcher
             Queue<float> queue;
             if (!p.SameItemSpawnTimes.TryGetValue(name, out queue)) { queue = new Queue<float>(); p.SameItemSpawnTimes[name] = queue; }
             queue.Enqueue(now);
-            while (queue.Count > 0 && now - queue.Peek() > 10f) queue.Dequeue();
+            while (queue.Count > 0 && now - queue.Peek() > SustainedWindowSeconds) queue.Dequeue();
             if (queue.Count < SustainedSameItemCount) return;
             // Shares the 6 s cooldown with the threshold flags, so one burst cannot produce both
             // kinds of flag together.
-            if (now - p.LastItemFloodFlagTime < 6f) return;
+            if (now - p.LastItemFloodFlagTime < ItemFloodFlagCooldownSeconds) return;
             p.LastItemFloodFlagTime = now;
             FlagOriginal("ItemFlood", actorNum, p.PlayerName, p.PlayerId, "Item Spam", "High risk",
-                string.Format("{0} x {1} created in {2:F0} s", queue.Count, name, 10f));
+                string.Format("{0} x {1} created in {2:F0} s", queue.Count, name, SustainedWindowSeconds));
             NoteModSignal(actorNum, null, "item spawner behaviour (unlisted mod suspected)");
         }
 
@@ -223,7 +223,7 @@ namespace BadScoutWatcher
             TrackFloodItem(p, droppedObject, now);
             if (IsFloodDeleteActive(p, now)) ExtendFloodDeletion(p, actorNum, droppedObject, now);
 
-            if (p.DroppedItemsCount < 6) return;
+            if (p.DroppedItemsCount < ItemFloodTriggerCount) return;
 
             HandleItemFloodResponse(p, actorNum, p.DroppedItemsCount,
                 string.Format("{0} item drops in {1:F0} ms", p.DroppedItemsCount, 500f),
@@ -244,7 +244,7 @@ namespace BadScoutWatcher
                 Instance?.Logger.LogWarning(string.Format("{0}: {1} item events within {2:F0} ms.", logPrefix, eventCount, 500f));
             }
 
-            if (scorePlayer && now - p.LastItemFloodFlagTime >= 6f)
+            if (scorePlayer && now - p.LastItemFloodFlagTime >= ItemFloodFlagCooldownSeconds)
             {
                 p.LastItemFloodFlagTime = now;
                 FlagOriginal("ItemFlood", actorNum, p.PlayerName, p.PlayerId, "Item Flood", "High risk", description);
@@ -279,7 +279,7 @@ namespace BadScoutWatcher
         {
             if (itemObject == null) return;
             p.RecentFloodItems.Enqueue(new FloodItemRef { Obj = itemObject, At = now });
-            while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= 0.5f) p.RecentFloodItems.Dequeue();
+            while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= ItemFloodRapidWindowSeconds) p.RecentFloodItems.Dequeue();
         }
 
         private static bool IsFloodDeleteActive(PlayerData p, float now)
@@ -370,7 +370,7 @@ namespace BadScoutWatcher
             float realtime = Time.realtimeSinceStartup;
             if (lastUpdateRealtime > 0f && realtime - lastUpdateRealtime > LagHitchSeconds) lastLagAt = realtime;
             try { if (PhotonNetwork.InRoom && PhotonNetwork.GetPing() > HighPingMs) lastLagAt = realtime; } catch { }
-            bool lagging = realtime - lastLagAt < 2f;
+            bool lagging = realtime - lastLagAt < LagGraceSeconds;
             // The reason passed is "game hitch" when not in a room or when ping is within the
             // limit, and the ping text otherwise.
             LagStateChanged(lagging,
@@ -391,7 +391,7 @@ namespace BadScoutWatcher
         /// </summary>
         private static void PruneItemFloodWindow(Queue<float> eventTimes, float now)
         {
-            while (eventTimes.Count > 0 && now - eventTimes.Peek() >= 0.5f)
+            while (eventTimes.Count > 0 && now - eventTimes.Peek() >= ItemFloodRapidWindowSeconds)
                 eventTimes.Dequeue();
         }
 
@@ -412,7 +412,7 @@ namespace BadScoutWatcher
                 PruneItemFloodWindow(p.InventoryAddTimes, now);
                 p.InventoryAddedItemsCount = p.InventoryAddTimes.Count;
                 PruneItemFloodWindow(p.UnattributedInventoryTimes, now);
-                while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= 0.5f) p.RecentFloodItems.Dequeue();
+                while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= ItemFloodRapidWindowSeconds) p.RecentFloodItems.Dequeue();
                 if (p.FloodDeleteUntil > 0f && now >= p.FloodDeleteUntil)
                 {
                     p.FloodDeleteUntil = -1f;
