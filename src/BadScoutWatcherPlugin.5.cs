@@ -298,7 +298,7 @@ namespace BadScoutWatcher
         {
             bool wasActive = p.FloodDeleteUntil > 0f && now < p.FloodDeleteUntil;
             p.FloodDeleteUntil = now + 0.5f;
-            foreach (var f in p.RecentFloodItems) DeleteFloodItem(p, actorNum, f.Obj);
+            foreach (var floodItem in p.RecentFloodItems) DeleteFloodItem(p, actorNum, floodItem.Obj);
             p.RecentFloodItems.Clear();
             if (!wasActive)
             {
@@ -480,14 +480,14 @@ namespace BadScoutWatcher
             try
             {
                 // The plugin's own DLL is excluded by path, compared without regard to case.
-                string me = typeof(BadScoutWatcherPlugin).Assembly.Location;
+                string ownPath = typeof(BadScoutWatcherPlugin).Assembly.Location;
                 var jobs = new List<KeyValuePair<string, string>>();
                 foreach (var info in Chainloader.PluginInfos.Values)
                 {
                     string path = info.Location ?? string.Empty;
                     // Plugins with no location, or whose file no longer exists, are skipped. With
                     // no jobs left, no thread starts and learnedReady stays false.
-                    if (path.Length == 0 || string.Equals(path, me, StringComparison.OrdinalIgnoreCase) || !File.Exists(path)) continue;
+                    if (path.Length == 0 || string.Equals(path, ownPath, StringComparison.OrdinalIgnoreCase) || !File.Exists(path)) continue;
                     jobs.Add(new KeyValuePair<string, string>(info.Metadata.Name, path));
                 }
                 if (jobs.Count == 0) return;
@@ -621,9 +621,9 @@ namespace BadScoutWatcher
                 endedWithNewline = text.Length == 0 || text.EndsWith("\n", StringComparison.Ordinal);
                 foreach (string raw in text.Split('\n'))
                 {
-                    string t = raw.Trim();
-                    int eq = t.IndexOf('=');
-                    if (eq > 0 && (t.StartsWith("prop:", StringComparison.OrdinalIgnoreCase) || t.StartsWith("rpc:", StringComparison.OrdinalIgnoreCase))) have.Add(t.Substring(0, eq).Trim());
+                    string trimmed = raw.Trim();
+                    int eq = trimmed.IndexOf('=');
+                    if (eq > 0 && (trimmed.StartsWith("prop:", StringComparison.OrdinalIgnoreCase) || trimmed.StartsWith("rpc:", StringComparison.OrdinalIgnoreCase))) have.Add(trimmed.Substring(0, eq).Trim());
                 }
             }
             var add = new List<string>();
@@ -638,7 +638,7 @@ namespace BadScoutWatcher
             if (!endedWithNewline) sb.Append(Environment.NewLine);
             // The header carries the current local date in yyyy-MM-dd form.
             sb.Append("# Added by BadScoutWatcher from the mods installed on this PC (").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append(')').Append(Environment.NewLine);
-            foreach (string l in add) sb.Append(l).Append(Environment.NewLine);
+            foreach (string line in add) sb.Append(line).Append(Environment.NewLine);
             File.AppendAllText(path, sb.ToString());
             // Returns the number of lines written. When nothing is new, it returns 0 and the file
             // is not touched.
@@ -713,23 +713,23 @@ namespace BadScoutWatcher
         private static void BuildPropertyFamilies()
         {
             PropertyFamilies.Clear();
-            var acc = new Dictionary<string, Dictionary<string, int>>();
+            var countsByPrefix = new Dictionary<string, Dictionary<string, int>>();
             foreach (var kvp in KnownPropertyMods)
             {
                 string head = CapitalPrefix(kvp.Key);
                 if (head.Length == 0) continue;
                 Dictionary<string, int> counts;
-                if (!acc.TryGetValue(head, out counts)) acc[head] = counts = new Dictionary<string, int>();
-                int n; counts[kvp.Value] = counts.TryGetValue(kvp.Value, out n) ? n + 1 : 1;
+                if (!countsByPrefix.TryGetValue(head, out counts)) countsByPrefix[head] = counts = new Dictionary<string, int>();
+                int count; counts[kvp.Value] = counts.TryGetValue(kvp.Value, out count) ? count + 1 : 1;
             }
-            foreach (var kvp in acc)
+            foreach (var kvp in countsByPrefix)
             {
                 int total = 0, best = 0; string owner = "";
-                foreach (var c in kvp.Value)
+                foreach (var ownerCount in kvp.Value)
                 {
-                    total += c.Value;
+                    total += ownerCount.Value;
                     // A group of mods is not a family owner
-                    if (c.Value > best && !c.Key.StartsWith("one of:", StringComparison.Ordinal) && !c.Key.StartsWith("used by", StringComparison.Ordinal)) { best = c.Value; owner = c.Key; }
+                    if (ownerCount.Value > best && !ownerCount.Key.StartsWith("one of:", StringComparison.Ordinal) && !ownerCount.Key.StartsWith("used by", StringComparison.Ordinal)) { best = ownerCount.Value; owner = ownerCount.Key; }
                 }
                 // Group entries add to the total but can never be the owner. A prefix made only of
                 // groups keeps best at 0 and fails the test.
