@@ -551,10 +551,9 @@ namespace BadScoutWatcher
             try
             {
                 var lines = new List<string>();
+                // New property lines and new RPC lines both go to ownLines, and from there to
+                // AppendToKnownModsFile.
                 var ownLines = new List<string>();
-                // props is the same list as ownLines, so new property lines and new RPC lines both
-                // go to AppendToKnownModsFile.
-                var props = ownLines;
                 int propAdded = 0, rpcAdded = 0;
                 // Ordinal key order, so the report is the same on every run
                 foreach (var kvp in ownersOf.OrderBy(e => e.Key, StringComparer.Ordinal))
@@ -572,7 +571,7 @@ namespace BadScoutWatcher
                     // A single owner is stored as its name; several are stored as GroupPrefix
                     // followed by the names joined with " / ".
                     KnownPropertyMods[key] = kvp.Value.Count == 1 ? owners : GroupPrefix + owners;
-                    props.Add(line);
+                    ownLines.Add(line);
                     propAdded++;
                 }
                 // RPC method names of the installed mods; names the game itself uses are skipped so a common name is not blamed on a mod
