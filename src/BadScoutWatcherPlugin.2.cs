@@ -558,7 +558,7 @@ namespace BadScoutWatcher
                 // and only when no injury was seen; AirborneFlagged blocks repeats until
                 // FlagAirborne clears it or the player lands.
                 if (PhotonNetwork.InRoom && actorNumber > 0
-                    && !data.AirborneFlagged && data.AirborneTimer >= 10f && !data.AirborneInjuryObserved)
+                    && !data.AirborneFlagged && data.AirborneTimer >= AirborneFlagThresholdSeconds && !data.AirborneInjuryObserved)
                 {
                     data.AirborneFlagged = true;
                     FlagAirborne(data, actorNumber);
@@ -567,7 +567,7 @@ namespace BadScoutWatcher
                 // The snapback is armed from 5 s, before the 10 s flag, and needs a stored ground
                 // point. It is called on every airborne frame, but ActivateAntiFlingSnapback keeps
                 // the first target and warns only once.
-                if (antiFlingEnabled && data.HasLastGroundedPosition && data.AirborneTimer >= 5f && !HasHoverItem(actorNumber))
+                if (antiFlingEnabled && data.HasLastGroundedPosition && data.AirborneTimer >= AntiFlingAirborneRecoverySeconds && !HasHoverItem(actorNumber))
                 {
                     ActivateAntiFlingSnapback(data);
                 }

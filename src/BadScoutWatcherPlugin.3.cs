@@ -627,7 +627,7 @@ namespace BadScoutWatcher
             }
             // Grace lasts ten seconds after the last built-in sighting. Seen at 50.0, the reason
             // holds at 59.0 and is gone at 61.0.
-            return GliderSeenAt.TryGetValue(actorNum, out float glider) && now - glider <= 10f ? "had a Glider/Parasol a moment ago" : null;
+            return GliderSeenAt.TryGetValue(actorNum, out float glider) && now - glider <= GliderGraceSeconds ? "had a Glider/Parasol a moment ago" : null;
         }
 
         /// <summary>
