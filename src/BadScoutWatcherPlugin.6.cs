@@ -266,9 +266,9 @@ namespace BadScoutWatcher
                     pfx = pfx.Substring(0, pfx.Length - tag.Length);
                     break;
                 }
-            // The fallback name is cut to SearchMaxResults characters. A key of only whitespace
+            // The fallback name is cut to 40 characters. A key of only whitespace
             // comes back as an empty string, not null.
-            return pfx.Length > SearchMaxResults ? pfx.Substring(0, SearchMaxResults) : pfx;
+            return pfx.Length > 40 ? pfx.Substring(0, 40) : pfx;
         }
 
         private static void NoteModSignal(int actorNum, string mod, string unknown)
@@ -367,9 +367,9 @@ namespace BadScoutWatcher
             if (!ModScanOn) return;
             if (!modMapsBuilt)
             {
-                // Map building waits until HoverGraceSeconds have passed since startup, giving the
+                // Map building waits until 15 seconds have passed since startup, giving the
                 // other plugins time to load before the list is read.
-                if (Time.realtimeSinceStartup < HoverGraceSeconds) return;
+                if (Time.realtimeSinceStartup < 15f) return;
                 BuildModMaps();
             }
             if (learnedReady) MergeLearnedKeys();
@@ -490,7 +490,7 @@ namespace BadScoutWatcher
                     string name = byGuid.TryGetValue(raw, out guid) ? guid
                         : (KnownGuidMods.TryGetValue(raw, out guid) ? guid
                         : (CheatModGuids.TryGetValue(raw, out guid) ? guid : raw));
-                    found.Names.Add(name.Length > LogListMaxEntries ? name.Substring(0, LogListMaxEntries) : name);
+                    found.Names.Add(name.Length > 60 ? name.Substring(0, 60) : name);
                     string hostCheat;
                     if (CheatModGuids.TryGetValue(raw, out hostCheat)) sharedCheats.Add(new KeyValuePair<string, string>(raw, hostCheat));
                 }
@@ -529,8 +529,8 @@ namespace BadScoutWatcher
             foreach (string raw in bits[2].Split('|'))
             {
                 string name = raw.Trim();
-                // Keeps at most 200 non-blank names, each cut to LogListMaxEntries characters.
-                if (name.Length > 0 && found.Names.Count < 200) found.Names.Add(name.Length > LogListMaxEntries ? name.Substring(0, LogListMaxEntries) : name);
+                // Keeps at most 200 non-blank names, each cut to 60 characters.
+                if (name.Length > 0 && found.Names.Count < 200) found.Names.Add(name.Length > 60 ? name.Substring(0, 60) : name);
             }
             bool changed = !SharedByActor.TryGetValue(actorNum, out SharedList prev) || prev == null || prev.Total != found.Total
                 || String.Join("|", prev.Names.ToArray()) != String.Join("|", found.Names.ToArray());
@@ -699,7 +699,7 @@ namespace BadScoutWatcher
         private static void FillModButtonTextures(GUIStyle style, Color normal, Color hover)
         {
             int h = ModButtonHeight;
-            int cap = SwatchColumns;
+            int cap = 11;
             // The texture is only the two caps plus 4 middle columns. The style border keeps the
             // caps fixed while the middle is stretched to the button width.
             int capsuleWidth = cap * 2 + 4;
@@ -720,7 +720,7 @@ namespace BadScoutWatcher
         private static GUIStyle BuildModButtonStyle(Color normal, Color hover, Color text)
         {
             int h = ModButtonHeight;
-            int cap = SwatchColumns;
+            int cap = 11;
             int capsuleWidth = cap * 2 + 4;
             Texture2D n = MakePillTexture(capsuleWidth, h, normal);
             Texture2D h2 = MakePillTexture(capsuleWidth, h, hover);
