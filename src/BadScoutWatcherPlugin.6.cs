@@ -247,8 +247,8 @@ namespace BadScoutWatcher
         /// </summary>
         private static string ModNameFromProperty(string key)
         {
-            string map;
-            if (CheatModMarkers.TryGetValue(key, out map)) return map;
+            string marker;
+            if (CheatModMarkers.TryGetValue(key, out marker)) return marker;
             string direct;
             if (KnownPropertyMods.TryGetValue(key, out direct)) return direct;
             string cap = CapitalPrefix(key);
@@ -259,16 +259,16 @@ namespace BadScoutWatcher
             foreach (KeyValuePair<string, string> owner in LocalModKeys)
                 if (sig.Contains(owner.Key) || (sig.Length >= 5 && owner.Key.Contains(sig)))
                     return owner.Value;
-            string pfx = key.Trim();
+            string fallback = key.Trim();
             foreach (string tag in new[] { ".Mod", "_Mod", "-Mod", " Mod" })
-                if (pfx.Length > tag.Length + 1 && pfx.EndsWith(tag, StringComparison.OrdinalIgnoreCase))
+                if (fallback.Length > tag.Length + 1 && fallback.EndsWith(tag, StringComparison.OrdinalIgnoreCase))
                 {
-                    pfx = pfx.Substring(0, pfx.Length - tag.Length);
+                    fallback = fallback.Substring(0, fallback.Length - tag.Length);
                     break;
                 }
             // The fallback name is cut to 40 characters. A key of only whitespace
             // comes back as an empty string, not null.
-            return pfx.Length > 40 ? pfx.Substring(0, 40) : pfx;
+            return fallback.Length > 40 ? fallback.Substring(0, 40) : fallback;
         }
 
         private static void NoteModSignal(int actorNum, string mod, string unknown)
@@ -442,27 +442,27 @@ namespace BadScoutWatcher
 
         private static void ReadHostPluginList(Photon.Realtime.Player sender, Hashtable data)
         {
-            object[] p = null;
+            object[] parameters = null;
             try
             {
                 Photon.Realtime.Player host = PhotonNetwork.MasterClient;
                 // Only a list sent by the current master client is accepted.
                 if (host == null || host.ActorNumber != sender.ActorNumber) return;
-                SharedList captainSeat;
+                SharedList previous;
                 // A list the player shared themselves is kept, and the host RPC doesn't overwrite
                 // it.
-                if (SharedByActor.TryGetValue(sender.ActorNumber, out captainSeat)
-                    && captainSeat != null && !captainSeat.FromHost) return;
+                if (SharedByActor.TryGetValue(sender.ActorNumber, out previous)
+                    && previous != null && !previous.FromHost) return;
                 IEnumerable names = null;
                 string shape = "no parameters";
-                if (data.ContainsKey((byte)4) && (p = data[(byte)4] as object[]) != null && p.Length > 0)
+                if (data.ContainsKey((byte)4) && (parameters = data[(byte)4] as object[]) != null && parameters.Length > 0)
                 {
-                    shape = p.Length + " parameter(s), first is " + (p[0] == null ? "null" : p[0].GetType().Name);
+                    shape = parameters.Length + " parameter(s), first is " + (parameters[0] == null ? "null" : parameters[0].GetType().Name);
                     // A string is itself enumerable, so a string first parameter is checked first.
                     // In that case every parameter is a plugin id. Otherwise the first parameter
                     // is the collection of ids.
-                    if (p[0] is string) names = p;
-                    else if (p[0] is IEnumerable arr) names = arr;
+                    if (parameters[0] is string) names = parameters;
+                    else if (parameters[0] is IEnumerable collection) names = collection;
                 }
                 if (names == null)
                 {
@@ -484,12 +484,12 @@ namespace BadScoutWatcher
                     string raw = ((item as string) ?? String.Empty).Trim();
                     // At most 200 entries are kept, and blank items are skipped.
                     if (raw.Length == 0 || found.Names.Count >= 200) continue;
-                    string guid;
+                    string resolved;
                     // Each id is resolved through the local plugins, then the registry, then the
                     // cheat table. When none of them knows it, the raw id is kept.
-                    string name = byGuid.TryGetValue(raw, out guid) ? guid
-                        : (KnownGuidMods.TryGetValue(raw, out guid) ? guid
-                        : (CheatModGuids.TryGetValue(raw, out guid) ? guid : raw));
+                    string name = byGuid.TryGetValue(raw, out resolved) ? resolved
+                        : (KnownGuidMods.TryGetValue(raw, out resolved) ? resolved
+                        : (CheatModGuids.TryGetValue(raw, out resolved) ? resolved : raw));
                     found.Names.Add(name.Length > 60 ? name.Substring(0, 60) : name);
                     string hostCheat;
                     if (CheatModGuids.TryGetValue(raw, out hostCheat)) sharedCheats.Add(new KeyValuePair<string, string>(raw, hostCheat));
@@ -501,15 +501,15 @@ namespace BadScoutWatcher
                     ReportHostCheatPlugin(sender, hostCheat.Key, hostCheat.Value);
                 // Change is judged by the total and by the joined names, so an identical resend
                 // updates the table without logging again.
-                bool changed = captainSeat == null || captainSeat.Total != found.Total
-                    || String.Join("|", captainSeat.Names.ToArray()) != String.Join("|", found.Names.ToArray());
+                bool changed = previous == null || previous.Total != found.Total
+                    || String.Join("|", previous.Names.ToArray()) != String.Join("|", found.Names.ToArray());
                 SharedByActor[sender.ActorNumber] = found;
                 if (!changed) return;
-                string seat;
-                PlayerData cachedSeat;
-                seat = Players.TryGetValue(sender.ActorNumber, out cachedSeat) && cachedSeat != null ? cachedSeat.PlayerName : "actor " + sender.ActorNumber;
+                string who;
+                PlayerData senderData;
+                who = Players.TryGetValue(sender.ActorNumber, out senderData) && senderData != null ? senderData.PlayerName : "actor " + sender.ActorNumber;
                 LobbyLogger.Record("MODS", string.Format("{0} (actor {1}) | host plugin list (PEAKLib.Core): {2} plugin(s) | {3}",
-                    seat, sender.ActorNumber, found.Total, String.Join(", ", found.Names.ToArray())));
+                    who, sender.ActorNumber, found.Total, String.Join(", ", found.Names.ToArray())));
 
             }
             catch { }
@@ -537,10 +537,10 @@ namespace BadScoutWatcher
             // The new list is stored even when it is unchanged. Only a change writes a log line.
             SharedByActor[actorNum] = found;
             if (!changed) return;
-            string seat;
-            PlayerData cachedSeat;
-            seat = Players.TryGetValue(actorNum, out cachedSeat) && cachedSeat != null ? cachedSeat.PlayerName : "actor " + actorNum;
-            LobbyLogger.Record("MODS", string.Format("{0} (actor {1}) | shared list: {2} mod(s) | {3}", seat, actorNum,
+            string who;
+            PlayerData playerData;
+            who = Players.TryGetValue(actorNum, out playerData) && playerData != null ? playerData.PlayerName : "actor " + actorNum;
+            LobbyLogger.Record("MODS", string.Format("{0} (actor {1}) | shared list: {2} mod(s) | {3}", who, actorNum,
                 found.Total, String.Join(", ", found.Names.ToArray())));
         }
 
@@ -698,35 +698,35 @@ namespace BadScoutWatcher
 
         private static void FillModButtonTextures(GUIStyle style, Color normal, Color hover)
         {
-            int h = ModButtonHeight;
+            int height = ModButtonHeight;
             int cap = 11;
             // The texture is only the two caps plus 4 middle columns. The style border keeps the
             // caps fixed while the middle is stretched to the button width.
             int capsuleWidth = cap * 2 + 4;
-            Texture2D n = MakePillTexture(capsuleWidth, h, normal);
-            Texture2D h2 = MakePillTexture(capsuleWidth, h, hover);
-            style.normal.background = n;
-            style.hover.background = h2;
-            style.active.background = h2;
-            style.focused.background = n;
+            Texture2D normalTexture = MakePillTexture(capsuleWidth, height, normal);
+            Texture2D hoverTexture = MakePillTexture(capsuleWidth, height, hover);
+            style.normal.background = normalTexture;
+            style.hover.background = hoverTexture;
+            style.active.background = hoverTexture;
+            style.focused.background = normalTexture;
             // The on* states use the same textures, so a toggled button looks the same as a plain
             // one.
-            style.onNormal.background = n;
-            style.onHover.background = h2;
-            style.onActive.background = h2;
-            style.onFocused.background = n;
+            style.onNormal.background = normalTexture;
+            style.onHover.background = hoverTexture;
+            style.onActive.background = hoverTexture;
+            style.onFocused.background = normalTexture;
         }
 
         private static GUIStyle BuildModButtonStyle(Color normal, Color hover, Color text)
         {
-            int h = ModButtonHeight;
+            int height = ModButtonHeight;
             int cap = 11;
             int capsuleWidth = cap * 2 + 4;
-            Texture2D n = MakePillTexture(capsuleWidth, h, normal);
-            Texture2D h2 = MakePillTexture(capsuleWidth, h, hover);
+            Texture2D normalTexture = MakePillTexture(capsuleWidth, height, normal);
+            Texture2D hoverTexture = MakePillTexture(capsuleWidth, height, hover);
             // Copies the skin's button style, so the skin itself is left unchanged. The cap size
             // is also used as the font size and the border width.
-            GUIStyle s = new GUIStyle(GUI.skin.button)
+            GUIStyle style = new GUIStyle(GUI.skin.button)
             {
                 fontSize = cap,
                 fontStyle = FontStyle.Bold,
@@ -736,27 +736,27 @@ namespace BadScoutWatcher
                 border = new RectOffset(cap, cap, cap, cap),
                 padding = new RectOffset(8, 8, 0, 0),
                 margin = new RectOffset(3, 3, 3, 3),
-                fixedHeight = h,
+                fixedHeight = height,
             };
-            s.normal.background = n;
-            s.hover.background = h2;
-            s.active.background = h2;
-            s.focused.background = n;
-            s.onNormal.background = n;
-            s.onHover.background = h2;
-            s.onActive.background = h2;
-            s.onFocused.background = n;
+            style.normal.background = normalTexture;
+            style.hover.background = hoverTexture;
+            style.active.background = hoverTexture;
+            style.focused.background = normalTexture;
+            style.onNormal.background = normalTexture;
+            style.onHover.background = hoverTexture;
+            style.onActive.background = hoverTexture;
+            style.onFocused.background = normalTexture;
             // The same text color is set on all eight states, so the label doesn't change color on
             // hover or when toggled.
-            s.normal.textColor = text;
-            s.hover.textColor = text;
-            s.active.textColor = text;
-            s.focused.textColor = text;
-            s.onNormal.textColor = text;
-            s.onHover.textColor = text;
-            s.onActive.textColor = text;
-            s.onFocused.textColor = text;
-            return s;
+            style.normal.textColor = text;
+            style.hover.textColor = text;
+            style.active.textColor = text;
+            style.focused.textColor = text;
+            style.onNormal.textColor = text;
+            style.onHover.textColor = text;
+            style.onActive.textColor = text;
+            style.onFocused.textColor = text;
+            return style;
         }
     }
 }
