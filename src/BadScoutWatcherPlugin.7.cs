@@ -460,7 +460,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         {
             if (modLineStyle == null)
             {
-                modLineStyle = new GUIStyle(GUI.skin.label) { fontSize = SwatchColumns, wordWrap = true, richText = false };
+                modLineStyle = new GUIStyle(GUI.skin.label) { fontSize = 11, wordWrap = true, richText = false };
                 modLineStyle.normal.textColor = new Color(0.72f, 0.72f, 0.8f);
             }
             GUILayout.Label(view.Shared
