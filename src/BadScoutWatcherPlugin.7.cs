@@ -245,8 +245,8 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
     private static void DrawModRow(string mod, bool isLocal)
     {
         var members = GroupMembers(mod);
-        var action = new Rect();
-        string naming = null;
+        var hoveredSlot = new Rect();
+        string hoveredName = null;
         GUILayout.BeginHorizontal();
         if (members != null && members.Count > 1)
         {
@@ -293,8 +293,8 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
                 {
                     // A hovered piece is not drawn here; its slot and full name are kept and drawn
                     // once the row has been laid out.
-                    action = slot;
-                    naming = members[i];
+                    hoveredSlot = slot;
+                    hoveredName = members[i];
                 }
                 else MenuLabel.Draw(slot, parts[i], false, false, false, false);
             }
@@ -340,20 +340,20 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             }
         }
         // Full name of a hovered short name, drawn over it on Repaint only, on top of what was laid out that frame.
-        if (naming != null && Event.current.type == EventType.Repaint)
+        if (hoveredName != null && Event.current.type == EventType.Repaint)
         {
-            var size = MenuLabel.CalcSize(new GUIContent(naming));
+            var size = MenuLabel.CalcSize(new GUIContent(hoveredName));
             // The box is at least as wide as the slot and widens to the full name plus 4 pixels,
             // and is filled with an opaque colour so the short name under it does not show
             // through.
-            var box = new Rect(action.x, action.y, Mathf.Max(action.width, size.x + 4f), action.height);
+            var box = new Rect(hoveredSlot.x, hoveredSlot.y, Mathf.Max(hoveredSlot.width, size.x + 4f), hoveredSlot.height);
             var before = GUI.color;
             GUI.color = new Color(0.10f, 0.12f, 0.17f, 1f);
             GUI.DrawTexture(box, Texture2D.whiteTexture);
             // GUI.color is restored right after the fill so the label and later controls are not
             // tinted.
             GUI.color = before;
-            MenuLabel.Draw(box, naming, false, false, false, false);
+            MenuLabel.Draw(box, hoveredName, false, false, false, false);
         }
     }
 
@@ -638,7 +638,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             {
                 // UnityEngine.Object is compared with its own != operator, so a link to a
                 // destroyed object does not count as being carried or grabbed.
-                if (dataType.GetField(link, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(data) is UnityEngine.Object obj && obj != null)
+                if (dataType.GetField(link, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(data) is UnityEngine.Object linkedObject && linkedObject != null)
                 {
                     return true;
                 }
