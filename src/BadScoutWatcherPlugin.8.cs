@@ -238,7 +238,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         data.ThreatScore = Mathf.Clamp(data.ThreatScore + scoreAdd, 0, 100);
 
         string compactCause = RichClip(GetCompactWarningCause(detector, rawDescription), 70);
-        latestWarning = $"{RichClip(displayName, SearchMaxResults)} · {detector}\n{compactCause}  (+{scoreAdd} · {data.ThreatScore}%)";
+        latestWarning = $"{RichClip(displayName, 40)} · {detector}\n{compactCause}  (+{scoreAdd} · {data.ThreatScore}%)";
         latestWarningUntil = Time.time + 6f;
         data.LastDecayTime = Time.time;
         data.Offenses.Insert(0, new Offense
@@ -308,7 +308,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             trigger = $"threat {player.ThreatScore}% from a direct cheat command (spawn request, warp, kick or host-only command)";
         else if (fastItemFlags >= 2)
             trigger = "repeated item flooding";
-        else if (player.ProofTimes.Count == 1 && player.ThreatScore >= LogListMaxEntries)
+        else if (player.ProofTimes.Count == 1 && player.ThreatScore >= 60)
             trigger = "a proof-level violation plus other flags";
         else if (player.ThreatScore >= threshold && distinctDetectors.Count >= 2 && player.Offenses.Count >= 3)
             trigger = $"threat {player.ThreatScore}% from {player.Offenses.Count} flags by {distinctDetectors.Count} different checks";
@@ -732,11 +732,11 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             }
         }
         float bannerScale = BannerSize;
-        float logicalWidth = Mathf.Min((Screen.width - MaxClimbStep) / bannerScale, 340f);
-        float contentWidth = logicalWidth - 5f - OverlayDefaultX;
+        float logicalWidth = Mathf.Min((Screen.width - 40f) / bannerScale, 340f);
+        float contentWidth = logicalWidth - 5f - 20f;
         float titleHeight = Mathf.Min(warningStyle.CalcHeight(new GUIContent(title), contentWidth), 52f);
         float detailHeight = detail.Length > 0 ? Mathf.Min(warningDetailStyle.CalcHeight(new GUIContent(detail), contentWidth), 54f) : 0f;
-        float bannerHeight = OverlayDefaultX + titleHeight + (detailHeight > 0f ? detailHeight + 3f : 0f);
+        float bannerHeight = 20f + titleHeight + (detailHeight > 0f ? detailHeight + 3f : 0f);
         float warningAlpha = latestWarningUntil - Time.time;
         float fadeIn = Mathf.Clamp01(warningAlpha / 0.4f);
         float fade = fadeIn;
@@ -746,7 +746,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         Color accentColor = ConfigBannerAccentColor != null ? ConfigBannerAccentColor.Value : new Color(1f, 0.23f, 0.23f, 1f);
         Color titleColor = ThemedColor(6, ConfigBannerTitleColor != null ? ConfigBannerTitleColor.Value : Color.white);
         Color detailColor = ThemedColor(7, ConfigBannerDetailColor != null ? ConfigBannerDetailColor.Value : new Color(1f, 0.82f, 0.82f, 1f));
-        Rect bannerRect = new Rect(OverlayDefaultX, OverlayDefaultX, logicalWidth, bannerHeight);
+        Rect bannerRect = new Rect(20f, 20f, logicalWidth, bannerHeight);
         BadScoutWatcherPlugin.bannerRect = new Rect(bannerRect.x, bannerRect.y, bannerRect.width * bannerScale, bannerRect.height * bannerScale);
         Color originalColor = GUI.color;
         Matrix4x4 originalMatrix = GUI.matrix;
@@ -811,8 +811,8 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         InitStyles();
 
         GUI.BringWindowToFront(8888);
-        windowRect.width = Mathf.Min(windowRect.width, Mathf.Max(280, Screen.width - OverlayDefaultX));
-        windowRect.height = Mathf.Min(windowRect.height, Mathf.Max(260, Screen.height - OverlayDefaultX));
+        windowRect.width = Mathf.Min(windowRect.width, Mathf.Max(280, Screen.width - 20f));
+        windowRect.height = Mathf.Min(windowRect.height, Mathf.Max(260, Screen.height - 20f));
         windowRect.x = Mathf.Clamp(windowRect.x, 0, Mathf.Max(0, Screen.width  - windowRect.width));
         windowRect.y = Mathf.Clamp(windowRect.y, 0, Mathf.Max(0, Screen.height - windowRect.height));
 
