@@ -597,9 +597,9 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
 
     private static Photon.Realtime.Player GetNetPlayerByActor(int actorNum)
     {
-        Photon.Realtime.Player[] physicsPlayers = PhotonNetwork.PlayerList;
-        if (physicsPlayers == null) return null;
-        foreach (var p in physicsPlayers)
+        Photon.Realtime.Player[] photonPlayers = PhotonNetwork.PlayerList;
+        if (photonPlayers == null) return null;
+        foreach (var p in photonPlayers)
             if (p != null && p.ActorNumber == actorNum) return p;
         return null;
     }
@@ -737,8 +737,8 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         float titleHeight = Mathf.Min(warningStyle.CalcHeight(new GUIContent(title), contentWidth), 52f);
         float detailHeight = detail.Length > 0 ? Mathf.Min(warningDetailStyle.CalcHeight(new GUIContent(detail), contentWidth), 54f) : 0f;
         float bannerHeight = 20f + titleHeight + (detailHeight > 0f ? detailHeight + 3f : 0f);
-        float warningAlpha = latestWarningUntil - Time.time;
-        float fadeIn = Mathf.Clamp01(warningAlpha / 0.4f);
+        float secondsLeft = latestWarningUntil - Time.time;
+        float fadeIn = Mathf.Clamp01(secondsLeft / 0.4f);
         float fade = fadeIn;
         float backgroundOpacity = ConfigBannerBgOpacity != null ? ConfigBannerBgOpacity.Value : 0.94f;
         float textOpacity = ConfigBannerTextOpacity != null ? ConfigBannerTextOpacity.Value : 1f;
