@@ -712,8 +712,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
             warningDetailStyle.onNormal.textColor = Color.white;
         }
 
-        string displayWarning = StreamerText(latestWarning);
-        string title = displayWarning;
+        string title = StreamerText(latestWarning);
         string detail = string.Empty;
         int newlineIndex = title.IndexOf('\n');
         if (newlineIndex >= 0)
@@ -738,8 +737,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
         float detailHeight = detail.Length > 0 ? Mathf.Min(warningDetailStyle.CalcHeight(new GUIContent(detail), contentWidth), 54f) : 0f;
         float bannerHeight = 20f + titleHeight + (detailHeight > 0f ? detailHeight + 3f : 0f);
         float secondsLeft = latestWarningUntil - Time.time;
-        float fadeIn = Mathf.Clamp01(secondsLeft / 0.4f);
-        float fade = fadeIn;
+        float fade = Mathf.Clamp01(secondsLeft / 0.4f);
         float backgroundOpacity = ConfigBannerBgOpacity != null ? ConfigBannerBgOpacity.Value : 0.94f;
         float textOpacity = ConfigBannerTextOpacity != null ? ConfigBannerTextOpacity.Value : 1f;
         Color bannerColor = ThemedColor(5, ConfigBannerBgColor != null ? ConfigBannerBgColor.Value : new Color(0.07f, 0.04f, 0.05f, 1f));
