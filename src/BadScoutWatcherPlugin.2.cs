@@ -214,10 +214,10 @@ namespace BadScoutWatcher
         /// </summary>
         private static float CurrentAirborneHeight(PlayerData p)
         {
-            float drop = float.IsNaN(p.GroundRefY) || float.IsNegativeInfinity(p.ClimbPeakY)
+            float climb = float.IsNaN(p.GroundRefY) || float.IsNegativeInfinity(p.ClimbPeakY)
                 ? 0f
                 : Mathf.Max(0f, p.ClimbPeakY - p.GroundRefY);
-            return Mathf.Max(drop, p.FloorHeightPeak);
+            return Mathf.Max(climb, p.FloorHeightPeak);
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace BadScoutWatcher
 
                     // Only a non-empty string UserID custom property takes part; players without
                     // one are never paired.
-                    if (p.CustomProperties != null && p.CustomProperties.TryGetValue("UserID", out object u) && u is string user && user.Length > 0)
+                    if (p.CustomProperties != null && p.CustomProperties.TryGetValue("UserID", out object userValue) && userValue is string user && user.Length > 0)
                     {
                         // The pair key puts the smaller actor number first, so actors 7 and 3 both
                         // give "3|7" and a pair is reported once per room whichever player was
@@ -215,16 +215,16 @@ namespace BadScoutWatcher
             // Each Item component is tagged by its Unity instance ID with the creator and time, so
             // MonitorItemInstanceData can still attribute it within 30 seconds when no non-host
             // RPC sender is present.
-            foreach (var comp in instantiatedObj.GetComponentsInChildren<Item>(true))
+            foreach (var item in instantiatedObj.GetComponentsInChildren<Item>(true))
             {
-                RecentItemInstanceCreators[comp.GetInstanceID()] = new ItemOriginRecord
+                RecentItemInstanceCreators[item.GetInstanceID()] = new ItemOriginRecord
                 {
                     ActorNumber = creditedActor,
                     LastSeenAt = now
                 };
                 // Items stored in this item's backpack data get the same origin and a ten-second
                 // ignore window.
-                RememberBackpackContents(GetItemInstanceData(comp), creditedActor);
+                RememberBackpackContents(GetItemInstanceData(item), creditedActor);
             }
 
             // Records older than 30 seconds are pruned on every spawn; keys are gathered first
