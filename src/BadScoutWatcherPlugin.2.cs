@@ -214,10 +214,10 @@ namespace BadScoutWatcher
         /// </summary>
         private static float CurrentAirborneHeight(PlayerData p)
         {
-            float drop = float.IsNaN(p.GroundRefY) || float.IsNegativeInfinity(p.ClimbPeakY)
+            float climb = float.IsNaN(p.GroundRefY) || float.IsNegativeInfinity(p.ClimbPeakY)
                 ? 0f
                 : Mathf.Max(0f, p.ClimbPeakY - p.GroundRefY);
-            return Mathf.Max(drop, p.FloorHeightPeak);
+            return Mathf.Max(climb, p.FloorHeightPeak);
         }
 
         /// <summary>
@@ -246,21 +246,21 @@ namespace BadScoutWatcher
                 return;
             }
             float now = Time.time;
-            // At most one sample per LagHitchSeconds; between samples, the last FloorHeightNow and
+            // At most one sample per 0.25 s; between samples, the last FloorHeightNow and
             // peak stay in place.
-            if (now - p.FloorSampledAt < LagHitchSeconds)
+            if (now - p.FloorSampledAt < 0.25f)
                 return;
             p.FloorSampledAt = now;
 
             try
             {
-                object dataObj;
-                object machine;
+                object characterObj;
+                object characterData;
                 // With no component or no character data there is no sample, and the previous
                 // values remain.
-                if (p.PlayerComponent == null || !TryGetCharacterData(p.PlayerComponent, out dataObj, out machine))
+                if (p.PlayerComponent == null || !TryGetCharacterData(p.PlayerComponent, out characterObj, out characterData))
                     return;
-                Character character = dataObj as Character;
+                Character character = characterObj as Character;
                 if (character == null)
                     return;
                 float height = GameSampler.HeightAboveFloor(character);
@@ -347,9 +347,9 @@ namespace BadScoutWatcher
             // The head of the Offenses list is captured before flagging. Afterwards, a different
             // head with detector Airborne is taken as the offense this call created. If the flag
             // was dropped, the head is unchanged and AirborneOffense becomes null.
-            Offense library = p.Offenses.Count > 0 ? p.Offenses[0] : null;
+            Offense previousHead = p.Offenses.Count > 0 ? p.Offenses[0] : null;
             FlagOriginal("Airborne", actorNum, p.PlayerName, p.PlayerId, "Airborne", "High risk", AirborneText(p));
-            bool usedNewOffense = p.Offenses.Count > 0 && p.Offenses[0] != library && p.Offenses[0].Detector == "Airborne";
+            bool usedNewOffense = p.Offenses.Count > 0 && p.Offenses[0] != previousHead && p.Offenses[0].Detector == "Airborne";
             p.AirborneOffense = usedNewOffense ? p.Offenses[0] : null;
             p.AirborneReportAt = Time.time;
 
@@ -558,7 +558,7 @@ namespace BadScoutWatcher
                 // and only when no injury was seen; AirborneFlagged blocks repeats until
                 // FlagAirborne clears it or the player lands.
                 if (PhotonNetwork.InRoom && actorNumber > 0
-                    && !data.AirborneFlagged && data.AirborneTimer >= 10f && !data.AirborneInjuryObserved)
+                    && !data.AirborneFlagged && data.AirborneTimer >= AirborneFlagThresholdSeconds && !data.AirborneInjuryObserved)
                 {
                     data.AirborneFlagged = true;
                     FlagAirborne(data, actorNumber);
@@ -567,7 +567,7 @@ namespace BadScoutWatcher
                 // The snapback is armed from 5 s, before the 10 s flag, and needs a stored ground
                 // point. It is called on every airborne frame, but ActivateAntiFlingSnapback keeps
                 // the first target and warns only once.
-                if (antiFlingEnabled && data.HasLastGroundedPosition && data.AirborneTimer >= 5f && !HasHoverItem(actorNumber))
+                if (antiFlingEnabled && data.HasLastGroundedPosition && data.AirborneTimer >= AntiFlingAirborneRecoverySeconds && !HasHoverItem(actorNumber))
                 {
                     ActivateAntiFlingSnapback(data);
                 }
@@ -915,8 +915,7 @@ namespace BadScoutWatcher
                     continue;
                 if (data.PlayerId == text)
                 {
-                    PlayerData match = data;
-                    NoticePlayerAdded(AddBlockedPlayerById(match.PlayerId, CleanName(match.PlayerName)), CleanName(match.PlayerName));
+                    NoticePlayerAdded(AddBlockedPlayerById(data.PlayerId, CleanName(data.PlayerName)), CleanName(data.PlayerName));
                     return;
                 }
                 if (string.Equals(CleanName(data.PlayerName).Trim(), text, System.StringComparison.OrdinalIgnoreCase))

@@ -46,7 +46,7 @@ namespace BadScoutWatcher
             // number of deliveries in the last half second, this one included.
             PruneItemFloodWindow(recipientData.UnattributedInventoryTimes, now);
 
-            if (recipientData.UnattributedInventoryTimes.Count >= 6 &&
+            if (recipientData.UnattributedInventoryTimes.Count >= ItemFloodTriggerCount &&
                 now - recipientData.LastInventoryThresholdLogTime >= 1.0f)
             {
                 recipientData.LastInventoryThresholdLogTime = now;
@@ -83,7 +83,7 @@ namespace BadScoutWatcher
             // Six deliveries inside 0.5 s are needed. For example, times 10.0, 10.1, 10.2, 10.3,
             // 10.4 and 10.45 s give six entries and continue. A sixth at 10.5 instead would find
             // 10.0 pruned (10.5 − 10.0 = 0.5) and stop at five.
-            if (sourceData.InventoryAddedItemsCount < 6) return;
+            if (sourceData.InventoryAddedItemsCount < ItemFloodTriggerCount) return;
 
             if (now - sourceData.LastInventoryThresholdLogTime >= 1.0f)
             {
@@ -95,7 +95,7 @@ namespace BadScoutWatcher
 
             // At most one flag per 6 s per sender. LastItemFloodFlagTime is shared with the spawn,
             // drop and same-item paths, so a flag from any of them starts the cooldown for all.
-            if (now - sourceData.LastItemFloodFlagTime >= 6.0f)
+            if (now - sourceData.LastItemFloodFlagTime >= ItemFloodFlagCooldownSeconds)
             {
                 sourceData.LastItemFloodFlagTime = now;
                 FlagOriginal("ItemFlood", sourceActorNum, sourceData.PlayerName, sourceData.PlayerId,
@@ -159,7 +159,7 @@ namespace BadScoutWatcher
             // Catches slower spam of a single item that never reaches six events in half a second.
             if (scorePlayer) CheckSustainedSameItem(p, actorNum, itemObject, spawnedAt);
 
-            if (p.SpawnedItemsCount < 6) return;
+            if (p.SpawnedItemsCount < ItemFloodTriggerCount) return;
 
             HandleItemFloodResponse(p, actorNum, p.SpawnedItemsCount,
                 string.Format("{0} item spawns in {1:F0} ms", p.SpawnedItemsCount, 500f),
@@ -181,14 +181,14 @@ namespace BadScoutWatcher
             Queue<float> queue;
             if (!p.SameItemSpawnTimes.TryGetValue(name, out queue)) { queue = new Queue<float>(); p.SameItemSpawnTimes[name] = queue; }
             queue.Enqueue(now);
-            while (queue.Count > 0 && now - queue.Peek() > 10f) queue.Dequeue();
+            while (queue.Count > 0 && now - queue.Peek() > SustainedWindowSeconds) queue.Dequeue();
             if (queue.Count < SustainedSameItemCount) return;
             // Shares the 6 s cooldown with the threshold flags, so one burst cannot produce both
             // kinds of flag together.
-            if (now - p.LastItemFloodFlagTime < 6f) return;
+            if (now - p.LastItemFloodFlagTime < ItemFloodFlagCooldownSeconds) return;
             p.LastItemFloodFlagTime = now;
             FlagOriginal("ItemFlood", actorNum, p.PlayerName, p.PlayerId, "Item Spam", "High risk",
-                string.Format("{0} x {1} created in {2:F0} s", queue.Count, name, 10f));
+                string.Format("{0} x {1} created in {2:F0} s", queue.Count, name, SustainedWindowSeconds));
             NoteModSignal(actorNum, null, "item spawner behaviour (unlisted mod suspected)");
         }
 
@@ -208,9 +208,9 @@ namespace BadScoutWatcher
             {
                 int instanceId = droppedObject.GetInstanceID();
                 float lastRecorded;
-                // An instance reported again within POLL_INTERVAL is ignored. After recording,
+                // An instance reported again within 0.2 s is ignored. After recording,
                 // entries older than 2 s are swept.
-                if (p.RecentItemDropIds.TryGetValue(instanceId, out lastRecorded) && now - lastRecorded < POLL_INTERVAL) return;
+                if (p.RecentItemDropIds.TryGetValue(instanceId, out lastRecorded) && now - lastRecorded < 0.2f) return;
                 p.RecentItemDropIds[instanceId] = now;
                 var expired = new List<int>();
                 foreach (var kvp in p.RecentItemDropIds) if (now - kvp.Value > 2f) expired.Add(kvp.Key);
@@ -223,7 +223,7 @@ namespace BadScoutWatcher
             TrackFloodItem(p, droppedObject, now);
             if (IsFloodDeleteActive(p, now)) ExtendFloodDeletion(p, actorNum, droppedObject, now);
 
-            if (p.DroppedItemsCount < 6) return;
+            if (p.DroppedItemsCount < ItemFloodTriggerCount) return;
 
             HandleItemFloodResponse(p, actorNum, p.DroppedItemsCount,
                 string.Format("{0} item drops in {1:F0} ms", p.DroppedItemsCount, 500f),
@@ -244,7 +244,7 @@ namespace BadScoutWatcher
                 Instance?.Logger.LogWarning(string.Format("{0}: {1} item events within {2:F0} ms.", logPrefix, eventCount, 500f));
             }
 
-            if (scorePlayer && now - p.LastItemFloodFlagTime >= 6f)
+            if (scorePlayer && now - p.LastItemFloodFlagTime >= ItemFloodFlagCooldownSeconds)
             {
                 p.LastItemFloodFlagTime = now;
                 FlagOriginal("ItemFlood", actorNum, p.PlayerName, p.PlayerId, "Item Flood", "High risk", description);
@@ -279,7 +279,7 @@ namespace BadScoutWatcher
         {
             if (itemObject == null) return;
             p.RecentFloodItems.Enqueue(new FloodItemRef { Obj = itemObject, At = now });
-            while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= 0.5f) p.RecentFloodItems.Dequeue();
+            while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= ItemFloodRapidWindowSeconds) p.RecentFloodItems.Dequeue();
         }
 
         private static bool IsFloodDeleteActive(PlayerData p, float now)
@@ -298,7 +298,7 @@ namespace BadScoutWatcher
         {
             bool wasActive = p.FloodDeleteUntil > 0f && now < p.FloodDeleteUntil;
             p.FloodDeleteUntil = now + 0.5f;
-            foreach (var f in p.RecentFloodItems) DeleteFloodItem(p, actorNum, f.Obj);
+            foreach (var floodItem in p.RecentFloodItems) DeleteFloodItem(p, actorNum, floodItem.Obj);
             p.RecentFloodItems.Clear();
             if (!wasActive)
             {
@@ -370,7 +370,7 @@ namespace BadScoutWatcher
             float realtime = Time.realtimeSinceStartup;
             if (lastUpdateRealtime > 0f && realtime - lastUpdateRealtime > LagHitchSeconds) lastLagAt = realtime;
             try { if (PhotonNetwork.InRoom && PhotonNetwork.GetPing() > HighPingMs) lastLagAt = realtime; } catch { }
-            bool lagging = realtime - lastLagAt < 2f;
+            bool lagging = realtime - lastLagAt < LagGraceSeconds;
             // The reason passed is "game hitch" when not in a room or when ping is within the
             // limit, and the ping text otherwise.
             LagStateChanged(lagging,
@@ -391,7 +391,7 @@ namespace BadScoutWatcher
         /// </summary>
         private static void PruneItemFloodWindow(Queue<float> eventTimes, float now)
         {
-            while (eventTimes.Count > 0 && now - eventTimes.Peek() >= 0.5f)
+            while (eventTimes.Count > 0 && now - eventTimes.Peek() >= ItemFloodRapidWindowSeconds)
                 eventTimes.Dequeue();
         }
 
@@ -412,7 +412,7 @@ namespace BadScoutWatcher
                 PruneItemFloodWindow(p.InventoryAddTimes, now);
                 p.InventoryAddedItemsCount = p.InventoryAddTimes.Count;
                 PruneItemFloodWindow(p.UnattributedInventoryTimes, now);
-                while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= 0.5f) p.RecentFloodItems.Dequeue();
+                while (p.RecentFloodItems.Count > 0 && now - p.RecentFloodItems.Peek().At >= ItemFloodRapidWindowSeconds) p.RecentFloodItems.Dequeue();
                 if (p.FloodDeleteUntil > 0f && now >= p.FloodDeleteUntil)
                 {
                     p.FloodDeleteUntil = -1f;
@@ -480,14 +480,14 @@ namespace BadScoutWatcher
             try
             {
                 // The plugin's own DLL is excluded by path, compared without regard to case.
-                string me = typeof(BadScoutWatcherPlugin).Assembly.Location;
+                string ownPath = typeof(BadScoutWatcherPlugin).Assembly.Location;
                 var jobs = new List<KeyValuePair<string, string>>();
                 foreach (var info in Chainloader.PluginInfos.Values)
                 {
                     string path = info.Location ?? string.Empty;
                     // Plugins with no location, or whose file no longer exists, are skipped. With
                     // no jobs left, no thread starts and learnedReady stays false.
-                    if (path.Length == 0 || string.Equals(path, me, StringComparison.OrdinalIgnoreCase) || !File.Exists(path)) continue;
+                    if (path.Length == 0 || string.Equals(path, ownPath, StringComparison.OrdinalIgnoreCase) || !File.Exists(path)) continue;
                     jobs.Add(new KeyValuePair<string, string>(info.Metadata.Name, path));
                 }
                 if (jobs.Count == 0) return;
@@ -551,10 +551,9 @@ namespace BadScoutWatcher
             try
             {
                 var lines = new List<string>();
+                // New property lines and new RPC lines both go to ownLines, and from there to
+                // AppendToKnownModsFile.
                 var ownLines = new List<string>();
-                // props is the same list as ownLines, so new property lines and new RPC lines both
-                // go to AppendToKnownModsFile.
-                var props = ownLines;
                 int propAdded = 0, rpcAdded = 0;
                 // Ordinal key order, so the report is the same on every run
                 foreach (var kvp in ownersOf.OrderBy(e => e.Key, StringComparer.Ordinal))
@@ -572,7 +571,7 @@ namespace BadScoutWatcher
                     // A single owner is stored as its name; several are stored as GroupPrefix
                     // followed by the names joined with " / ".
                     KnownPropertyMods[key] = kvp.Value.Count == 1 ? owners : GroupPrefix + owners;
-                    props.Add(line);
+                    ownLines.Add(line);
                     propAdded++;
                 }
                 // RPC method names of the installed mods; names the game itself uses are skipped so a common name is not blamed on a mod
@@ -621,9 +620,9 @@ namespace BadScoutWatcher
                 endedWithNewline = text.Length == 0 || text.EndsWith("\n", StringComparison.Ordinal);
                 foreach (string raw in text.Split('\n'))
                 {
-                    string t = raw.Trim();
-                    int eq = t.IndexOf('=');
-                    if (eq > 0 && (t.StartsWith("prop:", StringComparison.OrdinalIgnoreCase) || t.StartsWith("rpc:", StringComparison.OrdinalIgnoreCase))) have.Add(t.Substring(0, eq).Trim());
+                    string trimmed = raw.Trim();
+                    int eq = trimmed.IndexOf('=');
+                    if (eq > 0 && (trimmed.StartsWith("prop:", StringComparison.OrdinalIgnoreCase) || trimmed.StartsWith("rpc:", StringComparison.OrdinalIgnoreCase))) have.Add(trimmed.Substring(0, eq).Trim());
                 }
             }
             var add = new List<string>();
@@ -638,7 +637,7 @@ namespace BadScoutWatcher
             if (!endedWithNewline) sb.Append(Environment.NewLine);
             // The header carries the current local date in yyyy-MM-dd form.
             sb.Append("# Added by BadScoutWatcher from the mods installed on this PC (").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append(')').Append(Environment.NewLine);
-            foreach (string l in add) sb.Append(l).Append(Environment.NewLine);
+            foreach (string line in add) sb.Append(line).Append(Environment.NewLine);
             File.AppendAllText(path, sb.ToString());
             // Returns the number of lines written. When nothing is new, it returns 0 and the file
             // is not touched.
@@ -713,23 +712,23 @@ namespace BadScoutWatcher
         private static void BuildPropertyFamilies()
         {
             PropertyFamilies.Clear();
-            var acc = new Dictionary<string, Dictionary<string, int>>();
+            var countsByPrefix = new Dictionary<string, Dictionary<string, int>>();
             foreach (var kvp in KnownPropertyMods)
             {
                 string head = CapitalPrefix(kvp.Key);
                 if (head.Length == 0) continue;
                 Dictionary<string, int> counts;
-                if (!acc.TryGetValue(head, out counts)) acc[head] = counts = new Dictionary<string, int>();
-                int n; counts[kvp.Value] = counts.TryGetValue(kvp.Value, out n) ? n + 1 : 1;
+                if (!countsByPrefix.TryGetValue(head, out counts)) countsByPrefix[head] = counts = new Dictionary<string, int>();
+                int count; counts[kvp.Value] = counts.TryGetValue(kvp.Value, out count) ? count + 1 : 1;
             }
-            foreach (var kvp in acc)
+            foreach (var kvp in countsByPrefix)
             {
                 int total = 0, best = 0; string owner = "";
-                foreach (var c in kvp.Value)
+                foreach (var ownerCount in kvp.Value)
                 {
-                    total += c.Value;
+                    total += ownerCount.Value;
                     // A group of mods is not a family owner
-                    if (c.Value > best && !c.Key.StartsWith("one of:", StringComparison.Ordinal) && !c.Key.StartsWith("used by", StringComparison.Ordinal)) { best = c.Value; owner = c.Key; }
+                    if (ownerCount.Value > best && !ownerCount.Key.StartsWith("one of:", StringComparison.Ordinal) && !ownerCount.Key.StartsWith("used by", StringComparison.Ordinal)) { best = ownerCount.Value; owner = ownerCount.Key; }
                 }
                 // Group entries add to the total but can never be the owner. A prefix made only of
                 // groups keeps best at 0 and fails the test.
