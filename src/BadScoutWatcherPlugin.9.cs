@@ -28,7 +28,7 @@ namespace BadScoutWatcher
             // from the settings page.
             bool active = page == 1 ? currentPage >= 1 : currentPage == page;
             // The null-style fallbacks let the tab draw before the custom styles exist.
-            if (GUILayout.Button(text, active ? (navTabActiveStyle ?? GUI.skin.button) : (navTabStyle ?? GUI.skin.button), GUILayout.Height(Sz(BadScoutWatcherPlugin.OverlayHeaderHeight))))
+            if (GUILayout.Button(text, active ? (navTabActiveStyle ?? GUI.skin.button) : (navTabStyle ?? GUI.skin.button), GUILayout.Height(Sz(30f))))
             {
                 // The new page is drawn in this same pass, because DrawWindowContent draws the
                 // page body after the tabs. Switching the page ends any key listening.
@@ -63,14 +63,14 @@ namespace BadScoutWatcher
 
             // The header row is reserved through layout, and then the title and buttons are placed
             // at absolute positions inside it.
-            Rect headerRow = GUILayoutUtility.GetRect(1f, Sz(BadScoutWatcherPlugin.OverlayHeaderHeight), GUILayout.ExpandWidth(true));
+            Rect headerRow = GUILayoutUtility.GetRect(1f, Sz(30f), GUILayout.ExpandWidth(true));
             DrawMenuShadowText(new Rect(headerRow.x, headerRow.y + 2f, headerRow.width, headerRow.height),
                 PluginName, menuTitleStyle ?? GUI.skin.label, Color.white);
             // DrawLanguageButton returns an x position; the config button is placed 8 px after it.
             float langX = DrawLanguageButton(headerRow);
             DrawConfigButton(headerRow, langX);
 
-            float closeWidth = Sz(BadScoutWatcherPlugin.OverlayHeaderHeight), buttonHeight = Sz(BadScoutWatcherPlugin.OverlayRowHeight);
+            float closeWidth = Sz(30f), buttonHeight = Sz(24f);
             // The close button is as wide as the header is tall and is vertically centered, with
             // the same 2 px drop as the title.
             Rect closeRect = new Rect(headerRow.xMax - closeWidth, headerRow.y + 2f + (headerRow.height - buttonHeight) * 0.5f, closeWidth, buttonHeight);
@@ -145,7 +145,7 @@ namespace BadScoutWatcher
         {
             // For example, at speed 1 the shift reaches 0.5 (half a hue turn) after 4 s. At speed
             // 2 it reaches a full turn after 4 s. The clamp matches the config range.
-            float shift = Time.unscaledTime * Mathf.Clamp(speed, 0.1f, 3f) / 8f;
+            float shift = Time.unscaledTime * Mathf.Clamp(speed, 0.1f, 3f) / EffectHueSecondsAtSpeedOne;
             Color.RGBToHSV(baseColor, out float hue, out float sat, out float val);
             if (sat < 0.2f) sat = 0.85f; // grey elements keep colour when animated
             // Dark elements are lifted to 0.9 brightness so the animated hue stays visible.
@@ -175,7 +175,7 @@ namespace BadScoutWatcher
                 float span = vertical ? rect.height : rect.width;
                 // Bands are roughly 4 px each. A 50 px span gives ceil(12.5) = 13 bands of about
                 // 3.85 px. Max(1) keeps a zero-length span from dividing by zero.
-                int bands = Mathf.Max(1, Mathf.CeilToInt(span / 4f));
+                int bands = Mathf.Max(1, Mathf.CeilToInt(span / EffectSegmentWidth));
                 float bandLength = span / bands;
                 for (int i = 0; i < bands; i++)
                 {
@@ -447,13 +447,13 @@ namespace BadScoutWatcher
             {
                 // The palette is built once and cached in a static field.
                 if (swatchColors != null) return swatchColors;
-                var swatches = new Color[10 * SwatchColumns];
+                var swatches = new Color[SwatchRows * SwatchColumns];
                 float[] hues = { 0.00f, 0.08f, 0.16f, 0.33f, 0.40f, 0.50f, 0.58f, 0.67f, 0.75f, 0.83f };
                 // Down the rows, saturation climbs to full over rows 0–4 while brightness stays at
                 // 1; rows 5–9 keep full saturation and darken.
                 float[] saturations = { 0.35f, 0.60f, 0.78f, 0.92f, 1f, 1f, 1f, 1f, 1f, 1f };
                 float[] brightnesses = { 1f, 1f, 1f, 1f, 1f, 0.88f, 0.70f, 0.52f, 0.34f, 0.18f };
-                for (int row = 0; row < 10; row++)
+                for (int row = 0; row < SwatchRows; row++)
                 {
                     // The grey column fades from white at row 0 to black at row 9; row 3 gives
                     // about 0.667.
@@ -469,7 +469,7 @@ namespace BadScoutWatcher
             {
                 GUIStyle style = flatButtonStyle ?? GUI.skin.button;
                 string label = SwatchesShown ? Tr("Picker") : Tr("Swatches");
-                float width = Mathf.Max(Sz(70f), style.CalcSize(new GUIContent(label)).x + BadScoutWatcherPlugin.OverlayBannerGap);
+                float width = Mathf.Max(Sz(70f), style.CalcSize(new GUIContent(label)).x + 14f);
                 // The click only sets a flag. ApplySwatchMode flips the setting at the next Layout
                 // event, so Layout and Repaint in one pass see the same controls.
                 if (GUILayout.Button(label, style, GUILayout.Width(width), GUILayout.MinHeight(Sz(22f)))) swatchModePending = true;
@@ -487,11 +487,11 @@ namespace BadScoutWatcher
             private void DrawColorSwatches()
             {
                 Color[] swatches = SwatchPalette();
-                float spacing = Sz(BadScoutWatcherPlugin.OverlayDefaultX);
+                float spacing = Sz(20f);
                 // The grid height is ten rows of spacing.
-                Rect area = GUILayoutUtility.GetRect(1f, spacing * 10, GUILayout.ExpandWidth(true), GUILayout.Height(spacing * 10));
+                Rect area = GUILayoutUtility.GetRect(1f, spacing * SwatchRows, GUILayout.ExpandWidth(true), GUILayout.Height(spacing * SwatchRows));
                 // The width is split into 11 equal columns.
-                float step = area.width / 11f;
+                float step = area.width / SwatchColumns;
                 Color selectedColor = GetSelectedPickerColor();
                 Event e = Event.current;
                 Color previous = GUI.color;
