@@ -208,8 +208,8 @@ namespace BadScoutWatcher
             {
                 // The alpha is folded into the base color before it is handed to the animated
                 // fill.
-                Color base2 = new Color(baseColor.r, baseColor.g, baseColor.b, alpha);
-                DrawEffectFill(rect, base2, effect, EffectSpeedOf(target), alpha, 0f, vertical);
+                Color baseWithAlpha = new Color(baseColor.r, baseColor.g, baseColor.b, alpha);
+                DrawEffectFill(rect, baseWithAlpha, effect, EffectSpeedOf(target), alpha, 0f, vertical);
             }
             else
             {
