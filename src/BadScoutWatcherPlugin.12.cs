@@ -38,15 +38,15 @@ namespace BadScoutWatcher
             string tRefresh = Tr("Refresh");
             GUIStyle toggleStyle = toggleLabelStyle ?? GUI.skin.label;
             GUIStyle actionStyle = flatButtonStyle ?? GUI.skin.button;
-            // Sums both toggle label widths, two Sz(16) gaps, OverlayHeaderHeight, the Refresh
-            // button width (at least Sz(84)) and MaxClimbStep; for example, if these add up to 520
+            // Sums both toggle label widths, two Sz(16) gaps, a fixed 30, the Refresh button width
+            // (at least Sz(84)) and a fixed 40; for example, if these add up to 520
             // in a 480-wide window, the anti-flood toggle moves to its own line below.
             float configSingleRowwidth =
                 toggleStyle.CalcSize(new GUIContent(tAutoKick)).x +
                 toggleStyle.CalcSize(new GUIContent(tAntiFlood)).x +
-                Sz(16f) * 2f + OverlayHeaderHeight +
+                Sz(16f) * 2f + 30f +
                 Mathf.Max(Sz(84f), actionStyle.CalcSize(new GUIContent(tRefresh)).x + 8f) +
-                MaxClimbStep;
+                40f;
             bool configRowWrapped = configSingleRowwidth > windowRect.width;
 
             GUILayout.BeginVertical(bubbleStyle ?? GUI.skin.box);
@@ -164,13 +164,13 @@ namespace BadScoutWatcher
                 GUILayout.BeginHorizontal();
                 string rowDisplayName = StreamerOn ? StreamerLabel(data)
                     : string.IsNullOrEmpty(data.PlayerName) ? Tr("Unknown Scout")
-                    : RichClip(data.RawName, SearchMaxResults);
+                    : RichClip(data.RawName, 40);
                 string platformKey, platformRaw;
                 PlatformOf(data, out platformKey, out platformRaw);
                 // Reserves the icon size plus 6 and a Sz(5) gap only when PlatformOf found a
                 // platform key or raw string.
                 float badgeUsedWidth = !(platformKey.Length <= 0 && platformRaw.Length <= 0)
-                    ? Sz(OverlayRowHeight) + 6f + Sz(5f) : 0f;
+                    ? Sz(24f) + 6f + Sz(5f) : 0f;
                 // Clamp name width so tags stay visible in the window
                 float rowNameWidth = Sz(230f);
                 bool rowTagWrapped = false;
@@ -187,9 +187,9 @@ namespace BadScoutWatcher
                     float rowInner = lobbyContentWidth
                         - (bubbleStyle != null ? bubbleStyle.padding.horizontal : 16f) - Sz(8f);
                     // Fixed parts of the row are the Mod column, plus the Sz(96) blacklist button
-                    // that appears only on remote non-host rows, plus Sz(LauncherMargin).
+                    // that appears only on remote non-host rows, plus Sz(12).
                     float staticRowWidth = Sz(actionButtonsWidth) +
-                        (rowIsRemote ? Sz(96f) : 0f) + Sz(LauncherMargin);
+                        (rowIsRemote ? Sz(96f) : 0f) + Sz(12f);
                     float nameMinWidth = badgeUsedWidth + Sz(56f);
                     // Each shown tag is budgeted at the uniform widest-tag width plus 4.
                     float tagBudget = ((rowIsHost ? 1 : 0) + (rowIsLocal ? 1 : 0) + (data.IsTrusted ? 1 : 0))
@@ -211,16 +211,16 @@ namespace BadScoutWatcher
                     // Sz(230).
                     rowNameWidth = Mathf.Clamp(rowNameWidth, nameMinWidth, Sz(230f));
                 }
-                // The name cell is the text width plus 4, no narrower than Sz(MaxClimbStep) and no
+                // The name cell is the text width plus 4, no narrower than Sz(40) and no
                 // wider than the name width left after the badge, unless that is below the lower
                 // bound.
                 float rowNameCap = Mathf.Clamp(MenuLabel.CalcSize(new GUIContent(rowDisplayName)).x + 4f,
-                    Sz(MaxClimbStep), Mathf.Max(Sz(MaxClimbStep), rowNameWidth - badgeUsedWidth));
+                    Sz(40f), Mathf.Max(Sz(40f), rowNameWidth - badgeUsedWidth));
                 GUILayout.BeginHorizontal(GUILayout.Width(rowNameWidth));
                 DrawPlatformBadge(data);
                 if (badgeUsedWidth > 0f) GUILayout.Space(Sz(5f));
-                Rect rowNameRect = GUILayoutUtility.GetRect(rowNameCap, Sz(OverlayRowHeight),
-                    GUILayout.Width(rowNameCap), GUILayout.Height(Sz(OverlayRowHeight)));
+                Rect rowNameRect = GUILayoutUtility.GetRect(rowNameCap, Sz(24f),
+                    GUILayout.Width(rowNameCap), GUILayout.Height(Sz(24f)));
                 // The group bounds the label's drawing area, so a long name is cut off at the cell
                 // edge instead of overlapping the tags.
                 GUI.BeginGroup(rowNameRect);
@@ -231,7 +231,7 @@ namespace BadScoutWatcher
                 GUILayout.EndHorizontal();
 
                 // Fixed-height action column so tall rows don't stretch the Mod button
-                GUILayout.BeginVertical(GUILayout.Height(Sz(OverlayRowHeight)));
+                GUILayout.BeginVertical(GUILayout.Height(Sz(24f)));
                 GUILayout.FlexibleSpace();
                 // The click is stored and ToggleModPage runs only after the column's vertical
                 // group has been closed.
@@ -250,7 +250,7 @@ namespace BadScoutWatcher
                 // or host rows.
                 if (data.NetPlayer != null && !data.NetPlayer.IsLocal && !IsPlayerHost(data) &&
                     GUILayout.Button(IsBlacklisted(data) ? Tr("Unblacklist") : Tr("Blacklist"), flatButtonStyle ?? GUI.skin.button,
-                        GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                        GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     ToggleBlacklist(data);
                 }
@@ -283,11 +283,11 @@ namespace BadScoutWatcher
                 string threatLabel;
                 Color threatColor;
                 // Tiers are checked from the top down, so a score of 80 stops at "High risk" in
-                // red; the medium tier starts at RecentPlayersMax and anything below 25 is
+                // red; the medium tier starts at 50 and anything below 25 is
                 // "Clean".
                 if (data.ThreatScore >= 100) { threatLabel = Tr("Cheating"); threatColor = new Color32(255, 0, 255, 255); }
                 else if (data.ThreatScore >= 75) { threatLabel = Tr("High risk"); threatColor = new Color32(255, 0, 0, 255); }
-                else if (data.ThreatScore >= RecentPlayersMax) { threatLabel = Tr("Medium risk"); threatColor = new Color32(255, 165, 0, 255); }
+                else if (data.ThreatScore >= 50) { threatLabel = Tr("Medium risk"); threatColor = new Color32(255, 165, 0, 255); }
                 else if (data.ThreatScore >= 25) { threatLabel = Tr("Low risk"); threatColor = new Color32(0, 255, 0, 255); }
                 else { threatLabel = Tr("Clean"); threatColor = new Color32(217, 217, 230, 255); }
                 // Renders as, for example, "80% (High risk)".
@@ -311,14 +311,14 @@ namespace BadScoutWatcher
                 }
                 if (trustRowOn) GUILayout.FlexibleSpace();
                 if (showHostModActions && GUILayout.Button(data.IsTrusted ? Tr("Untrust") : Tr("Trust"), flatButtonStyle ?? GUI.skin.button,
-                    GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                    GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     // Trust flips immediately and is logged with the name and actor number.
                     data.IsTrusted = !data.IsTrusted;
                     LobbyLogger.Record("TRUST", $"{data.PlayerName} (actor {data.ActorNumber}) {(data.IsTrusted ? "trusted" : "untrusted")}");
                 }
                 if (showThreatBar && GUILayout.Button(data.IsMuted ? Tr("Unmute") : Tr("Mute"), flatButtonStyle ?? GUI.skin.button,
-                    GUILayout.MinWidth(Sz(76f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                    GUILayout.MinWidth(Sz(76f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     data.IsMuted = !data.IsMuted;
                     // The new mute state is pushed to voice playback before logging, so it applies
@@ -328,11 +328,11 @@ namespace BadScoutWatcher
                 }
                 // Kick and Ban need both a non-trusted, non-host row and a local master client;
                 // Ban calls the same kick routine with the ban flag set.
-                if (showThreatBar && isMasterClient && GUILayout.Button(Tr("Kick"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(56f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                if (showThreatBar && isMasterClient && GUILayout.Button(Tr("Kick"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(56f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     ExecuteKick(data, ban: false);
                 }
-                if (showThreatBar && isMasterClient && GUILayout.Button(Tr("Ban"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(56f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                if (showThreatBar && isMasterClient && GUILayout.Button(Tr("Ban"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(56f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     ExecuteKick(data, ban: true);
                 }
@@ -356,7 +356,7 @@ namespace BadScoutWatcher
                     // history persists across frames.
                     data.ShowEvidenceHistory = GUILayout.Toggle(data.ShowEvidenceHistory,
                         Tr("History ({0})", data.Offenses.Count),
-                        flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(120f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX)));
+                        flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(120f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f)));
                     GUILayout.EndHorizontal();
                     GUILayout.Label(StreamerText(latest.Description), MenuLabel);
                 }
@@ -464,7 +464,7 @@ namespace BadScoutWatcher
                 {
                     alignment = TextAnchor.MiddleCenter, wordWrap = false,
                     clipping = TextClipping.Overflow,
-                    padding = new RectOffset(0, 0, 0, Mathf.RoundToInt(Sz(LauncherMargin)))
+                    padding = new RectOffset(0, 0, 0, Mathf.RoundToInt(Sz(12f)))
                 };
             }
             // Centered returns the tag style; otherwise the left-aligned name style is returned.
@@ -498,7 +498,7 @@ namespace BadScoutWatcher
             // the row.
             GUILayout.Label(text, RowTextStyle(true),
                 GUILayout.Width(RowTagWidth(text, compact)),
-                GUILayout.Height(Sz(OverlayRowHeight)));
+                GUILayout.Height(Sz(24f)));
         }
 
         // Resolve a player's platform from the PlatformFamily custom property.
@@ -545,14 +545,14 @@ namespace BadScoutWatcher
             if (icon == null)
             {
                 // No glyph for this platform: bracketed text tag.
-                if (raw.Length == 0 || raw.Length > BadScoutWatcherPlugin.SustainedSameItemCount) return;
-                GUI.color = new Color32(LogMaxLines, 155, 170, 255);
+                if (raw.Length == 0 || raw.Length > 12) return;
+                GUI.color = new Color32(150, 155, 170, 255);
                 GUILayout.Label("[" + raw + "]", MenuLabel, GUILayout.ExpandWidth(false));
                 GUI.color = Color.white;
                 return;
             }
 
-            float iconSize = Sz(OverlayRowHeight);
+            float iconSize = Sz(24f);
             // The rect is reserved on every event so Layout and Repaint see the same layout, but
             // drawing happens only on Repaint.
             Rect iconRect = GUILayoutUtility.GetRect(iconSize, iconSize,
