@@ -513,11 +513,11 @@ namespace BadScoutWatcher
             raw = string.Empty;
             try
             {
-                object v;
+                object platformValue;
                 if (p.NetPlayer?.CustomProperties != null &&
-                    p.NetPlayer.CustomProperties.TryGetValue("PlatformFamily", out v) && v != null)
+                    p.NetPlayer.CustomProperties.TryGetValue("PlatformFamily", out platformValue) && platformValue != null)
                 {
-                    raw = v.ToString() ?? string.Empty;
+                    raw = platformValue.ToString() ?? string.Empty;
                     string lower = raw.ToLowerInvariant();
                     // Matching is on the lowercased string and the first match wins, so "Windows
                     // 11" maps to pc; "pc" and "ps" must match exactly, and an unrecognized value
