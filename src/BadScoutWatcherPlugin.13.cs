@@ -98,7 +98,7 @@ namespace BadScoutWatcher
             GUILayout.Space(4f);
             GUILayout.BeginVertical(GUILayout.Width(controlWidth));
             if (GUILayout.Button(resetSelectedText, options,
-                GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(OverlayRowHeight))))
+                GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f))))
             {
                 // Resetting one target also disarms a pending reset all. Styles are rebuilt only
                 // when this target needs it.
@@ -110,7 +110,7 @@ namespace BadScoutWatcher
             GUILayout.Space(2f);
 
             if (GUILayout.Button(resetAllText, options,
-                GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(OverlayRowHeight))))
+                GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f))))
             {
                 if (resetAllReady)
                 {
@@ -153,7 +153,7 @@ namespace BadScoutWatcher
                     GUIStyle style = lit && i == active ? chipActiveStyle : chipStyle;
                     if (style == null) style = GUI.skin.button;
                     if (GUILayout.Button(names[i], style, GUILayout.ExpandWidth(true),
-                        GUILayout.MinHeight(Sz(OverlayRowHeight)))) state.Picked = i;
+                        GUILayout.MinHeight(Sz(24f)))) state.Picked = i;
                 }
                 GUILayout.EndHorizontal();
             }
@@ -165,7 +165,7 @@ namespace BadScoutWatcher
                 GUIStyle style = lit ? chipActiveStyle : chipStyle;
                 if (style == null) style = GUI.skin.button;
                 if (GUILayout.Button(label, style,
-                    GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(OverlayRowHeight)))) state.Open = !state.Open;
+                    GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f)))) state.Open = !state.Open;
                 // While open, the pop out is drawn in its own window below the
                 // bar (DrawPickerListWindow).
                 if (Event.current.type == EventType.Repaint)
@@ -228,21 +228,21 @@ namespace BadScoutWatcher
             if (!state.Open || state.Width < 1f || names.Length <= 2) return;
 
             // Height is one scaled row plus 3 px per name, plus Sz(16), capped at Sz(260). For
-            // example, 4 names give 4 × (Sz(OverlayRowHeight) + 3) + Sz(16) unless that exceeds
+            // example, 4 names give 4 × (Sz(24) + 3) + Sz(16) unless that exceeds
             // the cap.
-            float height = Mathf.Min(names.Length * (Sz(OverlayRowHeight) + 3f) + Sz(16f), Sz(260f));
+            float height = Mathf.Min(names.Length * (Sz(24f) + 3f) + Sz(16f), Sz(260f));
             Rect rect = new Rect(state.Anchor.x, state.Anchor.y + 2f, state.Width, height);
             float screenBottom = Screen.height - rect.y - 4f;
             float aboveSpace = state.BarTop - 6f;
             // If the list does not fit below the bar and there is more room above, it is placed
             // above, its bottom 2 px over the bar's top. Otherwise it shrinks to the space below.
-            // Either way it keeps a minimum height of Sz(AfterEndGraceSeconds).
+            // Either way it keeps a minimum height of Sz(60).
             if (screenBottom < height && aboveSpace > screenBottom)
             {
-                rect.height = Mathf.Max(Sz(AfterEndGraceSeconds), Mathf.Min(height, aboveSpace));
+                rect.height = Mathf.Max(Sz(60f), Mathf.Min(height, aboveSpace));
                 rect.y = state.BarTop - 2f - rect.height;
             }
-            else rect.height = Mathf.Max(Sz(AfterEndGraceSeconds), Mathf.Min(rect.height, screenBottom));
+            else rect.height = Mathf.Max(Sz(60f), Mathf.Min(rect.height, screenBottom));
 
             // Escape, or a press outside the list, schedules a close for the next Layout event.
             if (EscapePressed()) state.ClosePending = true;
@@ -251,7 +251,7 @@ namespace BadScoutWatcher
                 // Clicking the button toggles its own open state, so keep this
                 // list open when the click is on its own bar.
                 Rect barArea = new Rect(state.Anchor.x, state.BarTop, state.Width,
-                    Mathf.Max(Sz(OverlayHeaderHeight), state.Anchor.y - state.BarTop));
+                    Mathf.Max(Sz(30f), state.Anchor.y - state.BarTop));
                 // A press on the list's own bar is left alone, because the bar's button already
                 // toggles Open; closing here too would reopen it at once.
                 if (!barArea.Contains(mouse)) state.ClosePending = true;
@@ -275,7 +275,7 @@ namespace BadScoutWatcher
                 GUIStyle rowStyle = i == active ? chipActiveStyle : chipStyle;
                 if (rowStyle == null) rowStyle = GUI.skin.button;
                 if (GUILayout.Button(names[i], rowStyle, GUILayout.ExpandWidth(true),
-                    GUILayout.MinHeight(Sz(OverlayRowHeight))))
+                    GUILayout.MinHeight(Sz(24f))))
                 {
                     // Choosing a row records its index and closes the list in the same click; the
                     // owner applies the index later.
@@ -298,13 +298,12 @@ namespace BadScoutWatcher
                 for (int x = 0; x < PlatformIconPixels; x++)
                 {
                     // This is a rounded-square distance field. Each pixel centre is clamped into
-                    // the inner square [OverlayBannerGap, 50], and the distance to that clamped
-                    // point minus OverlayBannerGap gives how far the pixel lies outside the
-                    // rounded edge.
-                    float sx = Mathf.Clamp(x + 0.5f, OverlayBannerGap, 50f);
-                    float sy = Mathf.Clamp(y + 0.5f, OverlayBannerGap, 50f);
+                    // the inner square [14, 50], and the distance to that clamped point minus 14
+                    // gives how far the pixel lies outside the rounded edge.
+                    float sx = Mathf.Clamp(x + 0.5f, 14f, 50f);
+                    float sy = Mathf.Clamp(y + 0.5f, 14f, 50f);
                     float ex = x + 0.5f - sx, ey = y + 0.5f - sy;
-                    float distance = Mathf.Sqrt(ex * ex + ey * ey) - OverlayBannerGap;
+                    float distance = Mathf.Sqrt(ex * ex + ey * ey) - 14f;
                     // Alpha ramps across one pixel: a distance of -0.5 or less gives 255, +0.5 or
                     // more gives 0, and 0 gives RoundToInt(127.5) = 128. This produces the
                     // antialiased corners.
@@ -421,15 +420,15 @@ namespace BadScoutWatcher
             ConfigOverlayBgColor = Config.Bind("Colors", "OverlayBackground", new Color(0.06f, 0.06f, 0.08f, 1f),
                 "Player overlay background colour (opacity is set separately).");
             ConfigOverlayTextColor = Config.Bind("Colors", "OverlayNames", new Color(1f, 1f, 1f, 1f), "Player overlay title and player-name colour.");
-            ConfigOverlayAccentColor = Config.Bind("Colors", "OverlayAccent", new Color(POLL_INTERVAL, 0.85f, 0.95f, 1f), "Player overlay accent line colour.");
+            ConfigOverlayAccentColor = Config.Bind("Colors", "OverlayAccent", new Color(0.2f, 0.85f, 0.95f, 1f), "Player overlay accent line colour.");
             ConfigBannerBgOpacity = Config.Bind("Opacity", "BannerBackground", 0.94f,
                 new ConfigDescription("Warning banner background opacity.", new AcceptableValueRange<float>(0f, 1f)));
             ConfigBannerTextOpacity = Config.Bind("Opacity", "BannerText", 1f,
-                new ConfigDescription("Warning banner text opacity.", new AcceptableValueRange<float>(POLL_INTERVAL, 1f)));
+                new ConfigDescription("Warning banner text opacity.", new AcceptableValueRange<float>(0.2f, 1f)));
             ConfigOverlayBgOpacity = Config.Bind("Opacity", "OverlayBackground", 0.82f,
                 new ConfigDescription("Player overlay background opacity.", new AcceptableValueRange<float>(0f, 1f)));
             ConfigOverlayTextOpacity = Config.Bind("Opacity", "OverlayText", 1f,
-                new ConfigDescription("Player overlay text opacity.", new AcceptableValueRange<float>(POLL_INTERVAL, 1f)));
+                new ConfigDescription("Player overlay text opacity.", new AcceptableValueRange<float>(0.2f, 1f)));
         }
 
         // Hotkeys are read from the input system rather than from IMGUI events.
@@ -478,14 +477,14 @@ namespace BadScoutWatcher
 
         /// <summary>
         /// Tiers are checked from the top, so the first threshold reached wins: 100 or more is
-        /// magenta, 75 or more red, RecentPlayersMax or more orange, 25 or more green, and anything
+        /// magenta, 75 or more red, 50 or more orange, 25 or more green, and anything
         /// lower light grey.
         /// </summary>
         private static Color TierColor(int score)
         {
             if (score >= 100) return new Color32(255, 0, 255, 255);
             if (score >= 75) return new Color32(255, 70, 70, 255);
-            if (score >= RecentPlayersMax) return new Color32(255, 165, 0, 255);
+            if (score >= 50) return new Color32(255, 165, 0, 255);
             if (score >= 25) return new Color32(90, 230, 90, 255);
             return new Color32(217, 217, 230, 255);
         }
@@ -522,8 +521,8 @@ namespace BadScoutWatcher
                 return byScore != 0 ? byScore : string.Compare(a.PlayerName, b.PlayerName, StringComparison.OrdinalIgnoreCase);
             });
             // At most 10 rows are shown and the rest are only counted.
-            overlayHiddenCount = Mathf.Max(0, overlayRows.Count - 10);
-            int shown = Mathf.Min(overlayRows.Count, 10);
+            overlayHiddenCount = Mathf.Max(0, overlayRows.Count - OverlayMaxRows);
+            int shown = Mathf.Min(overlayRows.Count, OverlayMaxRows);
 
             float factor = OverlaySize;
             // One row is always reserved, for the "No other players" line when the list is empty,
@@ -646,18 +645,18 @@ namespace BadScoutWatcher
             // corners cannot overlap.
             radius = Mathf.Min(radius, Mathf.FloorToInt(Mathf.Min(width, height) / 2f));
             DrawRoundedFill(new Rect(0f, 0f, width, height), radius);
-            Color accentColor = ConfigOverlayAccentColor != null ? ConfigOverlayAccentColor.Value : new Color(POLL_INTERVAL, 0.85f, 0.95f, 1f);
+            Color accentColor = ConfigOverlayAccentColor != null ? ConfigOverlayAccentColor.Value : new Color(0.2f, 0.85f, 0.95f, 1f);
             // The accent bar is inset by the radius on each side so it stays inside the rounded
             // corners, and it is drawn at 0.5 opacity or more, even when the background is
             // fainter.
-            DrawAccentBar(new Rect(radius, 0f, Mathf.Max(1f, width - radius * 2f), 3f), accentColor, SwatchColumns, Mathf.Max(0.5f, bgOpacity), false);
+            DrawAccentBar(new Rect(radius, 0f, Mathf.Max(1f, width - radius * 2f), 3f), accentColor, 11, Mathf.Max(0.5f, bgOpacity), false);
             GUI.color = prevColor;
 
             Rect headerLeft = new Rect(8f, 6f, width - 16f, OverlayRowHeight);
             Color titleColor = ThemedColor(10, ConfigOverlayTextColor != null ? ConfigOverlayTextColor.Value : Color.white);
             ShadowLabel(headerLeft, PluginName, overlayHeaderStyle, titleColor);
             // A 1 px divider under the header, faded by the overlay text opacity.
-            GUI.color = new Color(1f, 1f, 1f, LagHitchSeconds * overlayTextOpacity);
+            GUI.color = new Color(1f, 1f, 1f, 0.25f * overlayTextOpacity);
             GUI.DrawTexture(new Rect(8f, 32f, width - 16f, 1f), Texture2D.whiteTexture);
             GUI.color = prevColor;
 
@@ -672,7 +671,7 @@ namespace BadScoutWatcher
             }
             else
             {
-                int shown = Mathf.Min(overlayRows.Count, 10);
+                int shown = Mathf.Min(overlayRows.Count, OverlayMaxRows);
                 for (int i = 0; i < shown; i++)
                 {
                     PlayerData p = overlayRows[i];
