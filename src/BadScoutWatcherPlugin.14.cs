@@ -351,7 +351,7 @@ namespace BadScoutWatcher
             configResetArmed = false;
             // The highlight lasts 8 seconds, and searchMarkScroll lets the first outline drawn ask
             // for a scroll.
-            searchMarkUntil = Time.realtimeSinceStartup + 8f;
+            searchMarkUntil = Time.realtimeSinceStartup + SearchMarkSeconds;
             searchMarkScroll = true;
 
             // Drops any pending jump so an old offset does not apply to the new page.
