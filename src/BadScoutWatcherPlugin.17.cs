@@ -313,7 +313,7 @@ namespace BadScoutWatcher
 
                 // The next snapshot time is set before anything is written, so an exception below
                 // still waits a full interval instead of retrying every tick.
-                nextSnapshotAt = Time.realtimeSinceStartup + AfterEndGraceSeconds;
+                nextSnapshotAt = Time.realtimeSinceStartup + 60f;
                 // The lag line appears only if at least one episode began since the last snapshot;
                 // both counters are reset after it is written.
                 if (lagEpisodes > 0)
@@ -832,14 +832,14 @@ namespace BadScoutWatcher
                 languageChipSource = chip;
                 languagePillStyle = new GUIStyle(chip)
                 {
-                    fixedHeight = SafeLandingMinFallHeightMeters,
+                    fixedHeight = 22f,
                     wordWrap = false,
                     clipping = TextClipping.Overflow,
                     padding = new RectOffset(14, 14, 0, 0)
                 };
                 languagePillOpenStyle = new GUIStyle(chipActive)
                 {
-                    fixedHeight = SafeLandingMinFallHeightMeters,
+                    fixedHeight = 22f,
                     wordWrap = false,
                     clipping = TextClipping.Overflow,
                     padding = new RectOffset(14, 14, 0, 0)
@@ -856,18 +856,17 @@ namespace BadScoutWatcher
             }
 
             GUIStyle titleStyle = menuTitleStyle ?? GUI.skin.label;
-            // The button starts after the plugin name, measured in the title style, plus
-            // OverlayBannerGap.
+            // The button starts after the plugin name, measured in the title style, plus 14 px.
             float titleWidth = titleStyle.CalcSize(new GUIContent(PluginName)).x;
             string label = Tr("Language");
             GUIStyle pill = languagePageOpen ? languagePillOpenStyle : languagePillStyle;
             // At least 80 px wide, and 4 px wider than the measured label.
             float width = Mathf.Max(80f, pill.CalcSize(new GUIContent(label)).x + 4f);
-            // Sz(SafeLandingMinFallHeightMeters) scales the pills' fixed height; the button is
+            // Sz(22) scales the pills' fixed height; the button is
             // centred vertically in the title row and moved 2 px down.
-            float height = Sz(SafeLandingMinFallHeightMeters);
+            float height = Sz(22f);
             Rect button = new Rect(
-                titleRow.x + titleWidth + OverlayBannerGap,
+                titleRow.x + titleWidth + 14f,
                 titleRow.y + 2f + (titleRow.height - height) * 0.5f,
                 width,
                 height);
@@ -918,7 +917,7 @@ namespace BadScoutWatcher
             Rect rect = new Rect(languageAnchor.x, languageAnchor.y + 2f, width, height);
             // The page stays on screen, between a minimum height and the space below the button.
             rect.height = Mathf.Max(
-                Sz(AfterEndGraceSeconds),
+                Sz(60f),
                 Mathf.Min(rect.height, Mathf.Min(Sz(330f), Screen.height - rect.y - 4f)));
             // The page shifts left if it would run off the right edge, and sits at 0 if it is
             // wider than the screen.
