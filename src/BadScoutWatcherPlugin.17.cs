@@ -95,8 +95,8 @@ namespace BadScoutWatcher
             // member that is missing or has another shape doesn't break a flag line.
             try
             {
-                if (Players.TryGetValue(actorNum, out PlayerData plugin) && plugin != null &&
-                    plugin.PlayerComponent != null && TryGetCharacterData(plugin.PlayerComponent, out object character, out _) &&
+                if (Players.TryGetValue(actorNum, out PlayerData data) && data != null &&
+                    data.PlayerComponent != null && TryGetCharacterData(data.PlayerComponent, out object character, out _) &&
                     character != null)
                 {
                     // Walks refs, then afflictions, then afflictionList on the character object by
@@ -117,13 +117,13 @@ namespace BadScoutWatcher
                             // Looks for a parameterless GetAfflictionType on each entry, public or
                             // not; when it is absent or returns null, the entry's runtime type
                             // name is used.
-                            MethodInfo type = value.GetType().GetMethod(
+                            MethodInfo getAfflictionType = value.GetType().GetMethod(
                                 "GetAfflictionType",
                                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                                 null,
                                 Type.EmptyTypes,
                                 null);
-                            names.Add(type?.Invoke(value, null)?.ToString() ?? value.GetType().Name);
+                            names.Add(getAfflictionType?.Invoke(value, null)?.ToString() ?? value.GetType().Name);
                         }
 
                         return names.Count == 0 ? "none" : string.Join(", ", names.ToArray());
