@@ -61,7 +61,7 @@ namespace BadScoutWatcher
                 // The index is clamped because logFolders can shrink between refreshes. The common
                 // "LobbyLog " prefix is stripped from the folder name for display.
                 string lobbyName = Path.GetFileName(logFolders[Mathf.Clamp(logFolderIndex, 0, logFolders.Length - 1)]).Replace("LobbyLog ", "");
-                if (GUILayout.Button((logListOpen ? "▲ " : "▼ ") + lobbyName, chipActiveStyle ?? GUI.skin.button, GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(OverlayRowHeight))))
+                if (GUILayout.Button((logListOpen ? "▲ " : "▼ ") + lobbyName, chipActiveStyle ?? GUI.skin.button, GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f))))
                 {
                     logListOpen = !logListOpen;
                 }
@@ -91,19 +91,19 @@ namespace BadScoutWatcher
 
             GUILayout.Space(4f);
             GUILayout.BeginHorizontal();
-            if (GUILayout.Button(Tr("Refresh"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+            if (GUILayout.Button(Tr("Refresh"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(80f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
             {
                 RefreshLogs(true);
             }
 
-            if (GUILayout.Button(Tr("Open folder"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(100f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+            if (GUILayout.Button(Tr("Open folder"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(100f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
             {
                 OpenLogFolder();
             }
 
             // Export is offered only when at least one lobby folder exists, and it exports the
             // lobby currently shown in the dropdown.
-            if (logFolders.Length > 0 && GUILayout.Button(Tr("Export copy"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(100f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+            if (logFolders.Length > 0 && GUILayout.Button(Tr("Export copy"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(100f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
             {
                 ExportLobbyLog(logFolders[Mathf.Clamp(logFolderIndex, 0, logFolders.Length - 1)]);
             }
@@ -122,7 +122,7 @@ namespace BadScoutWatcher
                 GUILayout.BeginHorizontal();
                 // exportFolder is set only by a successful export. A failed export leaves it
                 // unchanged, so the button still shows if an earlier export worked.
-                if (exportFolder != null && GUILayout.Button(Tr("Open shared folder"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(150f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(OverlayDefaultX))))
+                if (exportFolder != null && GUILayout.Button(Tr("Open shared folder"), flatButtonStyle ?? GUI.skin.button, GUILayout.MinWidth(Sz(150f)), GUILayout.ExpandWidth(false), GUILayout.MinHeight(Sz(20f))))
                 {
                     OpenFolder(LogExport.SharedDirectory);
                 }
@@ -173,9 +173,9 @@ namespace BadScoutWatcher
             else if (logListOpen && logListWidth >= 1f)
             {
                 int visible = Mathf.Min(logFolders.Length, LogListMaxEntries);
-                // Worked height: if Sz returned its input and OverlayRowHeight were 24, five rows
-                // give 5 × 27 + 16 = 151, which is under the 220 cap.
-                float height = Mathf.Min(visible * (Sz(OverlayRowHeight) + 3f) + Sz(16f), Sz(220f));
+                // Worked height: if Sz returned its input, five rows give 5 × 27 + 16 = 151, which
+                // is under the 220 cap.
+                float height = Mathf.Min(visible * (Sz(24f) + 3f) + Sz(16f), Sz(220f));
                 Rect rect = new Rect(logListAnchor.x, logListAnchor.y + 2f, logListWidth, height);
                 // The height is cut to stop 4 pixels above the bottom of the screen, but it is
                 // never allowed below Sz(60), so a button near the bottom edge still gets a usable
@@ -189,7 +189,7 @@ namespace BadScoutWatcher
                 else if (MousePressed(out Vector2 pressMouse) && !rect.Contains(pressMouse))
                 {
                     // A click on the dropdown button itself is left to its own toggle.
-                    Rect buttonRect = new Rect(logListAnchor.x, logListAnchor.y - Sz(OverlayHeaderHeight), logListWidth, Sz(OverlayHeaderHeight));
+                    Rect buttonRect = new Rect(logListAnchor.x, logListAnchor.y - Sz(30f), logListWidth, Sz(30f));
                     if (!buttonRect.Contains(pressMouse))
                     {
                         logListClosePending = true;
@@ -217,7 +217,7 @@ namespace BadScoutWatcher
                 // default button style is used.
                 GUIStyle rowStyle = (i == logFolderIndex ? chipActiveStyle : chipStyle) ?? GUI.skin.button;
                 string name = Path.GetFileName(logFolders[i]).Replace("LobbyLog ", "");
-                if (GUILayout.Button(name, rowStyle, GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(OverlayRowHeight))))
+                if (GUILayout.Button(name, rowStyle, GUILayout.ExpandWidth(true), GUILayout.MinHeight(Sz(24f))))
                 {
                     logListPicked = i;
                     logListOpen = false;
@@ -398,7 +398,7 @@ namespace BadScoutWatcher
             // it open or while it is being deleted.
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
             {
-                long start = Math.Max(0L, stream.Length - 96L * 1024L);
+                long start = Math.Max(0L, stream.Length - LogReadBytes);
                 stream.Seek(start, SeekOrigin.Begin);
                 // The cast is within range because the buffer never exceeds 96 KiB. The decode
                 // uses the count actually read, which may be smaller than the buffer.
@@ -579,7 +579,7 @@ namespace BadScoutWatcher
             // Reset all is greyed out when nothing differs from its default. GUI.enabled is
             // restored right after so later controls are not disabled too.
             GUI.enabled = anyChanged;
-            resetAllClick = GUILayout.Button(resetAll, action, GUILayout.Width(resetWidth), GUILayout.MinHeight(Sz(OverlayRowHeight)));
+            resetAllClick = GUILayout.Button(resetAll, action, GUILayout.Width(resetWidth), GUILayout.MinHeight(Sz(24f)));
             GUI.enabled = true;
             GUILayout.EndHorizontal();
             if (resetAllClick)
@@ -596,7 +596,7 @@ namespace BadScoutWatcher
             sliderLabelWidth = WidestLabel(shownNames);
             // The slider row is stacked when the label, the fixed slider and value widths, the
             // reset button and the padding together exceed the usable window width.
-            sliderStacked = sliderLabelWidth + Sz(90f) + Sz(48f) + resetWidth + 36f > windowRect.width - OverlayRowHeight;
+            sliderStacked = sliderLabelWidth + Sz(90f) + Sz(48f) + resetWidth + 36f > windowRect.width - 24f;
 
             switch (opacityChoice)
             {
