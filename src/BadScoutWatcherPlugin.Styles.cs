@@ -272,7 +272,7 @@ namespace BadScoutWatcher
         /// </summary>
         private static void DrawHeading(string text)
         {
-            GUILayout.Label(text, headingStyle ?? GUI.skin.label, GUILayout.MinHeight(Sz(OverlayRowHeight)));
+            GUILayout.Label(text, headingStyle ?? GUI.skin.label, GUILayout.MinHeight(Sz(24f)));
             SearchMark(text);
         }
 
