@@ -228,7 +228,7 @@ namespace BadScoutWatcher
                     pData.GroundRefY = currentPosition.y;
                     pData.ClimbPeakY = currentPosition.y;
                 }
-                else if (currentPosition.y > pData.ClimbPeakY + 40f)
+                else if (currentPosition.y > pData.ClimbPeakY + BadScoutWatcherPlugin.MaxClimbStep)
                 {
                     // A climb far above the set allowance is a second climb, not part
                     // of the first: start a fresh allowance from here.
@@ -316,7 +316,7 @@ namespace BadScoutWatcher
 
                     // Flags once per airborne phase after 10 s continuously in the air, unless an
                     // injury was observed during the phase.
-                    if (pData.AirborneTimer >= 10f && !pData.AirborneFlagged && !pData.AirborneInjuryObserved)
+                    if (pData.AirborneTimer >= BadScoutWatcherPlugin.AirborneFlagThresholdSeconds && !pData.AirborneFlagged && !pData.AirborneInjuryObserved)
                     {
                         pData.AirborneFlagged = true;
                         BadScoutWatcherPlugin.FlagAirborne(pData, actor);
@@ -380,7 +380,7 @@ namespace BadScoutWatcher
                     && pData.HasLastGroundedPosition
                     && pData.FlingAirborneSuspected
                     && !BadScoutWatcherPlugin.HasHoverItem(actor)
-                    && pData.AirborneTimer >= 5f)
+                    && pData.AirborneTimer >= BadScoutWatcherPlugin.AntiFlingAirborneRecoverySeconds)
                 {
                     // Reached only after 5 s airborne with fling suspicion, a known grounded
                     // position and no hover item; it is called again on every packet that still
