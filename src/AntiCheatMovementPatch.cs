@@ -140,11 +140,11 @@ namespace BadScoutWatcher
                 // The packet's own grounded bit is only the starting point; the stationary-hover
                 // rule below can turn it true.
                 bool effectivelyGrounded = __0.isGrounded;
-                bool landingSnapbackExempt = __0.isClimbing || __0.ropeClimbing;
+                bool climbing = __0.isClimbing || __0.ropeClimbing;
 
                 // Climbing, rope climbing, a missing CharacterMovement or a flight exemption all
                 // exempt the player from the hover checks and the airborne flag.
-                bool lobbyControlHoverExempt = landingSnapbackExempt
+                bool hoverExempt = climbing
                     || movement == null
                     || BadScoutWatcherPlugin.IsFlightExempt(movement);
 
@@ -152,7 +152,7 @@ namespace BadScoutWatcher
                 // 0.04 m at dt 0.1 and 0.1 m at dt 0.5, while staying within 2 m of the last
                 // grounded height.
                 bool stationaryUngrounded = !effectivelyGrounded
-                    && !lobbyControlHoverExempt
+                    && !hoverExempt
                     && hasPreviousObservedPosition
                     && sampleDt > 0f
                     && Mathf.Abs(currentPosition.y - previousObservedPosition.y)
@@ -187,7 +187,7 @@ namespace BadScoutWatcher
                         pData.LandingMaxInjury = pData.InjuryBeforeLanding;
                         pData.LandingDamageObserved = false;
                         pData.InjuryEventsAtLandingStart = pData.InjuryEventCount;
-                        pData.LandingExempt = lobbyControlHoverExempt
+                        pData.LandingExempt = hoverExempt
                             || BadScoutWatcherPlugin.IsLandingExempt(movementComponent);
                         pData.LandingCheckPending = false;
                     }
@@ -270,7 +270,7 @@ namespace BadScoutWatcher
                 // Grounding or an exemption ends the airborne phase: a flagged report gets its
                 // final update, then the timer, start and peak reset (NaN and negative infinity)
                 // so the next phase starts clean.
-                if (effectivelyGrounded || lobbyControlHoverExempt)
+                if (effectivelyGrounded || hoverExempt)
                 {
                     if (pData.AirborneFlagged)
                         BadScoutWatcherPlugin.UpdateAirborneReport(pData, true);
@@ -283,7 +283,7 @@ namespace BadScoutWatcher
                     pData.AirbornePeakY = float.NegativeInfinity;
                     // An exempt player still in the air, e.g. on a rope, also has fling suspicion
                     // and snapback flags cleared unless a snapback is already active.
-                    if (lobbyControlHoverExempt && !effectivelyGrounded && !pData.AirborneSnapbackActive)
+                    if (hoverExempt && !effectivelyGrounded && !pData.AirborneSnapbackActive)
                     {
                         pData.FlingAirborneSuspected = false;
                         pData.AirborneSnapbackActive = false;
@@ -325,7 +325,7 @@ namespace BadScoutWatcher
 
                 // Further detectors observe this same packet.
                 ExtraDetectorEngine.OnMovementPacket(character, pData, __0, __0.isGrounded,
-                    effectivelyGrounded, lobbyControlHoverExempt, movementComponent);
+                    effectivelyGrounded, hoverExempt, movementComponent);
 
                 // --- Velocity Flinging (Throwing) Detector ---
                 // The packet carries the sender's own speed reading.
@@ -360,7 +360,7 @@ namespace BadScoutWatcher
 
                             // Suspicion for the snapback is only raised while actually airborne
                             // and not exempt.
-                            if (!effectivelyGrounded && !lobbyControlHoverExempt)
+                            if (!effectivelyGrounded && !hoverExempt)
                                 pData.FlingAirborneSuspected = true;
 
                             // The Velocity flag is rate-limited to once per 5 s, while IsFlinging
@@ -376,7 +376,7 @@ namespace BadScoutWatcher
 
                 // Anti-Fling Snapback activation: if airborne for 5 s and fling suspected, enable the motion lock
                 if (!effectivelyGrounded
-                    && !lobbyControlHoverExempt
+                    && !hoverExempt
                     && pData.HasLastGroundedPosition
                     && pData.FlingAirborneSuspected
                     && !BadScoutWatcherPlugin.HasHoverItem(actor)
