@@ -155,7 +155,7 @@ public static class AntiCheatRpcShieldPatch
             {
                 Debug.LogWarning(string.Format("[BadScoutWatcher] RPC Shield observed a high RPC rate from {0} (actor {1}); valid game RPCs are still being allowed.", senderName, actorNumber));
                 // At most one warning per actor every five seconds.
-                window.NextWarningAt = now + BlockLogCooldownSeconds;
+                window.NextWarningAt = now + 5f;
             }
             return true;
         }
