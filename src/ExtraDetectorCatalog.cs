@@ -173,7 +173,7 @@ namespace BadScoutWatcher.Detectors
         /// </summary>
         public static int PointsFor(string id, float hitWeight)
         {
-            float element = 1f;
+            float scale = 1f;
             BepInEx.Configuration.ConfigEntry<float> entry;
             // With no entry, or a null one, the scale stays 1 and the points depend on the hit's
             // weight alone.
@@ -181,11 +181,11 @@ namespace BadScoutWatcher.Detectors
             {
                 float def = DefaultWeight(id);
                 // A default weight of 0 leaves the scale at 1 instead of dividing by zero.
-                if (def > 0f) element = entry.Value / def;
+                if (def > 0f) scale = entry.Value / def;
             }
             // Example: a Landing override of 0.8 against its default of 0.4 scales by 2.0, so a
             // hit of 0.4 becomes 0.8 and earns 15 points.
-            int pts = Points(hitWeight * element);
+            int pts = Points(hitWeight * scale);
             // These four checks are capped at 10 points.
             if (pts == 15 && (id == "ColdHeat" || id == "Hunger" || id == "Stamina" || id == "Replay"))
                 pts = 10;
