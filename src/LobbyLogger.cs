@@ -183,15 +183,15 @@ internal static class LobbyLogger
     {
         // A local copy keeps the target fixed even if EndSession clears currentFile during this
         // write.
-        string w = currentFile;
-        if (w == null) return;
+        string file = currentFile;
+        if (file == null) return;
         try
         {
             // The category is left-aligned in eight characters, e.g. "[...] FLAG     message".
             string line = string.Format("[{0:yyyy-MM-dd HH:mm:ss}] {1,-8} {2}{3}",
                 DateTime.Now, category, message, Environment.NewLine);
             // Redaction applies to every line, subject to the clean-logs setting.
-            lock (Sync) { System.IO.File.AppendAllText(w, LogRedactor.Clean(line)); }
+            lock (Sync) { System.IO.File.AppendAllText(file, LogRedactor.Clean(line)); }
         }
         catch (Exception ex) { ReportFailure(ex); }
         // The per-lobby summary is an add-on: inability to collect it must never
@@ -299,8 +299,8 @@ internal static class LobbyLogger
     // Appends a per-player breakdown at the bottom of the current lobby log.
     private static void WriteSummary()
     {
-        string w = currentFile;
-        if (w == null) return;
+        string file = currentFile;
+        if (file == null) return;
         try
         {
             var sb = new System.Text.StringBuilder();
@@ -345,7 +345,7 @@ internal static class LobbyLogger
             sb.Append("A flag is a signal, not proof. Check the FLAG/SKIP/EVIDENCE lines above before accusing anyone.").Append(nl);
             sb.Append("======================================================").Append(nl);
 
-            lock (Sync) { System.IO.File.AppendAllText(w, LogRedactor.Clean(sb.ToString())); }
+            lock (Sync) { System.IO.File.AppendAllText(file, LogRedactor.Clean(sb.ToString())); }
         }
         catch (Exception ex) { ReportFailure(ex); }
     }
