@@ -392,10 +392,10 @@ namespace BadScoutWatcher
         private static string CleanUnity(string text)
         {
             // Only the first line of a Unity message is kept.
-            int break2 = text.IndexOfAny(new[] { '\r', '\n' });
-            if (break2 >= 0)
+            int lineBreak = text.IndexOfAny(new[] { '\r', '\n' });
+            if (lineBreak >= 0)
             {
-                text = text.Substring(0, break2);
+                text = text.Substring(0, lineBreak);
             }
             // Ids are replaced before truncating, so an id the limit would cut is still hidden.
             return Limit(SteamId.Replace(text, "[id]"), MaxUnityLength);
