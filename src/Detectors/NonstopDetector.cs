@@ -40,7 +40,7 @@ namespace BadScoutWatcher.Detectors
             if (b.Time - _since < _window - 1e-9)
                 return null;
             // Each block is 20 ms of audio.
-            double active = _active.Count * 0.02;
+            double active = _active.Count * VoiceAnalysis.BlockSeconds;
             if (active < _minActive * _window)
                 return null;
 

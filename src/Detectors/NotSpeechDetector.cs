@@ -55,7 +55,7 @@ namespace BadScoutWatcher.Detectors
             }
 
             // Each block is 20 ms of audio.
-            if (active * 0.02 < _minActive * _window)
+            if (active * VoiceAnalysis.BlockSeconds < _minActive * _window)
                 return null;
 
             // Sorting works on the copy in depths. The queue keeps its time order.

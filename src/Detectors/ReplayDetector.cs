@@ -83,7 +83,7 @@ namespace BadScoutWatcher.Detectors
             _run.Add(b.Db);
             _quiet++;
             // Each block is 20 ms of audio.
-            if (_quiet * 0.02 < SilenceGap)
+            if (_quiet * VoiceAnalysis.BlockSeconds < SilenceGap)
                 return hit;
 
             Hit closed = Close(b.Time);
@@ -110,7 +110,7 @@ namespace BadScoutWatcher.Detectors
             _quiet = 0;
 
             // Example: 100 blocks make 2.0 s, which falls inside the default 1.5 to 10 s range.
-            double seconds = values.Count * 0.02;
+            double seconds = values.Count * VoiceAnalysis.BlockSeconds;
             if (seconds < _minSeconds || seconds > _maxSeconds)
                 return null;
 
