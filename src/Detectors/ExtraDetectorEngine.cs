@@ -446,18 +446,18 @@ namespace BadScoutWatcher.Detectors
 
                 // Only movement-type hits pass through the cutscene and warp checks below. Voice,
                 // network, ForceSpam, ColdHeat and HostOnlySpawn hits go straight to Emit.
-                bool ownFlightDoor = !ExtraDetectorCatalog.IsVoice(entry.Hit.Detector)
+                bool isMovementHit = !ExtraDetectorCatalog.IsVoice(entry.Hit.Detector)
                     && !ExtraDetectorCatalog.IsNetwork(entry.Hit.Detector)
                     && entry.Hit.Detector != "ForceSpam" && entry.Hit.Detector != "ColdHeat" && entry.Hit.Detector != "HostOnlySpawn";
 
-                if (ownFlightDoor && BadScoutWatcherPlugin.IsEndCutscene())
+                if (isMovementHit && BadScoutWatcherPlugin.IsEndCutscene())
                 {
                     BadScoutWatcherPlugin.LogSkip(st.Actor, DetectorIds.DisplayName(entry.Hit.Detector), $"the ending cutscene / credits is playing | {entry.Hit.Raw}");
                     continue;
                 }
                 // Also catches warps reported after the hit. A hit at 100.0 is dropped after a
                 // warp at 98.6 and kept after one at 98.4.
-                if (ownFlightDoor && st.LastTeleportEventAt >= entry.Hit.Time - 1.5)
+                if (isMovementHit && st.LastTeleportEventAt >= entry.Hit.Time - 1.5)
                 {
                     BadScoutWatcherPlugin.LogExtraInfo($"[Extra] Dropped {entry.Hit.Detector} for actor {st.Actor}: a warp / revive happened at the same moment.");
                     BadScoutWatcherPlugin.LogSkip(st.Actor, DetectorIds.DisplayName(entry.Hit.Detector), $"a warp / revive happened at the same moment | {entry.Hit.Raw}");
@@ -711,28 +711,28 @@ namespace BadScoutWatcher.Detectors
 
                 // Another scout within huddle distance.
                 Vector3 atFeet = st.Character.transform.position;
-                bool nearWater = false;
+                bool huddling = false;
                 foreach (ExtraPlayerState other in Scratch)
                 {
                     if (other == st || other.Character == null || !GameFields.Alive(other.Character))
                         continue;
                     if ((other.Character.transform.position - atFeet).sqrMagnitude <= HuddleDistance * HuddleDistance)
                     {
-                        nearWater = true;
+                        huddling = true;
                         break;
                     }
                 }
 
                 // The local player within huddle distance counts as well.
-                if (!nearWater)
+                if (!huddling)
                 {
                     Character local = Character.localCharacter;
                     if (local != null && GameFields.Alive(local) && local != st.Character
                         && (local.transform.position - atFeet).sqrMagnitude <= HuddleDistance * HuddleDistance)
-                        nearWater = true;
+                        huddling = true;
                 }
 
-                bool inFreezingField = !nearWater && PeakContext.InColdRemovingField(st.Character);
+                bool inColdRemovingField = !huddling && PeakContext.InColdRemovingField(st.Character);
 
                 // Component 0 is cold and component 1 is heat.
                 for (int component = 0; component < 2; component++)
@@ -751,7 +751,7 @@ namespace BadScoutWatcher.Detectors
                     // The cold check receives the current heat value, and the heat check receives
                     // the current cold value.
                     bool excludeComponent = excluded
-                        || (component == 0 && (nearWater || inFreezingField))
+                        || (component == 0 && (huddling || inColdRemovingField))
                         || (component == 0
                             ? PeakContext.ColdProtected(st.Character, st.StatusPrev[1])
                             : PeakContext.HeatProtected(st.Character, st.StatusPrev[0]));
