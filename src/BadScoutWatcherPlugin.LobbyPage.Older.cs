@@ -114,7 +114,7 @@ namespace BadScoutWatcher
             }
 
             // Order: scores of 100 or more first, then the host, then higher score, then name.
-            var sortedPlayers = Players.OrderByDescending(entry => entry.Value.ThreatScore >= 100)
+            var sortedPlayers = Players.Where(entry => entry.Value != null).OrderByDescending(entry => entry.Value.ThreatScore >= 100)
                 .ThenByDescending(entry => IsPlayerHost(entry.Value))
                 .ThenByDescending(entry => entry.Value.ThreatScore)
                 .ThenBy(entry => entry.Value.PlayerName);

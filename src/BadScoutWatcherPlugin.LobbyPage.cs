@@ -147,6 +147,7 @@ namespace BadScoutWatcher
             // then C and D by name, because the cheating flag outranks the host flag, which
             // outranks the raw score.
             var sortedPlayers = Players
+                .Where(entry => entry.Value != null)
                 .OrderByDescending(entry => entry.Value.ThreatScore >= 100)
                 .ThenByDescending(entry => IsPlayerHost(entry.Value))
                 .ThenByDescending(entry => entry.Value.ThreatScore)

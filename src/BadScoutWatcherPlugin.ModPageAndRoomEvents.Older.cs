@@ -487,7 +487,7 @@ namespace BadScoutWatcher
         [PunRPC]
         public void RPC_KickPlayerCommand()
         {
-            if (!PhotonNetwork.IsMasterClient)
+            if (!PhotonNetwork.IsMasterClient && PhotonNetwork.MasterClient != null && CurrentRpcSenderActorNumber == PhotonNetwork.MasterClient.ActorNumber)
             {
                 Debug.LogWarning("[BadScoutWatcher] Received kick command from host. Leaving room...");
                 if (PhotonNetwork.InRoom)

@@ -150,7 +150,7 @@ public partial class BadScoutWatcherPlugin : BaseUnityPlugin, IInRoomCallbacks
     [PunRPC]
     public void RPC_KickPlayerCommand()
     {
-        if (!PhotonNetwork.IsMasterClient)
+        if (!PhotonNetwork.IsMasterClient && PhotonNetwork.MasterClient != null && CurrentRpcSenderActorNumber == PhotonNetwork.MasterClient.ActorNumber)
         {
             UnityEngine.Debug.LogWarning("[BadScoutWatcher] Received kick command from host. Leaving room...");
             if (PhotonNetwork.InRoom)

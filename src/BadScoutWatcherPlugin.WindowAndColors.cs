@@ -564,9 +564,11 @@ namespace BadScoutWatcher
                 if (GUI.Button(configRect, label, style))
                 {
                     // The button toggles between page 1 and page 2 and resets scrolling for the
-                    // new page.
+                    // new page. The rest of this event is skipped, so the new page is first drawn
+                    // after its own Layout pass.
                     currentPage = open ? 1 : 2;
                     scrollPos = Vector2.zero; configListening = null;
+                    GUIUtility.ExitGUI();
                 }
             }
 

@@ -223,7 +223,7 @@ namespace UnityEngine
             }
             if (method == null) return;
             try { method.Invoke(this, null); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            catch (TargetInvocationException e) { if (!(e.InnerException is ExitGUIException)) Debug.LogException(e.InnerException ?? e); }
         }
 
         internal override void OnDestroyed()

@@ -253,5 +253,9 @@ namespace UnityEngine
         // Id of the text field that has keyboard focus; 0 for none.
         public static int keyboardControl { get; set; }
         public static Vector2 GUIToScreenPoint(Vector2 guiPoint) => guiPoint + Imgui.origin;
+        // Ends this GUI pass of the calling behaviour here; the engine loop drops the exception quietly.
+        public static void ExitGUI() => throw new ExitGUIException();
     }
+
+    public sealed class ExitGUIException : Exception { }
 }
